@@ -25,6 +25,7 @@ public enum EquipmentID { None, AuraDefault, HatDefault, SlashDefault, SuitDefau
 public enum FairyAnimations { }
 public enum FairyReward { None, ActiveSkillBurstDamage, ActiveSkillCritBoost, ActiveSkillHandMidas, ActiveSkillHelperBoost, ActiveSkillShadowClone, ActiveSkillTapBoost, DropCoins, FatFairyPerkClanMakeItRain, FatFairyPerkDoom, FatFairyPerkDoubleDamage, FatFairyPerkMakeItRain, FatFairyPerkPowerOfSwipe, MakeItRainFairy, VideoAdsCoins, VideoAdsDiamonds, VideoAdsManaRefill }
 public enum GHFont { KoreanAdobeGothic, OpenSans, RoWArialBlack, Yuanti }
+public enum GHtk2dFont { Battle, BigBoss, MiniBoss, RedOutline, StageBlue, StageGreen, StagePurple, StageRed, TitanOrange, TitanRed, TitanWhite }
 public enum GlobinAnimations { }
 public enum GlobinState { Hovering, Dead }
 public enum HelperID { None, H01, H02, H03 }

@@ -425,7 +425,7 @@ public class PanelModel : Singleton<PanelModel>
 		return panelScript;
 	}
 
-	public ClanMemberInfoPanel CreateMemberInfoPanel(ClanMember clanMember, bool showKickPromoteDemoteButtons)
+	public ClanMemberInfoPanel CreateMemberInfoPanel(ClanMember clanMember, bool showKickPromoteDemoteButtons = false)
 	{
 		GameObject panel = CreatePanel(Resources.Load("Prefabs/ClanPrefabs/ClanMemberInfoPanel") as GameObject, Vector3.zero, string.Empty, string.Empty, null, null, null);
 		ClanMemberInfoPanel panelScript = panel.GetComponent<ClanMemberInfoPanel>();

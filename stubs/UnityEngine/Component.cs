@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool on = true;
+        internal bool on = true;
         public bool enabled { get { return on; } set { if (on != value) { on = value; if (go != null) Engine.Refresh(go, false); } } }
         internal override bool enabledSelf { get { return on; } }
     }
@@ -40,9 +40,10 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            var m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var e = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
+            var m = Engine.FindMethod(GetType(), methodName, 1);
+            if (m == null || value == null && Engine.FindMethod(GetType(), methodName, 0) != null) m = Engine.FindMethod(GetType(), methodName, 0);
+            if (m == null) { Engine.Warn("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             return Engine.StartCoroutine(this, e, methodName);
         }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
@@ -55,6 +56,5 @@ namespace UnityEngine
         public void CancelInvoke() { Engine.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
         public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 }

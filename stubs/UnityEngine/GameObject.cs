@@ -60,13 +60,13 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             if (!Engine.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+                Engine.Warn("SendMessage " + methodName + " has no receiver!");
         }
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool any = false;
             foreach (var g in Engine.Tree(this)) if (g.activeInHierarchy) any |= Engine.SendToObject(g, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+            if (!any && options == SendMessageOptions.RequireReceiver) Engine.Warn("BroadcastMessage " + methodName + " has no receiver!");
         }
     }
 }

@@ -32,7 +32,12 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
-        static float Deg(double rad) { float d = (float)(rad * 180.0 / Math.PI) % 360f; return d < 0f ? d + 360f : d; }
+        static float Deg(double rad)
+        {
+            float d = (float)(rad * 180.0 / Math.PI) % 360f;
+            if (d < 0f) d += 360f;
+            return d >= 360f ? d - 360f : d;
+        }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {

@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine's Debug (Unity engine): log lines go to standard error as
+// "[Log] ...", "[Warning] ...", "[Error] ...", "[Exception] ...".
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        static void Write(string kind, object message) { Console.Error.WriteLine("[" + kind + "] " + (message ?? "Null")); }
+
+        public static void Log(object message) { Write("Log", message); }
+        public static void Log(object message, Object context) { Write("Log", message); }
+        public static void LogWarning(object message) { Write("Warning", message); }
+        public static void LogWarning(object message, Object context) { Write("Warning", message); }
+        public static void LogError(object message) { Write("Error", message); }
+        public static void LogError(object message, Object context) { Write("Error", message); }
+        public static void LogException(Exception exception) { Write("Exception", exception); }
+    }
+}

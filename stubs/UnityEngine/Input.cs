@@ -1,0 +1,93 @@
+// Stand-in for UnityEngine's Input, KeyCode, Touch, TouchPhase and TouchScreenKeyboard (Unity engine): the
+// touches, mouse buttons and keys that the host injects (Engine.Tap, Engine.PressKey) for the coming frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323,
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        static readonly List<Vector2> pendingTaps = new List<Vector2>();
+        static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
+        static readonly List<Touch> touchList = new List<Touch>();
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+        static Vector2? releaseNext;
+        static bool mouseDown, mouseUp, mouseHeld;
+
+        public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
+        public static Vector3 mousePosition { get; private set; }
+        public static int touchCount { get { return touchList.Count; } }
+        public static Touch GetTouch(int index) { return touchList[index]; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
+
+        internal static void Reset()
+        {
+            pendingTaps.Clear(); pendingKeys.Clear(); touchList.Clear(); keysDown.Clear(); keysUp.Clear(); keysHeld.Clear();
+            releaseNext = null; mouseDown = mouseUp = mouseHeld = false; mousePosition = Vector3.zero;
+            TouchScreenKeyboard.Reset();
+        }
+        internal static void InjectTap(float x, float y) { pendingTaps.Add(new Vector2(x, y)); }
+        internal static void InjectKey(KeyCode key) { pendingKeys.Add(key); }
+
+        // A tap: the touch (and left mouse button) goes down this frame and comes up the next.
+        internal static void BeginFrame()
+        {
+            touchList.Clear(); mouseDown = mouseUp = false;
+            if (releaseNext is Vector2 r)
+            {
+                touchList.Add(new Touch { fingerId = 0, position = r, phase = TouchPhase.Ended });
+                mouseUp = true; mouseHeld = false; releaseNext = null;
+            }
+            else if (pendingTaps.Count > 0)
+            {
+                var p = pendingTaps[0]; pendingTaps.RemoveAt(0);
+                touchList.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
+                mousePosition = new Vector3(p.x, p.y, 0f);
+                mouseDown = mouseHeld = true; releaseNext = p;
+            }
+            keysUp.Clear(); keysUp.UnionWith(keysHeld); keysHeld.Clear(); keysDown.Clear();
+            keysDown.UnionWith(pendingKeys); keysHeld.UnionWith(pendingKeys); pendingKeys.Clear();
+        }
+    }
+
+    public class TouchScreenKeyboard
+    {
+        static TouchScreenKeyboard open;
+        public static bool hideInput;
+        public string text;
+        public bool active, done, wasCanceled;
+
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
+        {
+            open = new TouchScreenKeyboard { text = text ?? "", active = true };
+            return open;
+        }
+        internal static void Type(string text)
+        {
+            if (open == null) { Debug.LogWarning("No on-screen keyboard is open"); return; }
+            open.text = text; open.done = true; open.active = false; open = null;
+        }
+        internal static void Reset() { open = null; hideInput = false; }
+    }
+}

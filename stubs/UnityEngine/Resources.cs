@@ -1,0 +1,141 @@
+// Stand-in for UnityEngine's Resources (Unity engine). The prefab table Resources/prefabs.txt holds, one a line:
+//   Prefabs/OptionsPanelPrefab = OptionsPanelScript, Other    a prefab (a GameObject with those components)
+//   PanelModel.alertPanelPrefab = AlertPanelScript             the prefab for a GameObject/Component field
+//   PanelModel.somePrefab = Prefabs/OptionsPanelPrefab         ... or a prefab of the table, by path
+//   CryptoController.stringKey = 00ff                          a plain value, set before Awake
+// with # comments and blank lines. Prefabs are built once and kept out of the scene. Text assets are read from
+// the file under Resources/; art and sound are blank placeholders named after the path's last part.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static Dictionary<string, string> table;
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
+        internal static void Reset() { table = null; cache.Clear(); }
+
+        static Dictionary<string, string> Table()
+        {
+            if (table != null) return table;
+            table = new Dictionary<string, string>();
+            var file = Path.Combine(Engine.ResourcesPath, "prefabs.txt");
+            if (File.Exists(file))
+                foreach (var raw in File.ReadAllLines(file))
+                {
+                    var line = raw.Trim();
+                    int eq = line.IndexOf('=');
+                    if (line.Length == 0 || line.StartsWith("#") || eq < 0) continue;
+                    table[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                }
+            return table;
+        }
+        static bool IsFieldKey(string key) { return !key.Contains("/") && key.Contains("."); }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path, Type type)
+        {
+            if ((type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+                && !IsFieldKey(path) && Table().TryGetValue(path, out var comps))
+            {
+                var p = Prefab(path, comps);
+                return type == typeof(Object) || type == typeof(GameObject) ? p : p.GetComponent(type);
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return null;
+            string key = path + "|" + type.FullName;
+            if (cache.TryGetValue(key, out var hit) && !Object.Dead(hit)) return hit;
+            Object asset = null;
+            string dir = Path.GetDirectoryName(Path.Combine(Engine.ResourcesPath, path)), name = Path.GetFileName(path);
+            string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*") : new string[0];
+            if (files.Length > 0)
+            {
+                string ext = Path.GetExtension(files[0]).ToLowerInvariant();
+                if (type.IsAssignableFrom(typeof(TextAsset)) && ext != ".png" && ext != ".jpg" && ext != ".wav" && ext != ".mp3" && ext != ".ogg")
+                    asset = new TextAsset(name, ext == ".bytes" ? null : File.ReadAllText(files[0]), File.ReadAllBytes(files[0]));
+                else if (type == typeof(Object)) asset = Placeholder(ext == ".png" || ext == ".jpg" ? typeof(Texture2D) : typeof(AudioClip), name);
+            }
+            if (asset == null && type != typeof(Object) && type != typeof(TextAsset)) asset = Placeholder(type, name);
+            if (asset == null && type == typeof(Object) && path.StartsWith("Audio/")) asset = Placeholder(typeof(AudioClip), name);
+            if (asset != null) cache[key] = asset;
+            return asset;
+        }
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
+
+        // A blank asset of the given type, or null if it cannot be made.
+        internal static Object Placeholder(Type type, string name)
+        {
+            if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+            var o = (Object)Activator.CreateInstance(type, true);
+            o.name = name;
+            return o;
+        }
+
+        static GameObject Prefab(string key, string value)
+        {
+            if (cache.TryGetValue("prefab|" + key, out var hit) && !Object.Dead(hit)) return (GameObject)hit;
+            if (value.Contains("/") && Table().TryGetValue(value, out var other)) return Prefab(value, other);
+            Engine.buildDepth++;
+            try
+            {
+                var g = new GameObject(key.Substring(key.LastIndexOfAny(new[] { '/', '.' }) + 1));
+                cache["prefab|" + key] = g;
+                foreach (var n in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var t = FindType(n.Trim());
+                    if (t == null) Debug.LogError("prefabs.txt: no component type '" + n.Trim() + "' for " + key);
+                    else Engine.AddComponent(g, t);
+                }
+                return g;
+            }
+            finally { Engine.buildDepth--; }
+        }
+
+        static Type FindType(string name)
+        {
+            if (types.TryGetValue(name, out var t)) return t;
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] all;
+                try { all = a.GetTypes(); } catch (ReflectionTypeLoadException e) { all = e.Types; }
+                foreach (var x in all)
+                    if (x != null && (x.Name == name || x.FullName == name) && typeof(Component).IsAssignableFrom(x)) t = x;
+            }
+            return types[name] = t;
+        }
+
+        // The table's prefab for a field (`Type.field`, Type being the component's type or one of its bases).
+        internal static GameObject FieldPrefab(FieldInfo f, Type componentType)
+        {
+            for (var t = componentType; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                if (Table().TryGetValue(t.Name + "." + f.Name, out var v)) return Prefab(t.Name + "." + f.Name, v);
+            return null;
+        }
+
+        // The table's plain values (string, number, bool, enum) for the component's fields.
+        internal static void ApplyValues(Component c)
+        {
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var kv in Table())
+                {
+                    if (!IsFieldKey(kv.Key) || kv.Key.Substring(0, kv.Key.LastIndexOf('.')) != t.Name) continue;
+                    var f = t.GetField(kv.Key.Substring(kv.Key.LastIndexOf('.') + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (f == null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                    try
+                    {
+                        var ft = f.FieldType;
+                        f.SetValue(c, ft == typeof(string) ? kv.Value : ft.IsEnum ? Enum.Parse(ft, kv.Value, true)
+                            : Convert.ChangeType(kv.Value, ft, CultureInfo.InvariantCulture));
+                    }
+                    catch (Exception e) { Debug.LogError("prefabs.txt: " + kv.Key + ": " + e.Message); }
+                }
+        }
+    }
+}
