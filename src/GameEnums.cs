@@ -56,5 +56,5 @@ public enum TouchType { Began, Ended }
 public enum TournamentStatus { None, Available, Active, Ended, Retired }
 public enum TournamentType { None, CritChance, DoubleFairy, Helper, ManaPool, ManaRegen, MeleeHelper, RangeHelper, SpellHelper, Standard, TapDamage }
 public enum TutorialID { Clan, Shop }
-public enum TutorialStatus { Completed }
+public enum TutorialStatus { NotStarted, Completed }
 public enum UpgradeAmount { Upgrade1, Upgrade10, Upgrade100, UpgradeMax }

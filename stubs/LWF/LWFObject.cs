@@ -1,6 +1,7 @@
 // Stand-in for LWF's LWFObject component (LWF plug-in): Load makes a plain movie (see LWF.cs;
-// the data and texture loaders are not called, the data being absent) with its renderer child,
-// and calls the load callbacks (the destroy callbacks on OnDestroy); Update gives the movie the frame's time.
+// the data and texture loaders are not called, the data being absent) and its renderer child,
+// then calls the load callbacks; OnDestroy calls the destroy callbacks. Update gives the movie
+// the frame's time.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +14,7 @@ public class LWFObject : MonoBehaviour
     public LWF.LWF lwf { get; set; }
     public List<Action<LWFObject>> lwfLoadCallbacks { get; set; } = new List<Action<LWFObject>>();
     public List<Action<LWFObject>> lwfDestroyCallbacks { get; set; } = new List<Action<LWFObject>>();
+    Action<LWF.LWF> lwfDestroyCallback;
 
     public void Load(string path, string texturePrefix, string fontPrefix, float zOffset, float zRate, int renderQueueOffset,
         Camera renderCamera, Camera inputCamera, bool autoUpdate, bool useAdditionalColor,
@@ -32,8 +34,6 @@ public class LWFObject : MonoBehaviour
         if (lwfLoadCallback != null) lwfLoadCallback(lwf);
         foreach (var callback in lwfLoadCallbacks.ToArray()) callback(this);
     }
-
-    Action<LWF.LWF> lwfDestroyCallback;
 
     void OnDestroy()
     {

@@ -1,8 +1,9 @@
 // Stand-in for LeanTween (a tweening plug-in): move, moveLocal, rotate, scale and value tweens run
-// over simulated time, stepped by Time.deltaTime each frame from one hidden runner object (made on
-// first use, kept across scene loads); each takes its start value when it starts (after its
-// delay), lands on its end value and then calls its completion. A tween whose GameObject is
-// destroyed is dropped; cancel drops a GameObject's tweens without completing them.
+// over simulated time, stepped each frame by Time.deltaTime (Time.unscaledDeltaTime with
+// setIgnoreTimeScale(true)) from one hidden runner object, made on first use and kept across scene
+// loads. A tween takes its start value when it starts (after its delay), lands on its end value,
+// then calls its completion. A tween whose GameObject is destroyed is dropped; cancel drops a
+// GameObject's tweens without completing them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,20 +17,22 @@ public class LTDescr
     internal Action<Vector3> setter;
     internal Vector3 from, to;
     internal float time, delay, passed;
-    internal bool started, done;
+    internal bool started, done, ignoreTimeScale;
     internal LeanTweenType ease = LeanTweenType.linear;
-    internal Action onComplete;
+    internal Action onStart, onComplete;
 
     public LTDescr setEase(LeanTweenType type) { ease = type; return this; }
     public LTDescr setDelay(float seconds) { delay = seconds; return this; }
+    public LTDescr setOnStart(Action action) { onStart = action; return this; }
     public LTDescr setOnComplete(Action action) { onComplete = action; return this; }
+    public LTDescr setIgnoreTimeScale(bool ignore) { ignoreTimeScale = ignore; return this; }
 
     // False once the tween is over (or its object gone).
     internal bool Step(float dt)
     {
         if (target == null) return false;
         if (delay > 0) { delay -= dt; if (delay > 0) return true; dt = -delay; delay = 0; }
-        if (!started) { started = true; if (getter != null) from = getter(); }
+        if (!started) { started = true; if (getter != null) from = getter(); if (onStart != null) onStart(); }
         passed += dt;
         float t = time <= 0 ? 1 : Mathf.Clamp01(passed / time);
         setter(from + (to - from) * Ease(t));
@@ -64,7 +67,7 @@ public static class LeanTween
             {
                 if (d.done) continue;
                 bool running = false;
-                try { running = d.Step(Time.deltaTime); }
+                try { running = d.Step(d.ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime); }
                 finally { if (!running) d.done = true; }
             }
             tweens.RemoveAll(d => d.done);

@@ -1,0 +1,99 @@
+// The start: plays the engine's part for the game's scripts. Registers the scenes and the server
+// stand-ins, loads a scene, then runs the commands read from standard input, one a line.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = "save", scene = "PlayScene";
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--data") data = args[i + 1];
+            else if (args[i] == "--scene") scene = args[i + 1];
+        }
+        Directory.CreateDirectory(data);
+        Scenes.Start(Path.GetFullPath(data), scene);
+
+        string line;
+        while ((line = Console.In.ReadLine()) != null)
+        {
+            string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) continue;
+            try
+            {
+                if (parts[0] == "quit") break;
+                Run(parts, line.Trim());
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("host: " + line.Trim() + ": " + e.Message);
+            }
+            if (Engine.QuitRequested) break;
+        }
+        if (!Engine.QuitRequested) Engine.Quit();
+        Engine.Step();
+        return Engine.ExceptionCount > 0 ? 1 : 0;
+    }
+
+    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    static void Run(string[] parts, string line)
+    {
+        switch (parts[0])
+        {
+            case "wait": Engine.RunSeconds(Number(parts[1])); break;
+            case "tap": Engine.Tap(Number(parts[1]), Number(parts[2])); Engine.Step(2); break;
+            case "click": Find<tk2dUIItem>(parts[1]).SimulateClick(); Engine.Step(); break;
+            case "type": SetText(parts[1], parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
+            case "keyboard": Engine.TypeOnKeyboard(line.Substring(Math.Min(line.Length, 9))); Engine.Step(); break;
+            case "key": Engine.PressKey(Enum.Parse<KeyCode>(parts[1])); Engine.Step(); break;
+            case "screen": Screen(); break;
+            case "pause": Engine.SendPause(true); Engine.Step(); break;
+            case "resume": Engine.SendPause(false); Engine.Step(); break;
+            default: Console.Error.WriteLine("host: unknown command " + parts[0]); break;
+        }
+    }
+
+    static T Find<T>(string path) where T : Component
+    {
+        foreach (GameObject g in Engine.AllObjects)
+        {
+            if (!g.activeInHierarchy) continue;
+            string p = Engine.PathOf(g);
+            if (p != path && !p.EndsWith("/" + path)) continue;
+            T c = g.GetComponent<T>();
+            if (c != null) return c;
+        }
+        throw new InvalidOperationException("no active " + typeof(T).Name + " at " + path);
+    }
+
+    static void SetText(string path, string text)
+    {
+        foreach (GameObject g in Engine.AllObjects)
+        {
+            string p = Engine.PathOf(g);
+            if (!g.activeInHierarchy || (p != path && !p.EndsWith("/" + path))) continue;
+            var input = g.GetComponent<tk2dUITextInput>();
+            if (input != null) { input.Text = text; return; }
+            var field = g.GetComponent<UnityEngine.UI.InputField>();
+            if (field != null) { field.text = text; return; }
+        }
+        throw new InvalidOperationException("no active text input at " + path);
+    }
+
+    static void Screen()
+    {
+        foreach (GameObject g in Engine.AllObjects.Where(o => o.activeInHierarchy))
+        {
+            string text = g.GetComponent<TMP_Text>()?.text ?? g.GetComponent<TextMesh>()?.text
+                ?? g.GetComponent<tk2dTextMesh>()?.text ?? g.GetComponent<UnityEngine.UI.Text>()?.text;
+            if (!string.IsNullOrEmpty(text)) Console.WriteLine(Engine.PathOf(g) + ": " + text.Replace("\n", "\\n"));
+        }
+    }
+}
