@@ -1,0 +1,5 @@
+using Xunit;
+
+/// <summary>The engine stand-in is one static world: its tests run one at a time.</summary>
+[CollectionDefinition("engine", DisableParallelization = true)]
+public class EngineCollection { }
