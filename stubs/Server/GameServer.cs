@@ -1,0 +1,103 @@
+// Stand-in for the game's server (reached by ServerAPI through the WWW stand-in at GHConst.SERVER_URL): in-process,
+// state in memory, each endpoint answered from that state and the request as
+// {"success", "error_code", "error_message", "data"}. Server time is a fixed start date plus the engine's simulated
+// clock plus an offset that a test or the host advances; info docs are the CSV files under Resources/gamedata/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+
+public static class GameServer
+{
+    public class Player
+    {
+        public string DeviceId, AdId;
+        public readonly List<Save> Saves = new List<Save>();
+    }
+    public class Save { public string Reason, Text; public DateTime At; }
+
+    public static readonly DateTime StartDate = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    public static readonly Dictionary<string, Player> Players = new Dictionary<string, Player>();
+    public static readonly List<string> Requests = new List<string>();
+    static TimeSpan offset;
+
+    public static DateTime Now { get { return StartDate + offset + TimeSpan.FromSeconds(Time.realtimeSinceStartup); } }
+    public static void AdvanceTime(TimeSpan by) { offset += by; }
+    public static void Register(string url = "https://game-api.example") { WWW.RegisterHandler(url + "/", Handle); }
+    public static void Reset() { Players.Clear(); Requests.Clear(); offset = TimeSpan.Zero; }
+    public static Player PlayerOf(string deviceId) { return deviceId != null && Players.TryGetValue(deviceId, out var p) ? p : null; }
+
+    class Fail : Exception { public readonly string code; public Fail(string code, string message) : base(message) { this.code = code; } }
+
+    static WWWReply Handle(string url, byte[] postData, Dictionary<string, string> headers)
+    {
+        string endpoint = url.Substring(url.LastIndexOf('/') + 1);
+        Requests.Add(endpoint);
+        var reply = new Dictionary<string, object>();
+        try
+        {
+            JsonElement body = JsonDocument.Parse(postData ?? Encoding.UTF8.GetBytes("{}")).RootElement;
+            Player player = null;
+            string deviceId = Str(body, "device_id");
+            if (deviceId != "")
+            {
+                if (!Players.TryGetValue(deviceId, out player)) Players[deviceId] = player = new Player { DeviceId = deviceId };
+                player.AdId = Str(body, "ad_id");
+            }
+            object data;
+            switch (endpoint)
+            {
+                case "server_time": data = ServerTime(); break;
+                case "info_docs": data = InfoDocs(body); break;
+                case "upload_save": data = UploadSave(body, player); break;
+                default: throw new Fail("unknown_endpoint", "No endpoint " + endpoint);
+            }
+            reply["success"] = true; reply["error_code"] = ""; reply["error_message"] = ""; reply["data"] = data;
+        }
+        catch (Exception e) when (e is Fail || e is JsonException)
+        {
+            reply["success"] = false; reply["error_code"] = (e as Fail)?.code ?? "invalid_request"; reply["error_message"] = e.Message;
+            reply["data"] = new Dictionary<string, object>();
+        }
+        return new WWWReply { bytes = JsonSerializer.SerializeToUtf8Bytes(reply) };
+    }
+
+    static string Str(JsonElement body, string key)
+    {
+        return body.ValueKind == JsonValueKind.Object && body.TryGetProperty(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
+    }
+    static string Iso(DateTime t) { return t.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", System.Globalization.CultureInfo.InvariantCulture); }
+
+    static object ServerTime()
+    {
+        return new Dictionary<string, object> { { "server_time", Iso(Now) } };
+    }
+
+    // The docs the client named whose text here differs from its copy (MD5 of the UTF-8 text, "" for none).
+    static object InfoDocs(JsonElement body)
+    {
+        if (!body.TryGetProperty("docs", out var asked) || asked.ValueKind != JsonValueKind.Object) throw new Fail("invalid_request", "docs missing");
+        var docs = new Dictionary<string, object>();
+        string dir = Path.Combine(Engine.ResourcesPath, "gamedata");
+        foreach (var doc in asked.EnumerateObject())
+        {
+            string[] files = Directory.Exists(dir) && doc.Name.IndexOfAny(new[] { '/', '\\', '*', '?' }) < 0 ? Directory.GetFiles(dir, doc.Name + ".*") : new string[0];
+            if (files.Length == 0) continue;
+            string text = File.ReadAllText(files[0]);
+            string hash = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+            if (hash != (doc.Value.ValueKind == JsonValueKind.String ? doc.Value.GetString() : "")) docs[doc.Name] = text;
+        }
+        return new Dictionary<string, object> { { "docs", docs } };
+    }
+
+    static object UploadSave(JsonElement body, Player player)
+    {
+        if (player == null) throw new Fail("invalid_player", "No device_id");
+        if (!body.TryGetProperty("save", out var save) || save.ValueKind != JsonValueKind.String) throw new Fail("invalid_request", "save missing");
+        player.Saves.Add(new Save { Reason = Str(body, "reason"), Text = save.GetString(), At = Now });
+        return new Dictionary<string, object>();
+    }
+}
