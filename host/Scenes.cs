@@ -6,17 +6,40 @@ using UnityEngine.SceneManagement;
 
 public static class Scenes
 {
-    public static readonly Type[] PlaySceneRoots = { };
+    // Awake runs in this order: the crypto key first (saves use it), then the camera, the clock and the models
+    // whose Awake others read (server vars, strings), the UI after them, GameController (whose Start loads the game) last.
+    // The queues are found through InstanceController; every other root is a Singleton that nothing else creates.
+    public static readonly Type[] PlaySceneRoots =
+    {
+        typeof(CryptoController), typeof(MainCamera), typeof(GHTime), typeof(SaveModel), typeof(GameModel),
+        typeof(ServerVarsModel), typeof(LocalizationModel), typeof(AudioController), typeof(AssetBundleModel),
+        typeof(AssetBundleController), typeof(AccountModel), typeof(AnalyticsModel), typeof(AdjustController),
+        typeof(AdsModel), typeof(ZendeskController), typeof(LocalNotificationController), typeof(IAPModel),
+        typeof(OptionsController), typeof(PlayerModel), typeof(StageLogicController), typeof(MonsterModel),
+        typeof(BonusModel), typeof(PerkModel), typeof(SkillTreeModel), typeof(PrestigeModel), typeof(HelperModel),
+        typeof(HelperWeaponController), typeof(ActiveSkillModel), typeof(EquipmentModel), typeof(EquipmentController),
+        typeof(PetModel), typeof(PetController), typeof(AvatarModel), typeof(AvatarController), typeof(AchievementModel),
+        typeof(DailyRewardModel), typeof(FairyController), typeof(ShopModel), typeof(TournamentModel), typeof(ClanModel),
+        typeof(ClanController), typeof(ClanDungeonModel), typeof(ClanShipController), typeof(TutorialModel),
+        typeof(InactiveGameplayModel), typeof(NotificationModel), typeof(BackgroundModel), typeof(BackgroundController),
+        typeof(GlobinController), typeof(QTEController), typeof(RewardAnimationController), typeof(PanelModel),
+        typeof(TouchManager), typeof(TouchController), typeof(PlayerController), typeof(HUD), typeof(RelicsQueue),
+        typeof(EquipmentQueue), typeof(TapPsQueue), typeof(StatsDisplayScript), typeof(MenuBar), typeof(PlayerTabScript),
+        typeof(HelperTabScript), typeof(LoadingController), typeof(GameController),
+    };
 
     public static void Start(string dataPath, string scene)
     {
         Engine.Reset(dataPath);
+        Phone.Install();
+        GameServer.Register();
+        AssetBundleServer.Register();
         Engine.RegisterScene("LoadingScene", () => new GameObject("LoadingScene").AddComponent<LoadingScene>());
         Engine.RegisterScene("PlayScene", BuildPlayScene);
         SceneManager.LoadScene(scene);
     }
 
-    /// <summary>Every root is made inactive first, so all exist before any Awake, as in Unity.</summary>
+    /// <summary>Every root is made inactive first, then all turn active together and wake in order, as in Unity.</summary>
     public static void BuildPlayScene()
     {
         var roots = new GameObject[PlaySceneRoots.Length];
@@ -26,6 +49,6 @@ public static class Scenes
             roots[i].SetActive(false);
             roots[i].AddComponent(PlaySceneRoots[i]);
         }
-        foreach (GameObject root in roots) root.SetActive(true);
+        Engine.WakeScene(roots);
     }
 }

@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The main scene camera.
 /// </summary>
+[RequireComponent(typeof(Camera))]
 public class MainCamera : Singleton<MainCamera>
 {
     private Camera mainCamera;

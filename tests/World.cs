@@ -1,17 +1,35 @@
-// Test helper: a fresh engine world in a temporary data folder, and objects made as a scene makes them.
+// Test helper: a fresh engine world in a temporary data folder, started as the host starts it.
 using System;
 using System.IO;
 using UnityEngine;
 
 public static class World
 {
-    /// <summary>A fresh world; keeps the data folder when one is given (a restart).</summary>
+    public static string NewFolder()
+    {
+        string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataPath);
+        return dataPath;
+    }
+
+    /// <summary>A fresh world and server; with a data folder given, a restart of the same player.</summary>
     public static string Fresh(string dataPath = null)
     {
-        dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dataPath);
+        if (dataPath == null) GameServer.Reset();
+        dataPath = dataPath ?? NewFolder();
         Engine.Reset(dataPath);
         UnityEngine.Random.InitState(0);
+        return dataPath;
+    }
+
+    /// <summary>Starts a scene as the host does, then runs the given seconds.</summary>
+    public static string Start(string scene, string dataPath = null, float seconds = 1f)
+    {
+        if (dataPath == null) GameServer.Reset();
+        dataPath = dataPath ?? NewFolder();
+        UnityEngine.Random.InitState(0);
+        Scenes.Start(dataPath, scene);
+        Engine.RunSeconds(seconds);
         return dataPath;
     }
 
@@ -25,7 +43,7 @@ public static class World
             roots[i].SetActive(false);
             roots[i].AddComponent(types[i]);
         }
-        foreach (GameObject root in roots) root.SetActive(true);
+        Engine.WakeScene(roots);
         Engine.Step();
     }
 }

@@ -47,11 +47,17 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
+        // A scene's inactive roots all turn active before any wakes (so they find each other), then wake in order.
+        public static void WakeScene(IList<GameObject> sceneRoots)
+        {
+            foreach (var g in sceneRoots) g.active = true;
+            foreach (var g in sceneRoots) Refresh(g, true);
+        }
         internal static void LoadScene(string name, AsyncOperation op)
         {
             Action load = () =>
             {
-                foreach (var g in new List<GameObject>(roots)) if (!g.keepOnLoad) DestroyNow(g);
+                DestroyTrees(roots.FindAll(g => !g.keepOnLoad));
                 if (scenes.TryGetValue(name, out var b)) Try(b); else Warn("Scene '" + name + "' couldn't be loaded: it is not registered");
                 if (op != null) op.done = true;
             };
@@ -276,13 +282,16 @@ namespace UnityEngine
                 else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
                 else if (f.DeclaringType.Assembly == typeof(Engine).Assembly) continue;
-                else if (ft == typeof(GameObject))
-                    v = Resources.FieldPrefab(f, c.GetType()) ?? (depth < MaxBlankDepth ? BlankChild(c.go, f.Name) : null);
-                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                 {
                     var p = Resources.FieldPrefab(f, c.GetType());
-                    if (p != null) v = p.GetComponent(ft);
-                    else if (depth < MaxBlankDepth) v = AddComponent(BlankChild(c.go, f.Name), ft, depth + 1);
+                    if (p != null) v = ft == typeof(GameObject) ? p : (object)p.GetComponent(ft);
+                    else if (depth < MaxBlankDepth)
+                    {
+                        var g = BlankChild(c.go, f.Name);
+                        v = ft == typeof(GameObject) ? g : (object)AddComponent(g, ft, depth + 1);
+                        foreach (var t in Resources.ChildComponents(f, c.GetType())) AddComponent(g, t, depth + 1);
+                    }
                 }
                 else if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(Object) && !ft.IsAbstract) v = Resources.Placeholder(ft, f.Name);
                 if (v != null) f.SetValue(c, v);
@@ -368,15 +377,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (Object.Dead(obj)) return;
-            if (obj is GameObject g)
-            {
-                var tree = Tree(g);
-                foreach (var x in tree) foreach (var c in new List<Component>(x.comps)) Disable(c);
-                foreach (var x in tree) foreach (var c in new List<Component>(x.comps)) if (c.awoken && c is MonoBehaviour) Send(c, "OnDestroy", null);
-                if (g.destroyed) return;
-                if (g.tr.parentT != null) g.tr.parentT.kids.Remove(g.tr); else roots.Remove(g);
-                foreach (var x in tree) Kill(x);
-            }
+            if (obj is GameObject g) DestroyTrees(new List<GameObject> { g });
             else if (obj is Transform t) Warn("Destroying the transform component is not allowed: " + t.name);
             else if (obj is Component c)
             {
@@ -386,6 +387,20 @@ namespace UnityEngine
                 c.destroyed = true;
             }
             else obj.destroyed = true;
+        }
+        // The trees go together, as a scene unloads: all disabled, then all told OnDestroy (finding each other), then freed.
+        static void DestroyTrees(List<GameObject> gs)
+        {
+            var all = new List<GameObject>();
+            foreach (var g in gs) all.AddRange(Tree(g));
+            foreach (var x in all) foreach (var c in new List<Component>(x.comps)) Disable(c);
+            foreach (var x in all) foreach (var c in new List<Component>(x.comps)) if (c.awoken && c is MonoBehaviour) Send(c, "OnDestroy", null);
+            foreach (var g in gs)
+            {
+                if (g.destroyed) continue;
+                if (g.tr.parentT != null) g.tr.parentT.kids.Remove(g.tr); else roots.Remove(g);
+                foreach (var x in Tree(g)) Kill(x);
+            }
         }
         static void Disable(Component c)
         {

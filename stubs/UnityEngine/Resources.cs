@@ -2,7 +2,10 @@
 //   Prefabs/OptionsPanelPrefab = OptionsPanelScript, Other    a prefab (a GameObject with those components)
 //   PanelModel.alertPanelPrefab = AlertPanelScript             the prefab for a GameObject/Component field
 //   PanelModel.somePrefab = Prefabs/OptionsPanelPrefab         ... or a prefab of the table, by path
+//   LWF/Player/Player_sheet = Texture2D                       the asset type an untyped Load of that path finds (blank)
+//   HUD.tournamentButton = child UILocationInfo                 the field's blank child (a scene object) also gets these
 //   CryptoController.stringKey = 00ff                          a plain value, set before Awake
+//   AudioController.audioGroupPairs = groupEnum:Music, groupEnum:Special    a list: items by ',', class items as field:value
 // with # comments and blank lines. Prefabs are built once and kept out of the scene. Text assets are read from
 // the file under Resources/; art and sound are blank placeholders named after the path's last part.
 using System;
@@ -42,6 +45,8 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
+            if (type == typeof(Object) && !IsFieldKey(path) && Table().TryGetValue(path, out var an) && AssetType(an) is Type at)
+                return Load(path, at) ?? Placeholder(at, Path.GetFileName(path));
             if ((type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
                 && !IsFieldKey(path) && Table().TryGetValue(path, out var comps))
             {
@@ -98,6 +103,13 @@ namespace UnityEngine
             finally { Engine.buildDepth--; }
         }
 
+        // An asset type (Texture2D, TextAsset, ...) named by a table line: what an untyped Load of that path finds.
+        static Type AssetType(string name)
+        {
+            var t = typeof(Object).Assembly.GetType("UnityEngine." + name);
+            return t != null && typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) ? t : null;
+        }
+
         static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
@@ -115,11 +127,24 @@ namespace UnityEngine
         internal static GameObject FieldPrefab(FieldInfo f, Type componentType)
         {
             for (var t = componentType; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                if (Table().TryGetValue(t.Name + "." + f.Name, out var v)) return Prefab(t.Name + "." + f.Name, v);
+                if (Table().TryGetValue(t.Name + "." + f.Name, out var v)) return v.StartsWith("child ") ? null : Prefab(t.Name + "." + f.Name, v);
             return null;
         }
+        // `Type.field = child A, B`: the field's blank child in the scene also gets components A and B.
+        internal static List<Type> ChildComponents(FieldInfo f, Type componentType)
+        {
+            var l = new List<Type>();
+            for (var t = componentType; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                if (Table().TryGetValue(t.Name + "." + f.Name, out var v) && v.StartsWith("child "))
+                {
+                    foreach (var n in v.Substring(6).Split(','))
+                        if (FindType(n.Trim()) is Type x) l.Add(x); else Debug.LogError("prefabs.txt: no component type '" + n.Trim() + "'");
+                    break;
+                }
+            return l;
+        }
 
-        // The table's plain values (string, number, bool, enum) for the component's fields.
+        // The table's plain values (string, number, bool, enum, lists, [Serializable] items) for the component's fields.
         internal static void ApplyValues(Component c)
         {
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -128,14 +153,35 @@ namespace UnityEngine
                     if (!IsFieldKey(kv.Key) || kv.Key.Substring(0, kv.Key.LastIndexOf('.')) != t.Name) continue;
                     var f = t.GetField(kv.Key.Substring(kv.Key.LastIndexOf('.') + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
-                    try
-                    {
-                        var ft = f.FieldType;
-                        f.SetValue(c, ft == typeof(string) ? kv.Value : ft.IsEnum ? Enum.Parse(ft, kv.Value, true)
-                            : Convert.ChangeType(kv.Value, ft, CultureInfo.InvariantCulture));
-                    }
+                    try { f.SetValue(c, Parse(f.FieldType, kv.Value)); }
                     catch (Exception e) { Debug.LogError("prefabs.txt: " + kv.Key + ": " + e.Message); }
                 }
+        }
+        // A plain value; a list or array is its items split by ','; an item of a [Serializable] class is
+        // `field:value field:value`, its asset fields blank placeholders.
+        static object Parse(Type ft, string v)
+        {
+            Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+            if (et != null)
+            {
+                var items = v.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                var a = Array.CreateInstance(et, items.Length);
+                for (int i = 0; i < items.Length; i++) a.SetValue(Parse(et, items[i].Trim()), i);
+                return ft.IsArray ? a : Activator.CreateInstance(ft, a);
+            }
+            if (ft == typeof(string)) return v;
+            if (ft.IsEnum) return Enum.Parse(ft, v, true);
+            if (ft.IsPrimitive || ft == typeof(decimal)) return Convert.ChangeType(v, ft, CultureInfo.InvariantCulture);
+            var o = Activator.CreateInstance(ft);
+            foreach (var pair in v.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int colon = pair.IndexOf(':');
+                var f = ft.GetField(pair.Substring(0, colon));
+                f.SetValue(o, Parse(f.FieldType, pair.Substring(colon + 1)));
+            }
+            foreach (var f in ft.GetFields())
+                if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Placeholder(f.FieldType, f.Name));
+            return o;
         }
     }
 }

@@ -1,0 +1,61 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class LoadingSceneTests
+{
+    [Fact]
+    public void IdentifierCheckStopsTheLoadingSceneAtItsDialog()
+    {
+        World.Start("LoadingScene", seconds: 2f);
+        Assert.Contains(Phone.Dialogs, d => d.Message.Contains("not valid"));
+        Assert.Empty(GameServer.Requests);
+        Assert.Null(Object.FindObjectOfType<GameController>());
+    }
+
+    [Fact]
+    public void ServerTimeComesFromTheServer()
+    {
+        World.Start("LoadingScene");
+        GameServer.AdvanceTime(System.TimeSpan.FromDays(2));
+        ServerResponse answer = null;
+        ServerAPI.Init("no_ad_id", "", "");
+        ServerAPI.ServerTime(r => answer = r);
+        Engine.Step(5);
+        Assert.True(answer.IsSuccess);
+        Assert.StartsWith("2026-01-03", answer.GetString("server_time", ""));
+    }
+
+    [Fact]
+    public void InfoDocsUpdaterStoresTheDocsThatDiffer()
+    {
+        string data = World.Start("LoadingScene");
+        Directory.CreateDirectory(Path.Combine(data, "gamedata"));
+        File.WriteAllText(Path.Combine(data, "gamedata", "ServerVarsInfo.csv"), "stale");
+        bool done = false;
+        ServerAPI.Init("no_ad_id", "", "");
+        InfoDocsUpdater.Run(() => done = true);
+        Engine.Step(5);
+        Assert.True(done);
+        Assert.NotEqual("stale", File.ReadAllText(Path.Combine(data, "gamedata", "ServerVarsInfo.csv")));
+        InfoDocsUpdater.ClearFiles();
+        Assert.False(File.Exists(Path.Combine(data, "gamedata", "ServerVarsInfo.csv")));
+    }
+
+    [Fact]
+    public void AssetBundlesAreCachedFromTheBundleHost()
+    {
+        World.Start("LoadingScene");
+        World.Make(typeof(AssetBundleModel), typeof(AssetBundleController));
+        AssetBundleModel.Instance.InitializeModel();
+        string id = AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+        Assert.False(AssetBundleController.isCached(id));
+        AssetBundle bundle = null;
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => bundle = b);
+        Engine.Step(5);
+        Assert.NotNull(bundle);
+        Assert.True(AssetBundleController.isCached(id));
+    }
+}
