@@ -1,6 +1,6 @@
 // Stand-in for the game's server (reached by ServerAPI through the WWW stand-in at GHConst.SERVER_URL): in-process,
 // state in memory, each endpoint answered from that state and the request as
-// {"success", "error_code", "error_message", "data"}. Server time is a fixed start date plus the engine's simulated
+// {"success", "error_code", "error_message", "data"}. Each feature's endpoints are in a GameServer.<Feature>.cs beside this file. Server time is a fixed start date plus the engine's simulated
 // clock plus an offset that a test or the host advances; info docs are the CSV files under Resources/gamedata/.
 using System;
 using System.Collections.Generic;
@@ -10,9 +10,9 @@ using System.Text;
 using System.Text.Json;
 using UnityEngine;
 
-public static class GameServer
+public static partial class GameServer
 {
-    public class Player
+    public partial class Player
     {
         public string DeviceId, AdId;
         public readonly List<Save> Saves = new List<Save>();
