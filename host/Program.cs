@@ -49,7 +49,7 @@ public static class Program
         {
             case "wait": Engine.RunSeconds(Number(parts[1])); break;
             case "tap": Engine.Tap(Number(parts[1]), Number(parts[2])); Engine.Step(2); break;
-            case "click": Find<tk2dUIItem>(parts[1]).SimulateClick(); Engine.Step(); break;
+            case "click": Find<tk2dUIItem>(parts[1], parts.Length > 2 ? int.Parse(parts[2]) : 1).SimulateClick(); Engine.Step(); break;
             case "type": SetText(parts[1], parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
             case "keyboard": Engine.TypeOnKeyboard(line.Substring(Math.Min(line.Length, 9))); Engine.Step(); break;
             case "key": Engine.PressKey(Enum.Parse<KeyCode>(parts[1])); Engine.Step(); break;
@@ -60,7 +60,8 @@ public static class Program
         }
     }
 
-    static T Find<T>(string path) where T : Component
+    // The nth (from 1) active object whose path ends with PATH and has a T.
+    static T Find<T>(string path, int nth = 1) where T : Component
     {
         foreach (GameObject g in Engine.AllObjects)
         {
@@ -68,7 +69,7 @@ public static class Program
             string p = Engine.PathOf(g);
             if (p != path && !p.EndsWith("/" + path)) continue;
             T c = g.GetComponent<T>();
-            if (c != null) return c;
+            if (c != null && --nth == 0) return c;
         }
         throw new InvalidOperationException("no active " + typeof(T).Name + " at " + path);
     }

@@ -8,7 +8,7 @@ public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, I
 {
     public Action displayNameChangedDelegate;
 
-    public string supportCode { get; private set; } = string.Empty;
+    public string supportCode { get; set; } = string.Empty;
     public string email { get; private set; } = string.Empty;
     public bool IsPlayerRegistered { get; private set; }
 
@@ -28,14 +28,45 @@ public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, I
         return syncedToServer;
     }
 
+    /// <summary>
+    /// The server keeps the name that other players see; the name it accepts becomes the display
+    /// name and is saved. A refused name leaves the old one. onResponse runs either way.
+    /// </summary>
     public void ChangeDisplayName(string newDisplayName, Action<ServerResponse> onResponse)
     {
-        throw new NotImplementedException();
+        ServerAPI.ChangeDisplayName(newDisplayName, delegate(ServerResponse response)
+        {
+            if (response.IsSuccess)
+            {
+                chosenDisplayName = response.GetString("name", newDisplayName);
+                SaveModel.Instance.Save();
+                if (displayNameChangedDelegate != null)
+                {
+                    displayNameChangedDelegate();
+                }
+            }
+            else
+            {
+                GHDebug.LogError("Display name change failed: " + response.ErrorCode + " " + response.ErrorMessage);
+            }
+            if (onResponse != null)
+            {
+                onResponse(response);
+            }
+        });
     }
 
+    /// <summary>
+    /// Opens the account panel. A forced one (the game asking rather than the player) has no close
+    /// button, so the player answers it with its own buttons.
+    /// </summary>
     public void ShowAccountPanel(bool forced)
     {
-        throw new NotImplementedException();
+        PromptAccountPanelScript panel = Singleton<PanelModel>.instance.CreatePromptAccountPanel();
+        if (forced)
+        {
+            panel.closeButton.gameObject.SetActive(false);
+        }
     }
 
     public void SaveToSaveDict(SaveDict<ISavableGlobal> saveDict)

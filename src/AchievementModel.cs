@@ -9,6 +9,36 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
     public Action<AchievementType> UpdatedAchievementDelegate;
 
     private Dictionary<AchievementType, AchievementInfo> achievementInfos = new Dictionary<AchievementType, AchievementInfo>();
+    // Each achievement's goals in rising order (AchievementInfo doc), and how many of their rewards
+    // the player has collected.
+    private Dictionary<AchievementType, List<double>> goals = new Dictionary<AchievementType, List<double>>();
+    private Dictionary<AchievementType, int> collectedGoals = new Dictionary<AchievementType, int>();
+
+    void Awake()
+    {
+        InfoDoc doc = InfoDocs.GetInfoDoc("AchievementInfo");
+        if (doc == null)
+        {
+            return;
+        }
+        for (int i = 0; i < doc.GetRowCount(); i++)
+        {
+            AchievementType type;
+            double goal;
+            if (doc.TryGetCell<AchievementType>(i, "AchievementType", out type) && doc.TryGetCell<double>(i, "Goal", out goal))
+            {
+                if (!goals.ContainsKey(type))
+                {
+                    goals[type] = new List<double>();
+                }
+                goals[type].Add(goal);
+            }
+        }
+        foreach (List<double> list in goals.Values)
+        {
+            list.Sort();
+        }
+    }
 
     public AchievementInfo GetAchievmentInfo(AchievementType type)
     {
@@ -42,9 +72,22 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
         ProgressUpdated(type);
     }
 
+    /// <summary>
+    /// Achievements whose next uncollected goal is reached.
+    /// </summary>
     public int GetCollectableCount()
     {
-        throw new NotImplementedException();
+        int count = 0;
+        foreach (KeyValuePair<AchievementType, List<double>> pair in goals)
+        {
+            int collected;
+            collectedGoals.TryGetValue(pair.Key, out collected);
+            if (collected < pair.Value.Count && GetAchievmentInfo(pair.Key).progress >= pair.Value[collected])
+            {
+                count++;
+            }
+        }
+        return count;
     }
 
     public void CreateAchievementPanel()
@@ -66,6 +109,10 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
         {
             saveDict.Add("achievementProgress" + pair.Key, pair.Value.progress);
         }
+        foreach (KeyValuePair<AchievementType, int> pair in collectedGoals)
+        {
+            saveDict.Add("achievementCollected" + pair.Key, pair.Value);
+        }
     }
 
     public void LoadFromSaveDict(SaveDict<ISavableGlobal> saveDict)
@@ -74,6 +121,7 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
         foreach (AchievementType type in Enum.GetValues(typeof(AchievementType)))
         {
             GetAchievmentInfo(type).progress = saveDict.GetValueOrDefault("achievementProgress" + type, 0.0);
+            collectedGoals[type] = saveDict.GetValueOrDefault("achievementCollected" + type, 0);
         }
     }
 }

@@ -7,6 +7,16 @@ public class AvatarController : Singleton<AvatarController>
 {
     public void ChangeAvatar(AvatarID avatarID, Action<ServerResponse> onResponse)
     {
-        throw new NotImplementedException();
+        ServerAPI.ChangeAvatar(avatarID, delegate(ServerResponse response)
+        {
+            if (!response.IsSuccess)
+            {
+                GHDebug.LogError("Avatar change failed: " + response.ErrorCode + " " + response.ErrorMessage);
+            }
+            if (onResponse != null)
+            {
+                onResponse(response);
+            }
+        });
     }
 }

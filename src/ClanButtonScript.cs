@@ -2,8 +2,9 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// The HUD clan button: knows from the last clan quest report whether a free quest attack is
-/// available and tells listeners when that changes.
+/// The HUD clan button: opens the clan main panel for a player with no clan and the clan chat for
+/// one with a clan, shows the number of new chat messages, knows from the last clan quest report
+/// whether a free quest attack is available and tells listeners when that changes.
 /// </summary>
 public class ClanButtonScript : MonoBehaviour
 {
@@ -18,9 +19,29 @@ public class ClanButtonScript : MonoBehaviour
         ClanDungeonPanel.UpdateNextFreePlay += NextFreePlayUpdatedHandler;
     }
 
+    void Start()
+    {
+        Singleton<HUD>.instance.clanButton.OnClick += ClanButtonPressed;
+        ShowClanMessagesNumber();
+    }
+
     void OnDestroy()
     {
         ClanDungeonPanel.UpdateNextFreePlay -= NextFreePlayUpdatedHandler;
+    }
+
+    /// <summary>
+    /// A player kicked while away is told first.
+    /// </summary>
+    void ClanButtonPressed()
+    {
+        Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1f);
+        if (Singleton<ClanModel>.instance.shouldShowKickedPanel)
+            Singleton<ClanModel>.instance.ShowKickedPanel();
+        if (Singleton<ClanModel>.instance.myClan == null)
+            Singleton<PanelModel>.instance.CreateClanMainPanel();
+        else
+            Singleton<PanelModel>.instance.CreateClanChatPanel();
     }
 
     void NextFreePlayUpdatedHandler(bool dungeonActive, DateTime lastTime, DateTime startTime)
@@ -57,6 +78,21 @@ public class ClanButtonScript : MonoBehaviour
     {
         if (ClanQuestAvailableStatusChangedDelegate != null)
             ClanQuestAvailableStatusChangedDelegate(ClanQuestFreePlayAvailable());
+    }
+
+    /// <summary>
+    /// The count of new messages, hidden when there are none.
+    /// </summary>
+    public void ShowClanMessagesNumber()
+    {
+        int count = Singleton<ClanModel>.instance.numberOfNewMessages;
+        if (count == 0)
+        {
+            HideClanMessagesNumber();
+            return;
+        }
+        Singleton<HUD>.instance.clanMessagesNumber.text = count.ToString();
+        Singleton<HUD>.instance.clanMessagesNumber.gameObject.SetActive(true);
     }
 
     public void HideClanMessagesNumber()

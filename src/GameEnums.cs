@@ -4,11 +4,11 @@ public enum AchievementType { BossKill, Chesterson, CollectGold, CollectRelics, 
 public enum ActiveSkillID { None, BurstDamage, CritBoost, HandOfMidas, HelperBoost, SeventhSkill, ShadowClone, TapBoost }
 public enum ArtifactID { }
 public enum AudioGroupEnum { DungeonMusic, DungeonSoundEffects, Music, SoundEffects, Special }
-public enum AvatarID { None, Avatar1 }
+public enum AvatarID { None, Avatar1, Avatar2, Avatar3, Avatar4, Avatar5, Avatar6 }
 public enum BackgroundType { None, ArcaneFields, BushidoValley, EnchantedForest, FalloutLand, FlamingCavern, MechFactory }
 public enum BonusType { None, AllDamage, AllHelperDamage, ArmorBoost, ArtifactDamage, AuraBoost, BossTimer, BurstDamageSkillAmount, BurstDamageSkillMana, ChestAmount, ChestChance, ClanQTEDamage, CritBoostSkillAmount, CritBoostSkillDuration, CritBoostSkillMana, CritChance, DoubleFairyChance, GoldAll, Goldx10Chance, HandOfMidasSkillAmount, HandOfMidasSkillDuration, HandOfMidasSkillMana, HelmetBoost, HelperBoostSkillAmount, HelperBoostSkillDuration, HelperBoostSkillMana, HelperQTECount, HelperUpgradeCost, InactiveAdvance, ManaMonsterMana, ManaPoolCap, ManaRegen, ManaTapRegen, MeleeHelperDamage, Memory, MonsterCountPerStage, MonsterHP, PetBossCount, PetDamage, PetOfflineDamage, PetQTEGold, RangedHelperDamage, ShadowCloneSkillAmount, ShadowCloneSkillDuration, ShadowCloneSkillMana, SlashBoost, SpellHelperDamage, SplashDamage, SwordBoost, TapBoostSkillAmount, TapBoostSkillDuration, TapBoostSkillMana, TapDamage, TapDamageFromHelpers }
 public enum CharacterType { SwordMaster }
-public enum ClanIconID { ClanIcon1 }
+public enum ClanIconID { None, ClanIcon1, ClanIcon2, ClanIcon3 }
 public enum ClanMessageType { Message, SystemMessage, Join, Leave, Kick, Promote, Demote, LevelUp, MakeItRain }
 public enum ClanRole { Initiate, Member, Elder, CoLeader, Leader }
 public enum DailyRewardPrizeType { DIAMONDS, EGG, EQUIPMENT, HELPER_WEAPON, MONSTER_GOLD, PERK, SKILL_POINT }
@@ -16,12 +16,12 @@ public enum DamageType { ActiveSkillFireGolem, ActiveSkillHeavenlyStrike, Active
 public enum DeviceType { android, ios, iOS }
 public enum DiamondSourceType { DailyReward, IAP, SellEquipment, Tournament }
 public enum DiamondTransactionType { Server }
-public enum DroppedItemType { diamond, equipment, relic }
+public enum DroppedItemType { diamond, equipment, gold, relic }
 public enum DungeonMonsterAnimations { Idle, Hit1, Hit2, Hit3, Death }
 public enum EquipmentAction { Add, Equip, Feed, Hide, Init, Lock }
 public enum EquipmentCategory { Weapon, Hat, Suit, Aura, Slash, None }
 public enum EquipmentDropAnimations { Rise, Fall, Idle }
-public enum EquipmentID { None, AuraDefault, HatDefault, SlashDefault, SuitDefault, WeaponDefault }
+public enum EquipmentID { None, AuraDefault, HatDefault, SlashDefault, SuitDefault, WeaponDefault, WeaponBroadsword, WeaponFlameBlade, HatIronHelm, HatCrown, SuitLeather, SuitDragonMail, AuraSpark, AuraHalo, SlashArc, SlashStorm }
 public enum FairyAnimations { }
 public enum FairyReward { None, ActiveSkillBurstDamage, ActiveSkillCritBoost, ActiveSkillHandMidas, ActiveSkillHelperBoost, ActiveSkillShadowClone, ActiveSkillTapBoost, DropCoins, FatFairyPerkClanMakeItRain, FatFairyPerkDoom, FatFairyPerkDoubleDamage, FatFairyPerkMakeItRain, FatFairyPerkPowerOfSwipe, MakeItRainFairy, VideoAdsCoins, VideoAdsDiamonds, VideoAdsManaRefill }
 public enum GHFont { KoreanAdobeGothic, OpenSans, RoWArialBlack, Yuanti }
@@ -39,7 +39,7 @@ public enum PerkID { None, ClanMakeItRain, Doom, DoubleDamage, MakeItRain, ManaP
 public enum PetAnimations { Idle }
 public enum PetID { Invalid = -1, None }
 public enum PlatformPosition { TopLeft, TopRight, MiddleTopRight, MiddleBottomRight, BottomLeft, BottomRight, All, None }
-public enum PlayerAnimations { }
+public enum PlayerAnimations { idle, attack_1, attack_2, attack_3, critical_attack, idle_stand, idle_stand_loop, idle_rest_1, idle_rest_2 }
 public enum PurchaseType { Bank, BearShop, ClanDungeonRetry, Unknown }
 public enum QTEType { Fairy }
 public enum ResourceType { Diamond }

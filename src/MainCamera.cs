@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,8 @@ using UnityEngine;
 public class MainCamera : Singleton<MainCamera>
 {
     private Camera mainCamera;
+    private Vector3 restPosition;
+    private bool shaking;
 
     public Camera camera
     {
@@ -19,8 +22,28 @@ public class MainCamera : Singleton<MainCamera>
         }
     }
 
-    public void ShakeCamera(float duration, float magnitude, bool flag)
+    /// <summary>
+    /// Jolts the camera up to magnitude world units about its place for duration seconds (the jolts
+    /// dying away with decay), then puts it back. A new shake replaces one still running.
+    /// </summary>
+    public void ShakeCamera(float duration, float magnitude, bool decay)
     {
-        throw new NotImplementedException();
+        StopAllCoroutines();
+        if (!shaking)
+            restPosition = transform.position;
+        StartCoroutine(Shake(duration, magnitude, decay));
+    }
+
+    IEnumerator Shake(float duration, float magnitude, bool decay)
+    {
+        shaking = true;
+        for (float t = 0; t < duration; t += Time.deltaTime)
+        {
+            float size = decay ? magnitude * (1 - t / duration) : magnitude;
+            transform.position = restPosition + new Vector3(UnityEngine.Random.Range(-size, size), UnityEngine.Random.Range(-size, size), 0);
+            yield return null;
+        }
+        transform.position = restPosition;
+        shaking = false;
     }
 }

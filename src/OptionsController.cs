@@ -61,8 +61,8 @@ public class OptionsController : Singleton<OptionsController>, ISavable<ISavable
     }
 
     /// <summary>
-    /// The tabs call this from their own change handler, so the event is raised only on a real
-    /// change.
+    /// The tabs call this from their own change handler, so the event is raised (and the choice
+    /// saved) only on a real change.
     /// </summary>
     public void SetNumUpgrades(UpgradeAmount amount)
     {
@@ -71,6 +71,7 @@ public class OptionsController : Singleton<OptionsController>, ISavable<ISavable
             return;
         }
         upgradeAmount = amount;
+        SaveModel.Instance.Save();
         if (UpgradeAmountChangedDelegate != null)
         {
             UpgradeAmountChangedDelegate();
@@ -95,5 +96,9 @@ public class OptionsController : Singleton<OptionsController>, ISavable<ISavable
         roundUpgrades = saveDict.GetValueOrDefault("roundUpgrades", false);
         showScientific = saveDict.GetValueOrDefault("showScientific", false);
         upgradeAmount = saveDict.GetValueOrDefault<UpgradeAmount>("upgradeAmount", UpgradeAmount.Upgrade1);
+        // AudioController set its levels (and started the music) from the defaults in its
+        // Awake and Start, before the save was read, so the loaded levels are applied here.
+        Singleton<AudioController>.instance.SetEffectsVolume(optionVolume);
+        Singleton<AudioController>.instance.SetMusicVolume(optionMusic);
     }
 }

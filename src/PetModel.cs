@@ -56,9 +56,13 @@ public class PetModel : Singleton<PetModel>, ISavable<ISavableGlobal>, ISavableG
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The current pet attacks by itself from level ServerVarsModel.petAutoAttackLevel.
+    /// </summary>
     public bool IsAutoAttackOn()
     {
-        throw new NotImplementedException();
+        PetInfo info = StartedGivingPets() ? GetPetInfo(currentPet) : null;
+        return info != null && info.level >= ServerVarsModel.petAutoAttackLevel;
     }
 
     public void SaveToSaveDict(SaveDict<ISavableGlobal> saveDict)

@@ -30,18 +30,28 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
     public int level { get; private set; }
     public double currentDamage { get; private set; }
-    public double critChance { get; private set; }
-    public double critMinMult { get; private set; }
-    public double critMaxMult { get; private set; }
+    // A tap is critical at the base chance plus the CritChance bonus, at most maxCritChance, and
+    // then deals between critMinMult and critMaxMult times the tap damage.
+    public double critChance { get { return Math.Min(ServerVarsModel.playerCritChance + Singleton<BonusModel>.instance.GetBonus(BonusType.CritChance), ServerVarsModel.maxCritChance); } }
+    public double critMinMult { get { return ServerVarsModel.playerCritMinMult; } }
+    public double critMaxMult { get { return ServerVarsModel.playerCritMaxMult; } }
+    // All the damage the taps have dealt.
+    private double totalTapDamage;
 
     public float currentMana { get; private set; }
     public float currentManaCap { get; private set; }
     public float currentManaRegen { get; private set; }
 
-    // Cost, damage gain and level count of the next purchase, following the upgrade amount option.
-    public double upgradeCost { get; private set; }
-    public double upgradeDamage { get; private set; }
-    public int upgradeLevel { get; private set; }
+    // Cost, tap damage gain and level count of the next purchase, following the upgrade amount
+    // option (and, for Max, the gold held).
+    public double upgradeCost { get { return GetUpgradeCost(level, upgradeLevel); } }
+    public double upgradeDamage { get { return GetTapDamage(level + upgradeLevel) - GetTapDamage(level); } }
+    public int upgradeLevel { get { return GetLevelsToBuy(); } }
+
+    // Tap damage multipliers by the level that earns them: the PlayerImprovementsInfo doc's rows,
+    // then one of playerAutoImprovementAmount every playerAutoImprovementLevel levels past its last row.
+    private List<int> improvementLevels = new List<int>();
+    private List<double> improvementAmounts = new List<double>();
 
     /// <summary>
     /// Running total of diamonds received through server transactions; IAPModel credits only the
@@ -57,12 +67,39 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     public bool hasRatedGame;
     public bool isNewDay;
     public List<string> reportedPlayers = new List<string>();
+    private DateTime lastPlayedDay;
     #endregion
 
+    void Awake()
+    {
+        InfoDoc doc = InfoDocs.GetInfoDoc("PlayerImprovementsInfo");
+        if (doc != null)
+        {
+            SortedDictionary<int, double> rows = new SortedDictionary<int, double>();
+            for (int i = 0; i < doc.GetRowCount(); i++)
+            {
+                int improvementLevel;
+                double amount;
+                if (doc.TryGetCell<int>(i, "Level", out improvementLevel) && doc.TryGetCell<double>(i, "Amount", out amount))
+                    rows[improvementLevel] = amount;
+            }
+            improvementLevels.AddRange(rows.Keys);
+            improvementAmounts.AddRange(rows.Values);
+        }
+        Singleton<GameController>.instance.GameLoadedDelegate += RefreshTapDamage;
+        Singleton<BonusModel>.instance.bonusUpdatedDelegate += BonusUpdatedHandler;
+        Singleton<HelperModel>.instance.AllHelperDPSChangedDelegate += AllHelperDPSChangedHandler;
+    }
+
     #region Resources
+    /// <summary>
+    /// Gold earned counts for the CollectGold achievement; the purse stops at maxGold.
+    /// </summary>
     public void AddGold(double amount)
     {
-        gold += amount;
+        gold = Math.Min(gold + amount, ServerVarsModel.maxGold);
+        if (amount > 0)
+            Singleton<AchievementModel>.instance.AddProgress(AchievementType.CollectGold, amount);
         if (GoldChangedDelegate != null)
             GoldChangedDelegate(gold);
     }
@@ -133,6 +170,11 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     {
         return maxStageReached;
     }
+
+    public void SetMaxStageReached(int stage)
+    {
+        maxStageReached = Math.Max(maxStageReached, stage);
+    }
     #endregion
 
     #region Tap damage
@@ -161,12 +203,20 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
     public void DoTapDamage(double damage)
     {
-        throw new NotImplementedException();
+        totalTapDamage += damage;
     }
 
+    /// <summary>
+    /// Each tap gives the ManaTapRegen bonus in mana, up to the mana cap.
+    /// </summary>
     public void DoTapMana()
     {
-        throw new NotImplementedException();
+        float mana = Mathf.Min(currentMana + (float)Singleton<BonusModel>.instance.GetBonus(BonusType.ManaTapRegen), currentManaCap);
+        if (mana <= currentMana)
+            return;
+        currentMana = mana;
+        if (ManaChangedDelegate != null)
+            ManaChangedDelegate(currentMana);
     }
 
     public void CollectManaPotionLocal()
@@ -176,24 +226,150 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     #endregion
 
     #region Level
+    /// <summary>
+    /// Buys upgradeLevel levels for upgradeCost gold; nothing without the gold. Crossing
+    /// improvement levels tells ImprovementChangedDelegate their combined multiplier.
+    /// </summary>
     public void Upgrade()
     {
-        throw new NotImplementedException();
+        int levels = upgradeLevel;
+        double cost = GetUpgradeCost(level, levels);
+        if (gold < cost)
+            return;
+        int improvementsBefore = GetImprovementCount(level);
+        gold -= cost;
+        level += levels;
+        if (GoldChangedDelegate != null)
+            GoldChangedDelegate(gold);
+        if (LevelChangedDelegate != null)
+            LevelChangedDelegate(level);
+        RefreshTapDamage();
+        double improvement = 1;
+        for (int i = improvementsBefore; i < GetImprovementCount(level); i++)
+            improvement *= GetImprovementAmount(i);
+        if (improvement > 1 && ImprovementChangedDelegate != null)
+            ImprovementChangedDelegate(improvement);
     }
 
+    /// <summary>
+    /// How far the level has come from the last improvement level (0 before the first) to the
+    /// next, 0 to 1.
+    /// </summary>
     public float GetPercentageTilNextImprovement()
     {
-        throw new NotImplementedException();
+        int count = GetImprovementCount(level);
+        int previous = count > 0 ? GetImprovementLevel(count - 1) : 0;
+        return (float)(level - previous) / (GetImprovementLevel(count) - previous);
     }
 
     public double NextImprovementAmount()
     {
-        throw new NotImplementedException();
+        return GetImprovementAmount(GetImprovementCount(level));
     }
 
     public int NextLevelImprovement()
     {
-        throw new NotImplementedException();
+        return GetImprovementLevel(GetImprovementCount(level));
+    }
+
+    /// <summary>
+    /// Going from level L to L + 1 costs playerUpgradeCostBase * playerUpgradeCostGrowth^(L - 1)
+    /// gold; this sums that over the given number of levels.
+    /// </summary>
+    private double GetUpgradeCost(int fromLevel, int levels)
+    {
+        double growth = ServerVarsModel.playerUpgradeCostGrowth;
+        return ServerVarsModel.playerUpgradeCostBase * Math.Pow(growth, fromLevel - 1) * (Math.Pow(growth, levels) - 1) / (growth - 1);
+    }
+
+    /// <summary>
+    /// x10 and x100 stop at the next multiple of 10 or 100 when the round upgrades option is on;
+    /// Max buys all the levels the gold pays for (at least one, to show its price).
+    /// </summary>
+    private int GetLevelsToBuy()
+    {
+        switch (Singleton<OptionsController>.instance.upgradeAmount)
+        {
+            case UpgradeAmount.Upgrade10:
+                return Singleton<OptionsController>.instance.roundUpgrades ? 10 - level % 10 : 10;
+            case UpgradeAmount.Upgrade100:
+                return Singleton<OptionsController>.instance.roundUpgrades ? 100 - level % 100 : 100;
+            case UpgradeAmount.UpgradeMax:
+                double growth = ServerVarsModel.playerUpgradeCostGrowth;
+                double firstCost = GetUpgradeCost(level, 1);
+                int levels = Math.Max(0, (int)Math.Floor(Math.Log(gold * (growth - 1) / firstCost + 1) / Math.Log(growth)));
+                while (levels > 0 && GetUpgradeCost(level, levels) > gold)
+                    levels--;
+                while (GetUpgradeCost(level, levels + 1) <= gold)
+                    levels++;
+                return Math.Max(1, levels);
+            default:
+                return 1;
+        }
+    }
+
+    private int GetImprovementLevel(int index)
+    {
+        if (index < improvementLevels.Count)
+            return improvementLevels[index];
+        int last = improvementLevels.Count > 0 ? improvementLevels[improvementLevels.Count - 1] : 0;
+        return last + (index - improvementLevels.Count + 1) * ServerVarsModel.playerAutoImprovementLevel;
+    }
+
+    private double GetImprovementAmount(int index)
+    {
+        return index < improvementAmounts.Count ? improvementAmounts[index] : ServerVarsModel.playerAutoImprovementAmount;
+    }
+
+    /// <summary>
+    /// Improvements earned at or below the level.
+    /// </summary>
+    private int GetImprovementCount(int atLevel)
+    {
+        int count = 0;
+        while (GetImprovementLevel(count) <= atLevel)
+            count++;
+        return count;
+    }
+
+    /// <summary>
+    /// The sword master's own damage: one a level, times the improvements earned.
+    /// </summary>
+    private double GetLevelDamage(int atLevel)
+    {
+        double damage = atLevel;
+        for (int i = 0; i < GetImprovementCount(atLevel); i++)
+            damage *= GetImprovementAmount(i);
+        return damage;
+    }
+
+    /// <summary>
+    /// Tap damage at a level: the level damage with the tap and all-damage bonuses, plus the share
+    /// of the heroes' DPS that the TapDamageFromHelpers bonus gives.
+    /// </summary>
+    private double GetTapDamage(int atLevel)
+    {
+        BonusModel bonusModel = Singleton<BonusModel>.instance;
+        return GetLevelDamage(atLevel) * bonusModel.GetBonus(BonusType.TapDamage) * bonusModel.GetBonus(BonusType.AllDamage)
+            + Singleton<HelperModel>.instance.GetAllHelperDPS() * bonusModel.GetBonus(BonusType.TapDamageFromHelpers);
+    }
+
+    private void RefreshTapDamage()
+    {
+        currentDamage = GetTapDamage(level);
+        if (TapDamageChangedDelegate != null)
+            TapDamageChangedDelegate(currentDamage);
+    }
+
+    private void BonusUpdatedHandler(BonusType bonusType, double amount)
+    {
+        if (bonusType == BonusType.TapDamage || bonusType == BonusType.AllDamage || bonusType == BonusType.TapDamageFromHelpers)
+            RefreshTapDamage();
+    }
+
+    private void AllHelperDPSChangedHandler(HelperInfo helperInfo)
+    {
+        RefreshTapDamage();
     }
     #endregion
 
@@ -205,6 +381,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         saveDict.Add("relics", relics);
         saveDict.Add("skillPoints", skillPoints);
         saveDict.Add("maxStageReached", maxStageReached);
+        saveDict.Add("totalTapDamage", totalTapDamage);
         saveDict.Add("level", level);
         saveDict.Add("currentMana", currentMana);
         saveDict.Add("diamondReceivedServer", diamondReceivedServer);
@@ -213,6 +390,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         saveDict.Add("dpsLostToPrestige", dpsLostToPrestige);
         saveDict.Add("hasRatedGame", hasRatedGame);
         saveDict.Add("reportedPlayers", reportedPlayers);
+        saveDict.Add("lastPlayedDay", lastPlayedDay);
     }
 
     public void LoadFromSaveDict(SaveDict<ISavableGlobal> saveDict)
@@ -222,7 +400,9 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         relics = saveDict.GetValueOrDefault("relics", 0d);
         skillPoints = saveDict.GetValueOrDefault("skillPoints", 0);
         maxStageReached = saveDict.GetValueOrDefault("maxStageReached", 0);
-        level = saveDict.GetValueOrDefault("level", 0);
+        totalTapDamage = saveDict.GetValueOrDefault("totalTapDamage", 0d);
+        // A new game starts at level 1.
+        level = saveDict.GetValueOrDefault("level", 1);
         currentMana = saveDict.GetValueOrDefault("currentMana", 0f);
         diamondReceivedServer = saveDict.GetValueOrDefault("diamondReceivedServer", 0);
         diamondReceivedFairy = saveDict.GetValueOrDefault("diamondReceivedFairy", 0);
@@ -230,6 +410,9 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         dpsLostToPrestige = saveDict.GetValueOrDefault("dpsLostToPrestige", 0d);
         hasRatedGame = saveDict.GetValueOrDefault("hasRatedGame", false);
         reportedPlayers = saveDict.GetValueOrDefault("reportedPlayers", new List<string>());
+        // The first start of a calendar day (UTC) is a new day.
+        isNewDay = GHTime.currentTimeUTC.Date != saveDict.GetValueOrDefault("lastPlayedDay", DateTime.MinValue).Date;
+        lastPlayedDay = GHTime.currentTimeUTC.Date;
     }
     #endregion
 }

@@ -1,7 +1,17 @@
 /// <summary>
-/// Asks the player to make an account. Its account steps belong to the account job; for now it is a
-/// plain panel that its close button closes.
+/// Asks the player to make an account (title and text from PanelModel). Its buttons close it.
 /// </summary>
 public class PromptAccountPanelScript : PanelScript
 {
+	protected override void YesButtonHandler()
+	{
+		base.YesButtonHandler();
+		DestroyPanel();
+	}
+
+	protected override void NoButtonHandler()
+	{
+		base.NoButtonHandler();
+		DestroyPanel();
+	}
 }

@@ -97,6 +97,22 @@ public static class ServerAPI
 		Request("upload_save", Args("reason", reason, "save", saveData), callback, sender);
 	}
 
+	/// <summary>
+	/// The name other players see; answers data {"name": the name kept}.
+	/// </summary>
+	public static void ChangeDisplayName(string name, Action<ServerResponse> callback, object sender = null)
+	{
+		Request("change_display_name", Args("name", name), callback, sender);
+	}
+
+	/// <summary>
+	/// The avatar other players see; answers data {"current_avatar": the avatar kept}.
+	/// </summary>
+	public static void ChangeAvatar(AvatarID avatarID, Action<ServerResponse> callback, object sender = null)
+	{
+		Request("change_avatar", Args("current_avatar", avatarID.ToString()), callback, sender);
+	}
+
 	public static void CollectDailyReward(List<int> removableEquipment, Action<ServerResponse> callback, object sender = null)
 	{
 		Request("collect_daily_reward", Args("removable_equipment", removableEquipment), callback, sender);
@@ -197,9 +213,33 @@ public static class ServerAPI
 		Request("verify_receipt_android", Args("receipt", receipt, "product_id", productID, "store_user_id", storeUserID, "payload", payload), callback, sender);
 	}
 
-	public static void ClanSearch(Action<ServerResponse> callback, object sender = null)
+	/// <summary>
+	/// Clan replies carry clans as {"clan_code", "name", "description", "leader_name", "country_code",
+	/// "clan_icon", "private", "stage_requirement", "score", "members": [member]}, members as ClanMember
+	/// reads them, messages as {"id", "type", "message", "player_code", "name", "role",
+	/// "current_avatar", "time"}. Create, join and my-members answer {"clan", "player_code": the
+	/// asker's}; search and leaderboard {"clans"}; find {"clan"}; members {"members"}; messages
+	/// {"messages"} after the id given. "member" is what the player shows the clan: {"name", "stage",
+	/// "max_stage", "current_avatar", "highest_pet_id", "equipment"}.
+	/// </summary>
+	public static void ClanCreate(string name, string description, ClanIconID icon, bool isPrivate, string password, int stageRequirement, Dictionary<string, object> member, Action<ServerResponse> callback, object sender = null)
 	{
-		Request("clan_search", null, callback, sender);
+		Request("clan_create", Args("name", name, "description", description, "clan_icon", icon.ToString(), "private", isPrivate, "password", password, "stage_requirement", stageRequirement, "member", member), callback, sender);
+	}
+
+	public static void ClanEdit(string name, string description, ClanIconID icon, bool isPrivate, string password, int stageRequirement, Action<ServerResponse> callback, object sender = null)
+	{
+		Request("clan_edit", Args("name", name, "description", description, "clan_icon", icon.ToString(), "private", isPrivate, "password", password, "stage_requirement", stageRequirement), callback, sender);
+	}
+
+	public static void ClanSearch(int maxStage, Action<ServerResponse> callback, object sender = null)
+	{
+		Request("clan_search", Args("max_stage", maxStage), callback, sender);
+	}
+
+	public static void ClanLeaderboard(Action<ServerResponse> callback, object sender = null)
+	{
+		Request("clan_leaderboard", null, callback, sender);
 	}
 
 	public static void ClanFind(string clanCode, Action<ServerResponse> callback, object sender = null)
@@ -227,9 +267,9 @@ public static class ServerAPI
 		Request("clan_post_message", Args("message", message), callback, sender);
 	}
 
-	public static void ClanJoin(string clanCode, string password, Action<ServerResponse> callback, object sender = null)
+	public static void ClanJoin(string clanCode, string password, Dictionary<string, object> member, Action<ServerResponse> callback, object sender = null)
 	{
-		Request("clan_join", Args("clan_code", clanCode, "password", password), callback, sender);
+		Request("clan_join", Args("clan_code", clanCode, "password", password, "member", member), callback, sender);
 	}
 
 	public static void ClanLeave(Action<ServerResponse> callback, object sender = null)

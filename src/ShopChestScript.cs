@@ -1,8 +1,8 @@
 using UnityEngine;
-using System;
 
 /// <summary>
-/// The chest drawn on a shop slot that sells a chest.
+/// The chest drawn on a shop slot or chest panel that sells a chest; its sprite is named after the
+/// chest's server name ("crate1" to "crate3").
 /// </summary>
 public class ShopChestScript : MonoBehaviour
 {
@@ -10,7 +10,8 @@ public class ShopChestScript : MonoBehaviour
 
     public void InitChest(string itemServerName)
     {
-        throw new NotImplementedException();
+        chestSprite.SetSprite(itemServerName);
+        chestSprite.color = Color.white;
     }
 
     public void Dim(Color dimColor)

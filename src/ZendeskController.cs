@@ -1,34 +1,30 @@
 using System;
-using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
-/// The support-ticket service of the phone: each request is kept in calls and logged; a ticket is
-/// taken as created.
+/// Opens the support service of the phone (SupportDesk): its help centre, a new ticket, or the
+/// player's tickets.
 /// </summary>
 public class ZendeskController : Singleton<ZendeskController>
 {
-    public readonly List<string> calls = new List<string>();
-
+    /// <summary>
+    /// onComplete hears whether the service took the ticket.
+    /// </summary>
     public void OpenCreateTicket(string email, string subject, string comment, string tags, Action<bool> onComplete)
     {
-        Record("CreateTicket email:" + email + " subject:" + subject + " tags:" + tags + " comment:" + comment);
-        onComplete(true);
+        bool created = SupportDesk.CreateTicket(email, subject, comment, tags);
+        if (onComplete != null)
+        {
+            onComplete(created);
+        }
     }
 
     public void OpenExistingTickets()
     {
-        Record("ExistingTickets");
+        SupportDesk.ShowTickets();
     }
 
     public void OpenHelpDesk()
     {
-        Record("HelpDesk");
-    }
-
-    private void Record(string call)
-    {
-        calls.Add(call);
-        Debug.Log("Zendesk: " + call);
+        SupportDesk.ShowHelpCenter();
     }
 }

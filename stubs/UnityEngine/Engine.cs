@@ -279,8 +279,8 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 object v = null;
                 if (ft == typeof(string)) v = "";
-                else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                else if (ft.IsArray) v = Resources.FieldChildren(f, c, depth) ?? Array.CreateInstance(ft.GetElementType(), 0);
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Resources.FieldChildren(f, c, depth) ?? Activator.CreateInstance(ft);
                 else if (f.DeclaringType.Assembly == typeof(Engine).Assembly) continue;
                 else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                 {
@@ -297,7 +297,7 @@ namespace UnityEngine
                 if (v != null) f.SetValue(c, v);
             }
         }
-        static GameObject BlankChild(GameObject parent, string name)
+        internal static GameObject BlankChild(GameObject parent, string name)
         {
             var g = new GameObject(name);
             g.inScene = parent.inScene;

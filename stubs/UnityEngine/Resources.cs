@@ -6,6 +6,9 @@
 //   HUD.tournamentButton = child UILocationInfo                 the field's blank child (a scene object) also gets these
 //   CryptoController.stringKey = 00ff                          a plain value, set before Awake
 //   AudioController.audioGroupPairs = groupEnum:Music, groupEnum:Special    a list: items by ',', class items as field:value
+//   LanguageSelectPanelScript.buttons = language:English, language:French   a list of objects or components: one blank
+//                                         child an item (field0, field1, ...); its words are field:value pairs for the
+//                                         item's component or other component types the child also gets
 // with # comments and blank lines. Prefabs are built once and kept out of the scene. Text assets are read from
 // the file under Resources/; art and sound are blank placeholders named after the path's last part.
 using System;
@@ -152,10 +155,41 @@ namespace UnityEngine
                 {
                     if (!IsFieldKey(kv.Key) || kv.Key.Substring(0, kv.Key.LastIndexOf('.')) != t.Name) continue;
                     var f = t.GetField(kv.Key.Substring(kv.Key.LastIndexOf('.') + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    if (f == null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                    if (f == null || typeof(Object).IsAssignableFrom(f.FieldType) || ObjectItemType(f.FieldType) != null) continue;
                     try { f.SetValue(c, Parse(f.FieldType, kv.Value)); }
                     catch (Exception e) { Debug.LogError("prefabs.txt: " + kv.Key + ": " + e.Message); }
                 }
+        }
+        static Type ObjectItemType(Type ft)
+        {
+            Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+            return et != null && (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et) && !et.IsAbstract) ? et : null;
+        }
+        // The table's children for a list or array of objects or components; null when the table has no line for it.
+        internal static object FieldChildren(FieldInfo f, Component c, int depth)
+        {
+            Type et = ObjectItemType(f.FieldType);
+            string v = null;
+            for (var t = c.GetType(); et != null && v == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType) Table().TryGetValue(t.Name + "." + f.Name, out v);
+            if (v == null) return null;
+            var items = v.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var a = Array.CreateInstance(et, items.Length);
+            for (int i = 0; i < items.Length; i++)
+            {
+                var g = Engine.BlankChild(c.gameObject, f.Name + i);
+                g.SetActive(false);
+                var e = et == typeof(GameObject) ? null : Engine.AddComponent(g, et, depth + 1);
+                foreach (var w in items[i].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int colon = w.IndexOf(':');
+                    if (colon < 0) { if (FindType(w) is Type x) Engine.AddComponent(g, x, depth + 1); else Debug.LogError("prefabs.txt: no component type '" + w + "'"); continue; }
+                    var ef = e.GetType().GetField(w.Substring(0, colon), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    ef.SetValue(e, Parse(ef.FieldType, w.Substring(colon + 1)));
+                }
+                g.SetActive(true);
+                a.SetValue(e != null ? (object)e : g, i);
+            }
+            return f.FieldType.IsArray ? a : Activator.CreateInstance(f.FieldType, a);
         }
         // A plain value; a list or array is its items split by ','; an item of a [Serializable] class is
         // `field:value field:value`, its asset fields blank placeholders.

@@ -1,0 +1,141 @@
+// The shop (HUD's shop button, items and chests bought with diamonds), the bank (diamond packs from the store) and
+// the funding panel, through the game's own code against the server and store stand-ins.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+[Collection("engine")]
+public class ShopTests
+{
+    // A new game whose shop tutorial is done (so the shop button shows), with the diamonds given; the store is
+    // set up anew, as on a fresh start of the app (IAPModel keeps it in a static).
+    static void Start(int diamonds, bool registered = false)
+    {
+        typeof(IAPModel).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        World.Start("PlayScene", seconds: 3f);
+        TutorialModel.Instance.LoadFromSaveDict(new SaveDict<ISavableGlobal> { { "tutorialStatusShop", TutorialStatus.Completed } });
+        if (registered) AccountModel.Instance.LoadFromSaveDict(new SaveDict<ISavableGlobal> { { "isPlayerRegistered", true } });
+        HUD.Instance.ShowShopButton();
+        if (diamonds > 0) PlayerModel.Instance.AddDiamonds(diamonds, DiamondTransactionType.Server);
+    }
+
+    static void Click(string path)
+    {
+        Engine.AllObjects.Where(g => g.activeInHierarchy && Engine.PathOf(g).EndsWith("/" + path))
+            .Select(g => g.GetComponent<tk2dUIItem>()).First(i => i != null).SimulateClick();
+        Engine.RunSeconds(1f);
+    }
+
+    static void OpenShop()
+    {
+        HUD.Instance.shopButton.SimulateClick();
+        Engine.RunSeconds(1f);
+    }
+
+    static T Panel<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+    static GameServer.Player Server { get { return GameServer.PlayerOf(Phone.AndroidId); } }
+
+    [Fact]
+    public void ShopShowsTheServersListAndAnItemBoughtIsGivenForItsCost()
+    {
+        Start(1000);
+        OpenShop();
+        var slots = Object.FindObjectsOfType<ShopPanelItemScript>().Where(s => s.gameObject.activeInHierarchy).ToList();
+        Assert.Equal(6, slots.Count);
+        Assert.Equal(new[] { 100, 300, 800, 150, 100, 300 }, ShopModel.Instance.shopItemInfoList.Select(i => i.cost));
+
+        Click("shopItem4/itemBuyButton");
+        Assert.Equal("+500 RELICS", Panel<ShopItemInfoPanelScript>().statsText.text);
+        Panel<ShopItemInfoPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(2f);
+        Assert.Null(Panel<ShopItemInfoPanelScript>());
+        Assert.Equal(900, PlayerModel.Instance.Diamonds);
+        Assert.Equal(500, PlayerModel.Instance.relics);
+        Assert.Equal(new[] { "relics" }, Server.Bought);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void AChestCostsItsDisplayRowsPriceAndGivesItsContentsThenIsSoldOut()
+    {
+        Start(1000);
+        OpenShop();
+        Click("shopItem1/itemBuyButton");
+        var chest = Panel<ShopChestInfoPanelScript>();
+        Assert.Equal("2 Skill Points\n2 Rare Equipment", chest.contentText.text);
+        Assert.EndsWith("300", chest.yesButtonText.text);
+        chest.yesButton.SimulateClick();
+        Engine.RunSeconds(2f);
+        Assert.Equal(700, PlayerModel.Instance.Diamonds);
+        Assert.Equal(2, EquipmentModel.Instance.GetBackpackEquipment().Count(e => e.rarity == 2));
+        Assert.Equal(LocalizationModel.GetLocalizedString("SOLD_OUT"), Object.FindObjectsOfType<ShopPanelItemScript>().First(s => s.name == "shopItem1").costText.text);
+    }
+
+    [Fact]
+    public void WithoutDiamondsEnoughTheFundingPanelOffersAPackAndNothingIsBought()
+    {
+        Start(50);
+        OpenShop();
+        Click("shopItem0/itemBuyButton");
+        Panel<ShopChestInfoPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(1f);
+        Assert.Contains("50", Panel<FundingPanelScript>().description.text);
+        Assert.Equal("$1.99", Panel<FundingPanelScript>().yesButtonText.text);
+        Assert.Equal(50, PlayerModel.Instance.Diamonds);
+        Assert.DoesNotContain("shop_purchase", GameServer.Requests);
+    }
+
+    [Fact]
+    public void APurchaseTheServerRefusesGivesTheDiamondsBackAndNothingElse()
+    {
+        Start(1000);
+        OpenShop();
+        Click("shopItem0/itemBuyButton");
+        Panel<ShopChestInfoPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(2f);
+        int backpack = EquipmentModel.Instance.GetBackpackEquipment().Count;
+
+        ShopModel.Instance.BuyItem("crate1", 100);
+        Engine.RunSeconds(2f);
+        Assert.Equal(900, PlayerModel.Instance.Diamonds);
+        Assert.Equal(backpack, EquipmentModel.Instance.GetBackpackEquipment().Count);
+        Assert.Equal(new[] { "crate1" }, Server.Bought);
+    }
+
+    [Fact]
+    public void ABankPackTheStoreDoesNotPayAddsNoDiamonds()
+    {
+        Start(0, registered: true);
+        HUD.Instance.optionsButton.SimulateClick();
+        Engine.Step();
+        Click("bankButton");
+        Click("buyButton");
+        Engine.RunSeconds(5f);
+        Assert.Equal(IAPModel.GetIAPIdentifier(IAPItem.diamonds1), FakeStore.Requests.Last());
+        Assert.Equal(0, PlayerModel.Instance.Diamonds);
+        Assert.DoesNotContain("verify_receipt_android", GameServer.Requests);
+    }
+
+    [Fact]
+    public void APaidPackAddsItsDiamondsOnceAndItsReceiptPassesOnce()
+    {
+        Start(0, registered: true);
+        HUD.Instance.optionsButton.SimulateClick();
+        Engine.Step();
+        Click("bankButton");
+        FakeStore.PayNextPurchase(IAPModel.GetIAPIdentifier(IAPItem.diamonds1));
+        Click("buyButton");
+        Engine.RunSeconds(20f);
+        Assert.Equal(180, PlayerModel.Instance.Diamonds);
+        Assert.Equal(PayerStatus.Payer, IAPModel.Instance.payerStatus);
+
+        ServerResponse again = null;
+        ServerAPI.VerifyReceiptAndroid(FakeStore.PaidReceipts.Last(), IAPModel.GetIAPIdentifier(IAPItem.diamonds1), "", "", r => again = r);
+        Engine.RunSeconds(1f);
+        Assert.False(again.GetValueOrDefault("purchase_valid", true));
+        Assert.Equal(180, PlayerModel.Instance.Diamonds);
+    }
+}
