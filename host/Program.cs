@@ -12,13 +12,16 @@ public static class Program
     public static int Main(string[] args)
     {
         string data = "save", scene = "PlayScene";
+        float away = 0;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--data") data = args[i + 1];
             else if (args[i] == "--scene") scene = args[i + 1];
+            else if (args[i] == "--away") away = Number(args[i + 1]);
         }
         Directory.CreateDirectory(data);
         Scenes.Start(Path.GetFullPath(data), scene);
+        if (away > 0) Away(away);
 
         string line;
         while ((line = Console.In.ReadLine()) != null)
@@ -43,6 +46,15 @@ public static class Program
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+    // --away S: the game was closed S seconds longer than the machine's clock says. The game measures
+    // time away on that clock (GHTime); once it has loaded, GHTime's own event tells it of the S seconds
+    // more, as it does when the game comes back from the background.
+    static void Away(float seconds)
+    {
+        for (int i = 0; i < 600 && !(GameController.Instance != null && GameController.isGameLoaded); i++) Engine.Step();
+        if (GHTime.Instance != null && GHTime.Instance.InactiveElapsedTime != null) GHTime.Instance.InactiveElapsedTime(seconds);
+    }
+
     static void Run(string[] parts, string line)
     {
         switch (parts[0])
@@ -56,6 +68,7 @@ public static class Program
             case "screen": Screen(); break;
             case "pause": Engine.SendPause(true); Engine.Step(); break;
             case "resume": Engine.SendPause(false); Engine.Step(); break;
+            case "server": Console.WriteLine(GameServer.Call(parts[1], parts[2].Split(' ')[0], parts[2].Contains(' ') ? parts[2].Substring(parts[2].IndexOf(' ') + 1) : "{}")); Engine.Step(); break;
             default: Console.Error.WriteLine("host: unknown command " + parts[0]); break;
         }
     }

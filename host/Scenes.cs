@@ -24,7 +24,7 @@ public static class Scenes
         typeof(InactiveGameplayModel), typeof(NotificationModel), typeof(BackgroundModel), typeof(BackgroundController),
         typeof(GlobinController), typeof(QTEController), typeof(RewardAnimationController), typeof(PanelModel),
         typeof(TouchManager), typeof(TouchController), typeof(PlayerController), typeof(HUD), typeof(RelicsQueue),
-        typeof(EquipmentQueue), typeof(TapPsQueue), typeof(StatsDisplayScript), typeof(MenuBar), typeof(PlayerTabScript),
+        typeof(EquipmentQueue), typeof(CoinsQueue), typeof(FadingTextQueue), typeof(TapPsQueue), typeof(StatsDisplayScript), typeof(MenuBar), typeof(PlayerTabScript),
         typeof(HelperTabScript), typeof(LoadingController), typeof(GameController),
     };
 
@@ -49,6 +49,12 @@ public static class Scenes
             roots[i].SetActive(false);
             roots[i].AddComponent(PlaySceneRoots[i]);
         }
+        // The tab bar's panel covers the bottom quarter of the screen, on the HUD layer: touches there stay off the world.
+        GameObject bar = roots[Array.IndexOf(PlaySceneRoots, typeof(MenuBar))];
+        bar.layer = LayerMask.NameToLayer("HUD");
+        var panel = bar.AddComponent<BoxCollider>();
+        panel.center = new Vector3(0f, -7.2f, 0f);
+        panel.size = new Vector3(10.8f, 4.8f, 1f);
         Engine.WakeScene(roots);
     }
 }

@@ -245,7 +245,7 @@ public class ClanChatPanel : PanelScript {
 		Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1f);
 		Singleton<ClanController>.instance.ClanGetMyMembers(delegate(Dictionary<string, ClanMember> clanMembers) {
 		}, Singleton<ClanModel>.instance.clanMemberCacheInvalid);
-		Singleton<PanelModel>.instance.CreateClanMemberListPanel();
+		Singleton<PanelModel>.instance.CreateClanMemberListPanel(null, false, true);
 	}
 	
 	private void ClanSettingsButtonPressed() {

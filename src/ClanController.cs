@@ -176,7 +176,8 @@ public class ClanController : Singleton<ClanController>
     /// <summary>
     /// Asks for the messages after the last one held and adds the unseen ones to ClanModel's cache,
     /// in id order, keeping the newest ServerVarsModel.clanMaxMessageStorage. Messages of others
-    /// that arrive while the chat is closed count as new. New messages bring the polling back to
+    /// that arrive while the chat is closed count as new; a notice (a join, leave, kick, promotion
+    /// or demotion) means the members held are out of date. New messages bring the polling back to
     /// its shortest wait; none make it wait longer.
     /// </summary>
     public void ClanGetNewMessages(Action<List<ClanMessage>> onComplete)
@@ -199,6 +200,8 @@ public class ClanController : Singleton<ClanController>
                         newMessages.Add(message);
                         if (!message.isMe && !model.clanChatPanelOpen)
                             model.numberOfNewMessages++;
+                        if (message.clanMessageType != ClanMessageType.Message)
+                            model.clanMemberCacheInvalid = true;
                     }
                 }
                 while (model.cachedClanMessages.Count > ServerVarsModel.clanMaxMessageStorage)

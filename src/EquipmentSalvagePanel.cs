@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// The panel of one backpack item: its name, level and bonus, and its buttons: equip, lock or
+/// The panel of one backpack item: its name, level, bonus and look, and its buttons: equip, lock or
 /// unlock, salvage (feed, after a confirmation) and, for an equipped item, change its look (the
 /// look panel, EquipmentInfoPanel, shows in place of this panel until it closes). It follows the
 /// backpack and closes when its item leaves it (fed or salvaged).
@@ -27,13 +27,19 @@ public class EquipmentSalvagePanel : PanelScript
         lockButton.OnClick += LockHandler;
         feedButton.OnClick += FeedHandler;
         lookButton.OnClick += LookHandler;
+        yesButton.gameObject.SetActive(false);
+        noButton.gameObject.SetActive(false);
+        yesButtonText.gameObject.SetActive(false);
+        noButtonText.gameObject.SetActive(false);
         Singleton<EquipmentModel>.instance.UpdatedBackpack += BackpackChangedHandler;
+        Singleton<EquipmentModel>.instance.UpdatedLook += LookChangedHandler;
     }
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
         Singleton<EquipmentModel>.instance.UpdatedBackpack -= BackpackChangedHandler;
+        Singleton<EquipmentModel>.instance.UpdatedLook -= LookChangedHandler;
         if (infoPanel != null) Destroy(infoPanel.gameObject);
     }
 
@@ -47,7 +53,8 @@ public class EquipmentSalvagePanel : PanelScript
     {
         SetTitle(equipment.equipmentID.ToString());
         SetDescription(GHTool.Format(LocalizationModel.GetLocalizedString("LEVEL_SHORT"), equipment.level) + "\n"
-            + Singleton<BonusModel>.instance.GetBonusDisplayString(equipment.GetBonusAmount(true), equipment.bonusType));
+            + Singleton<BonusModel>.instance.GetBonusDisplayString(equipment.GetBonusAmount(true), equipment.bonusType)
+            + (equipment.lookID == equipment.equipmentID ? string.Empty : "\n" + GHTool.Format(LocalizationModel.GetLocalizedString("LOOK"), LocalizationModel.GetLocalizedString(equipment.lookID.ToString()))));
         Singleton<LocalizationModel>.instance.SetFontAndText(equipButtonText, LocalizationModel.currentLanguage, equipment.equipped ? "EQUIPPED" : "EQUIP");
         Singleton<LocalizationModel>.instance.SetFontAndText(lockButtonText, LocalizationModel.currentLanguage, equipment.locked ? "UNLOCK" : "LOCK");
         equipButton.gameObject.SetActive(equipment.IsEquippable());
@@ -65,6 +72,11 @@ public class EquipmentSalvagePanel : PanelScript
         {
             UpdatePanel();
         }
+    }
+
+    void LookChangedHandler(EquipmentCategory iCategory, EquipmentID iLook)
+    {
+        UpdatePanel();
     }
 
     void EquipHandler()

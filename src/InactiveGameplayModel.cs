@@ -36,7 +36,6 @@ public class InactiveGameplayModel : Singleton<InactiveGameplayModel>, ISavable<
         {
             StageLogicController stages = Singleton<StageLogicController>.instance;
             stages.ChangeStage(stages.currentStage + stagesAdvanced);
-            stages.mainStageLogic.StartStage();
         }
         inactiveGold += (double)advance["goldAccumulated"];
         if (inactiveGold > 0)

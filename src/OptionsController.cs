@@ -17,6 +17,21 @@ public class OptionsController : Singleton<OptionsController>, ISavable<ISavable
     public bool showScientific { get; private set; }
     public UpgradeAmount upgradeAmount { get; private set; } = UpgradeAmount.Upgrade1;
 
+    void Awake()
+    {
+        Singleton<GameController>.instance.GameLoadedDelegate += ApplySoundLevels;
+    }
+
+    /// <summary>
+    /// AudioController set its levels (and started the music) from the defaults in its Start,
+    /// before the save was read, so the loaded levels are applied again once the game is loaded.
+    /// </summary>
+    private void ApplySoundLevels()
+    {
+        Singleton<AudioController>.instance.SetEffectsVolume(optionVolume);
+        Singleton<AudioController>.instance.SetMusicVolume(optionMusic);
+    }
+
     /// <summary>
     /// Steps the sound level up one, from high back to off, and returns the new level.
     /// </summary>
@@ -96,9 +111,5 @@ public class OptionsController : Singleton<OptionsController>, ISavable<ISavable
         roundUpgrades = saveDict.GetValueOrDefault("roundUpgrades", false);
         showScientific = saveDict.GetValueOrDefault("showScientific", false);
         upgradeAmount = saveDict.GetValueOrDefault<UpgradeAmount>("upgradeAmount", UpgradeAmount.Upgrade1);
-        // AudioController set its levels (and started the music) from the defaults in its
-        // Awake and Start, before the save was read, so the loaded levels are applied here.
-        Singleton<AudioController>.instance.SetEffectsVolume(optionVolume);
-        Singleton<AudioController>.instance.SetMusicVolume(optionMusic);
     }
 }

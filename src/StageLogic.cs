@@ -63,13 +63,14 @@ public class StageLogic
     }
 
     /// <summary>
-    /// Starts the current stage from its first monster (a beaten boss moves on first).
+    /// Starts the current stage from its first monster; once its boss is beaten, the next stage.
     /// </summary>
     public void StartStage()
     {
         if (Singleton<StageLogicController>.instance.bossDefeated)
         {
             Singleton<StageLogicController>.instance.ChangeStage(GetNextStage());
+            return;
         }
         kills = 0;
         SpawnNextMonster();

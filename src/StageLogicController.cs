@@ -59,7 +59,8 @@ public class StageLogicController : Singleton<StageLogicController>, ISavable<IS
     }
 
     /// <summary>
-    /// Moves to the stage: it is reached, its background shows and the listeners hear of it.
+    /// Moves to the stage: it is reached, its background shows, the listeners hear of it and its
+    /// fight starts from the first monster.
     /// </summary>
     public void ChangeStage(int stage)
     {
@@ -68,6 +69,7 @@ public class StageLogicController : Singleton<StageLogicController>, ISavable<IS
         OnStageReached();
         if (StageChangedDelegate != null)
             StageChangedDelegate(StageType.Main);
+        mainStageLogic.StartStage();
     }
 
     void OnStageReached()

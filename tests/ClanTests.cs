@@ -1,72 +1,207 @@
-using System;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// Clans through the HUD's clan button and the clan panels; a second player is another device on the server stand-in.
+// (While the player is in a clan the clan ship, issue 15, throws when told of the member count: exceptions not asserted.)
 [Collection("engine")]
 public class ClanTests
 {
-    readonly ITestOutputHelper output;
-    public ClanTests(ITestOutputHelper output) { this.output = output; }
+    const string Ada = "ada-device", Bo = "bo-device";
 
-    static T Find<T>(string path = null) where T : Component
+    static void Start(int diamonds = 0)
     {
-        foreach (GameObject g in Engine.AllObjects)
-            if (g.activeInHierarchy && (path == null || Engine.PathOf(g).EndsWith(path)) && g.GetComponent<T>() is T c) return c;
-        return null;
+        World.Start("PlayScene", seconds: 3f);
+        HUD.Instance.clanButton.gameObject.SetActive(true); // shown once the clan tutorial is done
+        PlayerModel.Instance.AddDiamonds(diamonds, DiamondTransactionType.Server);
     }
-    static void Click(string path) { Find<tk2dUIItem>(path).SimulateClick(); Engine.Step(3); }
+    static T Find<T>() where T : Component { return Object.FindObjectOfType<T>(); }
+    static void Click(tk2dUIItem item) { item.SimulateClick(); Engine.RunSeconds(0.2f); }
+    static void Keyboard(string text) { Click(Find<ClanChatPanel>().clanChatButton); Engine.TypeOnKeyboard(text); Engine.RunSeconds(0.2f); }
+    static void Poll() { ClanModel.Instance.forceClanChatMessagesCheck = true; Engine.RunSeconds(0.2f); }
 
-    void Screen()
+    static JsonElement Server(string device, string endpoint, string json = "{}")
     {
-        foreach (GameObject g in Engine.AllObjects.Where(o => o.activeInHierarchy && Engine.PathOf(o).Contains("Clan")))
+        JsonElement reply = JsonDocument.Parse(GameServer.Call(device, endpoint, json)).RootElement;
+        return reply.GetProperty("success").GetBoolean() ? reply.GetProperty("data") : reply;
+    }
+    static string Member(string name, int stage) { return "{\"name\":\"" + name + "\",\"max_stage\":" + stage + "}"; }
+    static string NewClan(string device, string name, int requirement = 0, string password = "")
+    {
+        return Server(device, "clan_create", "{\"name\":\"" + name + "\",\"stage_requirement\":" + requirement + ",\"private\":" + (password != "" ? "true" : "false")
+            + ",\"password\":\"" + password + "\",\"member\":" + Member(name + " Leader", 50) + "}").GetProperty("clan").GetProperty("clan_code").GetString();
+    }
+    static void Join(string device, string name, string code) { Server(device, "clan_join", "{\"clan_code\":\"" + code + "\",\"member\":" + Member(name, 50) + "}"); }
+
+    static void CreateClan(string name)
+    {
+        Click(HUD.Instance.clanButton);
+        Click(Find<ClanMainPanelScript>().clanCreateButton);
+        Find<ClanCreatePanel>().nameInput.Text = name;
+        Click(Find<ClanCreatePanel>().yesButton);
+    }
+    static string[] ChatLines()
+    {
+        return Find<ClanChatPanel>().messageContainer.GetComponentsInChildren<ClanMessageListItem>()
+            .Select(m => m.chatMsgGO.activeSelf ? m.memberNameText.text + ": " + m.chatMsgText.text : m.sysMsgText.text).ToArray();
+    }
+    // The member list opened from the chat: "name role" rows. It is opened twice: the first opening asks for the
+    // members, and the open list is told of them only through the member count, which the clan ship stops (issue 15).
+    static string[] MemberRows()
+    {
+        for (int i = 0; i < 2; i++)
         {
-            string text = g.GetComponent<TMPro.TMP_Text>()?.text ?? g.GetComponent<TextMesh>()?.text ?? g.GetComponent<UnityEngine.UI.Text>()?.text;
-            if (!string.IsNullOrEmpty(text)) output.WriteLine(Engine.PathOf(g) + ": " + text);
+            if (Find<ClanMemberListPanelScript>() is ClanMemberListPanelScript open) { open.BigCloseButtonHandler(); Engine.Step(); }
+            Click(Find<ClanChatPanel>().clanMemberButton);
         }
+        return Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().Select(i => i.nameText.text + " " + i.roleText.text.Split('<')[0]).ToArray();
     }
-
-    const string Other = "other-device";
-    static string Member(string name, int stage) { return "{\"name\":\"" + name + "\",\"max_stage\":" + stage + ",\"current_avatar\":\"Avatar2\"}"; }
+    static bool? JoinAsMe(string code, string password = "")
+    {
+        bool? joined = null;
+        ClanController.Instance.ClanFind(code, clan => ClanController.Instance.ClanJoin(code, ok => joined = ok, clan, password));
+        Engine.RunSeconds(0.2f);
+        return joined;
+    }
+    static string Error(JsonElement reply) { return reply.TryGetProperty("error_code", out var e) ? e.GetString() : ""; }
 
     [Fact]
-    public void Scratch2()
+    public void ClanButtonOpensTheMainPanelThenCreatingMakesTheLeaderAndItOpensTheChat()
     {
-        World.Start("PlayScene", seconds: 3f);
-        output.WriteLine(GameServer.Call(Other, "clan_create", "{\"name\":\"Owls\",\"description\":\"Night\",\"clan_icon\":\"ClanIcon2\",\"member\":" + Member("Ada", 10) + "}"));
-        HUD.Instance.clanButton.gameObject.SetActive(true);
-        Click("HUD/clanButton");
-        Click("clanSearchButton");
-        Engine.RunSeconds(0.5f);
-        Screen();
-        Click("ClanSearchListItem(Clone)/button");
-        Engine.RunSeconds(0.5f);
-        Screen();
-        Click("ClanInfoPanel(Clone)/joinButton");
-        Engine.RunSeconds(1f);
-        Find<ClanChatPanel>().clanChatButton.SimulateClick(); Engine.Step();
-        Engine.TypeOnKeyboard("hello"); Engine.RunSeconds(0.5f);
-        Find<ClanChatPanel>().clanChatButton.SimulateClick(); Engine.Step();
-        Engine.TypeOnKeyboard("again"); Engine.RunSeconds(0.5f);
-        Find<ClanChatPanel>().clanChatButton.SimulateClick(); Engine.Step();
-        Engine.TypeOnKeyboard(""); Engine.RunSeconds(0.5f);
-        Screen();
-        output.WriteLine("exceptions " + Engine.ExceptionCount + " requests " + string.Join(",", GameServer.Requests.Where(r => r.StartsWith("clan"))));
+        Start(diamonds: ServerVarsModel.createClanCost);
+        Click(HUD.Instance.clanButton);
+        Assert.NotNull(Find<ClanMainPanelScript>());
+        Find<ClanMainPanelScript>().BigCloseButtonHandler();
+        CreateClan("Blades");
+        Assert.Equal("Blades", ClanModel.Instance.myClan.name);
+        Assert.Equal(ClanRole.Leader, ClanModel.Instance.player.clanRole);
+        Assert.Equal(0, PlayerModel.Instance.Diamonds);
+        Assert.Equal(new[] { "Sword Master joined the clan." }, ChatLines());
+        Find<ClanChatPanel>().BigCloseButtonHandler();
+        Engine.Step();
+        Click(HUD.Instance.clanButton);
+        Assert.NotNull(Find<ClanChatPanel>());
+        Assert.Null(Find<ClanMainPanelScript>());
     }
 
     [Fact]
-    public void Scratch()
+    public void SearchFindJoinThenTwoMessagesShowInOrderAndAnEmptyOneIsNotSent()
     {
-        World.Start("PlayScene", seconds: 3f);
-        HUD.Instance.clanButton.gameObject.SetActive(true);
-        PlayerModel.Instance.AddDiamonds(500, DiamondTransactionType.Server);
-        Click("HUD/clanButton");
-        Click("clanCreateButton");
-        Find<ClanCreatePanel>().nameInput.Text = "Blades";
-        Click("ClanCreatePanel(Clone)/yesButton");
-        Engine.RunSeconds(1);
-        Screen();
-        output.WriteLine("exceptions " + Engine.ExceptionCount + " diamonds " + PlayerModel.Instance.Diamonds + " code " + AccountModel.Instance.supportCode);
+        Start();
+        string code = NewClan(Ada, "Owls");
+        Click(HUD.Instance.clanButton);
+        Click(Find<ClanMainPanelScript>().clanSearchButton);
+        Assert.Equal("Owls", Find<ClanSearchListItem>().clanNameText.text);
+        Click(Find<ClanSearchPanel>().clanCodeButton);
+        Find<ClanFindPanel>().clanCodeInput.Text = code.ToLowerInvariant();
+        Click(Find<ClanFindPanel>().yesButton);
+        Assert.Equal(code, Find<ClanInfoPanel>().clanCodeText.text);
+        Click(Find<ClanInfoPanel>().joinButton);
+        Click(Find<AlertPanelScript>().noButton); // keep the default name
+        Assert.Null(Find<ClanInfoPanel>());
+        Keyboard("hello");
+        Keyboard("");
+        Keyboard("again");
+        Assert.Equal(new[] { "Owls Leader joined the clan.", "Sword Master joined the clan.", "Sword Master: hello", "Sword Master: again" }, ChatLines());
+        Assert.Equal(ClanRole.Member, ClanModel.Instance.player.clanRole);
+    }
+
+    [Fact]
+    public void LeaderPromotesDemotesAndKicksShownInMembersAndChatThenLeaves()
+    {
+        Start(diamonds: ServerVarsModel.createClanCost);
+        CreateClan("Blades");
+        Join(Ada, "Ada", ClanModel.Instance.myClan.clanID);
+        Poll();
+        Assert.Equal(new[] { "Sword Master Leader", "Ada Member" }, MemberRows());
+        foreach (var (button, after) in new[] { ("promote", "Ada Elder"), ("demote", "Ada Member"), ("kick", null) })
+        {
+            Click(Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().First(i => i.nameText.text == "Ada").infoButton);
+            ClanMemberInfoPanel info = Find<ClanMemberInfoPanel>();
+            Click(button == "promote" ? info.promoteButton : button == "demote" ? info.demoteButton : info.kickButton);
+            if (button == "kick") Click(Find<AlertPanelScript>().yesButton);
+            Engine.RunSeconds(0.5f);
+            Assert.Equal(after == null ? new[] { "Sword Master Leader" } : new[] { "Sword Master Leader", after }, MemberRows());
+        }
+        Assert.Equal(new[] { "Ada joined the clan.", "Ada was promoted.", "Ada was demoted.", "Ada was kicked from the clan." }, ChatLines().Skip(1));
+        Click(Find<ClanMemberListPanelScript>().leaveClanButton);
+        Click(Find<AlertPanelScript>().yesButton);
+        Engine.RunSeconds(0.5f);
+        Assert.Null(ClanModel.Instance.myClan);
+        Assert.Null(Find<ClanChatPanel>());
+        Click(HUD.Instance.clanButton);
+        Assert.NotNull(Find<ClanMainPanelScript>());
+    }
+
+    [Fact]
+    public void OnlyAHigherRoleManagesAMemberAndTheLeaderPassesLeadershipByPromotingACoLeader()
+    {
+        Start();
+        string code = NewClan(Ada, "Owls");
+        Join(Bo, "Bo", code);
+        Assert.True(JoinAsMe(code));
+        string me = AccountModel.Instance.supportCode, bo = ClanModel.Instance.myClan.clanMembers.Values.First(m => m.playerName == "Bo").playerID;
+        bool? done = null;
+        ClanController.Instance.ClanKickMember(bo, ok => done = ok);
+        Engine.RunSeconds(0.2f);
+        Assert.False(done);
+        Assert.Equal("not_allowed", Error(Server(Bo, "clan_promote", "{\"player_code\":\"" + me + "\"}")));
+        Server(Ada, "clan_promote", "{\"player_code\":\"" + me + "\"}");
+        Server(Ada, "clan_demote", "{\"player_code\":\"" + bo + "\"}");
+        Assert.Equal("not_allowed", Error(Server(Ada, "clan_demote", "{\"player_code\":\"" + bo + "\"}")));
+        ClanController.Instance.ClanKickMember(bo, ok => done = ok);
+        Engine.RunSeconds(0.2f);
+        Assert.True(done);
+        Server(Ada, "clan_promote", "{\"player_code\":\"" + me + "\"}");
+        Server(Ada, "clan_promote", "{\"player_code\":\"" + me + "\"}");
+        ClanController.Instance.ClanGetMyMembers(m => { }, true);
+        Engine.RunSeconds(0.2f);
+        Assert.Equal(new[] { "Owls Leader CoLeader", "Sword Master Leader" }, ClanModel.Instance.myClan.clanMembers.Values.Select(m => m.playerName + " " + m.clanRole).OrderBy(x => x));
+    }
+
+    [Fact]
+    public void OthersMessagesCountAsNewInOrderUntilTheChatOpens()
+    {
+        Start(diamonds: ServerVarsModel.createClanCost);
+        CreateClan("Blades");
+        Join(Ada, "Ada", ClanModel.Instance.myClan.clanID);
+        Find<ClanChatPanel>().BigCloseButtonHandler();
+        Engine.Step();
+        Server(Ada, "clan_post_message", "{\"message\":\"one\"}");
+        Server(Ada, "clan_post_message", "{\"message\":\"two\"}");
+        Poll();
+        Assert.Equal(3, ClanModel.Instance.numberOfNewMessages);
+        Assert.Equal("3", HUD.Instance.clanMessagesNumber.text);
+        Assert.True(HUD.Instance.clanMessagesNumber.gameObject.activeSelf);
+        Click(HUD.Instance.clanButton);
+        Assert.Equal(0, ClanModel.Instance.numberOfNewMessages);
+        Assert.False(HUD.Instance.clanMessagesNumber.gameObject.activeSelf);
+        Assert.Equal(new[] { "Sword Master joined the clan.", "Ada joined the clan.", "Ada: one", "Ada: two" }, ChatLines());
+        Assert.Equal(1, Find<ClanChatPanel>().messageContainer.transform.Cast<Transform>().ToList()
+            .FindIndex(t => t.GetComponent<ClanMessageListItem>() == null));
+        Keyboard("mine");
+        Assert.Equal(0, ClanModel.Instance.numberOfNewMessages);
+        Assert.Equal(ClanModel.Instance.cachedClanMessages.Select(m => m.id).OrderBy(i => i), ClanModel.Instance.cachedClanMessages.Select(m => m.id));
+    }
+
+    [Fact]
+    public void JoiningNeedsTheStageRequirementAndThePasswordOfAPrivateClan()
+    {
+        Start();
+        string high = NewClan(Ada, "Peak", requirement: 10), secret = NewClan(Bo, "Vault", password: "key");
+        Click(HUD.Instance.clanButton);
+        Click(Find<ClanMainPanelScript>().clanSearchButton);
+        Assert.Equal(new[] { "Vault" }, Object.FindObjectsOfType<ClanSearchListItem>().Select(i => i.clanNameText.text));
+        Click(Find<ClanSearchPanel>().clanCodeButton);
+        Find<ClanFindPanel>().clanCodeInput.Text = high;
+        Click(Find<ClanFindPanel>().yesButton);
+        Assert.Equal("OK", Find<ClanInfoPanel>().joinButtonText.text);
+        Assert.False(JoinAsMe(high));
+        Assert.Equal("stage_requirement", Error(Server("low-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Lo", 9) + "}")));
+        Assert.False(JoinAsMe(secret, "nope"));
+        Assert.Null(ClanModel.Instance.myClan);
+        Assert.True(JoinAsMe(secret, "key"));
+        Assert.Equal("Vault", ClanModel.Instance.myClan.name);
     }
 }

@@ -31,7 +31,6 @@ public class EquipmentTests
         Vector3 at = Camera.main.WorldToScreenPoint(drop.touchableButton.transform.position);
         Engine.Tap(at.x, at.y);
         Engine.RunSeconds(2f);
-        Console.Error.WriteLine("DBG at " + at + " anim " + drop.lwfSprite.currentAnimation + " req " + string.Join(",", GameServer.Requests) + " hud? ");
         for (RewardScreenScript screen; (screen = UnityEngine.Object.FindObjectOfType<RewardScreenScript>()) != null; Engine.RunSeconds(2f))
             screen.darkScreen.SimulateClick();
         return count;
@@ -154,8 +153,9 @@ public class EquipmentTests
     public void AnEquippedItemTakesALookUnlockedInItsCategory()
     {
         string data = Start();
-        CollectAt(FirstDrop + DropEvery * 5);
-        var pair = Backpack.GroupBy(e => e.category).First(g => g.Select(e => e.equipmentID).Distinct().Count() > 1)
+        Func<IGrouping<EquipmentCategory, EquipmentInfo>, bool> twoKinds = g => g.Select(e => e.equipmentID).Distinct().Count() > 1;
+        for (int stage = FirstDrop; !Backpack.GroupBy(e => e.category).Any(twoKinds); stage += DropEvery) CollectAt(stage);
+        var pair = Backpack.GroupBy(e => e.category).First(twoKinds)
             .GroupBy(e => e.equipmentID).Select(g => g.First()).Take(2).ToArray();
         EquipmentSalvagePanel panel = Open(pair[0]);
         Click(panel.equipButton);

@@ -4,8 +4,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("engine")]
-public class OptionsTests
+public class OptionsTests : System.IDisposable
 {
+    // The language is a static of the game's: English again for the tests that follow.
+    public void Dispose() { LocalizationModel.Instance.SetLanguage(Language.English); }
+
     static T Panel<T>() where T : Object { return Object.FindObjectsOfType<T>().Single(); }
 
     static OptionsPanelScript OpenOptions()
@@ -36,6 +39,7 @@ public class OptionsTests
         OptionsPanelScript panel = OpenOptions();
         panel.soundButton.SimulateClick();
         panel.musicButton.SimulateClick();
+        Engine.Step();
         Assert.False(MusicPlaying());
         panel.musicButton.SimulateClick();
         panel.notificationsButton.SimulateClick();
@@ -54,30 +58,18 @@ public class OptionsTests
         Assert.True(MusicPlaying());
         PlayerModel.Instance.AddGold(1e15);
         Assert.Equal("3e15", HUD.Instance.coinText.text);
+        for (int i = 0; i < 3; i++) panel.musicButton.SimulateClick();
         Engine.Quit();
         Engine.Step();
 
         World.Start("PlayScene", data);
         OptionsController options = OptionsController.Instance;
-        Assert.Equal(new object[] { 0, 1, false, true, true }, new object[] { options.optionVolume, options.optionMusic, options.optionNotification, options.showScientific, options.roundUpgrades });
+        Assert.Equal(new object[] { 0, 0, false, true, true }, new object[] { options.optionVolume, options.optionMusic, options.optionNotification, options.showScientific, options.roundUpgrades });
         Assert.Equal(-80f, Mixer("SoundEffectsVolume"));
-        Assert.Equal(-20f, Mixer("MusicVolume"));
+        Assert.Equal(-80f, Mixer("MusicVolume"));
+        Assert.False(MusicPlaying());
         Assert.Equal("Sound: OFF", OpenOptions().soundButtonText.text);
         Assert.Equal(0, Engine.ExceptionCount);
-    }
-
-    [Fact]
-    public void SavedMusicOffStopsTheMusicThatStartedBeforeTheLoad()
-    {
-        string data = World.Start("PlayScene");
-        OptionsController.Instance.ChangeGameMusicVolume();
-        Engine.Quit();
-        Engine.Step();
-
-        World.Start("PlayScene", data);
-        Assert.Equal(0, OptionsController.Instance.optionMusic);
-        Assert.False(MusicPlaying());
-        Assert.Equal(-80f, Mixer("MusicVolume"));
     }
 
     [Fact]
@@ -133,7 +125,8 @@ public class OptionsTests
     {
         SupportDesk.Tickets.Clear();
         World.Start("PlayScene");
-        OpenOptions().supportButton.SimulateClick();
+        OptionsPanelScript options = OpenOptions();
+        options.supportButton.SimulateClick();
         Engine.Step();
         RequestSupportPanelScript panel = Panel<RequestSupportPanelScript>();
         panel.emailInputField.text = "player@example.com";
@@ -153,9 +146,9 @@ public class OptionsTests
         Assert.Empty(Object.FindObjectsOfType<RequestSupportPanelScript>());
         Assert.Single(GameServer.PlayerOf(Phone.AndroidId).Saves, s => s.Reason == "Zendesk");
 
-        OpenOptions().supportButton.SimulateClick();
+        options.supportButton.SimulateClick();
         Engine.Step();
-        panel = Object.FindObjectsOfType<RequestSupportPanelScript>().Last();
+        panel = Panel<RequestSupportPanelScript>();
         panel.emailInputField.text = "player@example.com";
         panel.commentInputField.text = "A purchase failed.";
         panel.submitButton.SimulateClick();
@@ -183,30 +176,42 @@ public class OptionsTests
     }
 
     [Fact]
-    public void RateTutorialAndAccountPanelsOpenFromTheOptions()
+    public void RateGameAsksAtStageFiftyUntilRatedAndTutorialAndAccountOpenFromTheOptions()
     {
         World.Start("PlayScene");
-        OptionsPanelScript options = OpenOptions();
-        options.rateButton.SimulateClick();
+        StageLogicController.Instance.ChangeStage(50);
         Engine.Step();
         Panel<RateGamePanelScript>().yesButton.SimulateClick();
         Engine.Step();
         Assert.True(PlayerModel.Instance.hasRatedGame);
         Assert.Contains(Engine.OpenedURLs, u => u.StartsWith("market://details?id="));
+        StageLogicController.Instance.ChangeStage(200);
+        Engine.Step();
+        Assert.Empty(Object.FindObjectsOfType<RateGamePanelScript>());
+
+        OptionsPanelScript options = OpenOptions();
+        options.rateButton.SimulateClick();
         options.tutorialButton.SimulateClick();
         options.accountButton.SimulateClick();
         Engine.Step();
+        Assert.Single(Object.FindObjectsOfType<RateGamePanelScript>());
         Assert.Equal("Tutorial", Panel<TutorialPanelScript>().title.text);
         Assert.Equal("Make an Account", Panel<PromptAccountPanelScript>().title.text);
     }
 
     [Fact]
-    public void BackgroundThemeFollowsTheStageAsTheBackgroundDocsSay()
+    public void AdvancingStagesChangesTheBackgroundAsTheBackgroundDocsSay()
     {
         World.Start("PlayScene");
-        BackgroundModel model = BackgroundModel.Instance;
-        BackgroundType[] themes = new[] { 1, 2, 5, 6, 8, 53 }.Select(stage => model.GetBackgroundThemeByLevel(stage)).ToArray();
-        Assert.Equal(new[] { BackgroundType.ArcaneFields, BackgroundType.BushidoValley, BackgroundType.FlamingCavern, BackgroundType.ArcaneFields, BackgroundType.BushidoValley, BackgroundType.BushidoValley }, themes);
-        Assert.Equal(1, model.GetTimesCycled());
+        var seen = new System.Collections.Generic.List<string>();
+        foreach (int stage in new[] { 2, 5, 6, 8, 53 })
+        {
+            StageLogicController.Instance.ChangeStage(stage);
+            Engine.Step();
+            seen.Add(Panel<BackgroundScript>().name);
+        }
+        Assert.Equal(new[] { "BushidoValley", "FlamingCavern", "ArcaneFields", "BushidoValley", "BushidoValley" }, seen.Select(n => n.Replace("BGPrefab(Clone)", "")));
+        Assert.Equal(1, BackgroundModel.Instance.GetTimesCycled());
+        Assert.Equal(0, Engine.ExceptionCount);
     }
 }

@@ -1,3 +1,4 @@
+// The sword master (level-ups, improvements), the player panel (name, avatar), the stats panel and diamond spending, through the game's own code.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -83,13 +84,14 @@ public class PlayerTests
     public void StatsPanelShowsTheFiguresOfTheGame()
     {
         World.Start("PlayScene");
-        AchievementModel.Instance.AddProgress(AchievementType.TapCount, 42);
+        for (int i = 0; i < 5; i++) { Engine.Tap(540, 1200); Engine.Step(4); }
         HelperTabScript.Instance.statsButton.SimulateClick();
         Engine.Step(2);
         var rows = Panel<StatsPanelScript>().GetComponentsInChildren<StatsListItemScript>();
         System.Func<string, string> row = title => rows.First(r => r.titleText.text == title).valueText.text;
-        Assert.Equal("42", row("Taps:"));
-        Assert.Equal("0%", row("Critical Tap Chance:"));
+        Assert.Equal("5", row("Taps:"));
+        Assert.Equal("1", row("Highest Stage:"));
+        Assert.Equal("0", row("Total Hero Levels:"));
         Assert.Equal("N/A", row("Time Since Last Prestige:"));
         Assert.Equal(0, Engine.ExceptionCount);
     }

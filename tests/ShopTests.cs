@@ -1,6 +1,5 @@
 // The shop (HUD's shop button, items and chests bought with diamonds), the bank (diamond packs from the store) and
 // the funding panel, through the game's own code against the server and store stand-ins.
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -48,7 +47,7 @@ public class ShopTests
         Assert.Equal(new[] { 100, 300, 800, 150, 100, 300 }, ShopModel.Instance.shopItemInfoList.Select(i => i.cost));
 
         Click("shopItem4/itemBuyButton");
-        Assert.Equal("+500 RELICS", Panel<ShopItemInfoPanelScript>().statsText.text);
+        Assert.Equal("+500 Relics", Panel<ShopItemInfoPanelScript>().statsText.text);
         Panel<ShopItemInfoPanelScript>().yesButton.SimulateClick();
         Engine.RunSeconds(2f);
         Assert.Null(Panel<ShopItemInfoPanelScript>());
@@ -112,8 +111,10 @@ public class ShopTests
         HUD.Instance.optionsButton.SimulateClick();
         Engine.Step();
         Click("bankButton");
+        int asked = FakeStore.Requests.Count;
         Click("buyButton");
         Engine.RunSeconds(5f);
+        Assert.Equal(asked + 1, FakeStore.Requests.Count);
         Assert.Equal(IAPModel.GetIAPIdentifier(IAPItem.diamonds1), FakeStore.Requests.Last());
         Assert.Equal(0, PlayerModel.Instance.Diamonds);
         Assert.DoesNotContain("verify_receipt_android", GameServer.Requests);

@@ -56,7 +56,7 @@ public static partial class GameServer
     static void TakeMemberInfo(JsonElement body, Player p)
     {
         if (!body.TryGetProperty("member", out var m) || m.ValueKind != JsonValueKind.Object) throw new Fail("invalid_request", "member missing");
-        p.DisplayName = Str(m, "name"); p.CurrentAvatar = Str(m, "current_avatar"); p.PetId = Str(m, "highest_pet_id");
+        p.DisplayName = Str(m, "name"); p.CurrentAvatar = Str(m, "current_avatar"); p.PetId = Str(m, "highest_pet_id") == "" ? "Invalid" : Str(m, "highest_pet_id");
         p.Stage = ClanInt(m, "stage"); p.MaxStage = ClanInt(m, "max_stage");
         p.WornLooks = m.TryGetProperty("equipment", out var e) ? e.Clone() : (JsonElement?)null;
     }

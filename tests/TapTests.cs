@@ -1,0 +1,124 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class TapTests
+{
+    static MonsterModel Monster { get { return MonsterModel.Instance; } }
+    static StageLogicController Stages { get { return StageLogicController.Instance; } }
+    static PlayerModel Player { get { return PlayerModel.Instance; } }
+
+    // A tap on the monster, spaced as the tap limiter allows.
+    static void Tap() { Engine.Tap(540, 1200); Engine.Step(4); }
+
+    // Every tap kills: the stage's monsters, one after the other, until its boss comes.
+    static void KillToTheBoss()
+    {
+        BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1000, "test");
+        while (!Monster.isBoss) { Tap(); Engine.RunSeconds(0.5f); }
+    }
+
+    [Fact]
+    public void TapsKillTheMonstersForGoldAndMoveThroughTheStage()
+    {
+        World.Start("PlayScene");
+        double hp = Monster.GetMonsterCurrentHP();
+        Tap();
+        Assert.Equal(hp - Player.currentDamage, Monster.GetMonsterCurrentHP(), 6);
+        Assert.Equal("0/10", Stages.progressText.text);
+
+        KillToTheBoss();
+        Assert.Equal(1, Stages.currentStage);
+        Tap();
+        Engine.RunSeconds(3f);
+        Assert.Equal(2, Stages.currentStage);
+        Assert.Equal("Stage 2", Stages.stageText.text);
+        Assert.Equal(11, AchievementModel.Instance.GetAchievmentInfo(AchievementType.MonsterKill).progress);
+        Assert.True(Player.gold > 1);
+        Assert.Equal(GHTool.ShowDoubleInShortString(Math.Floor(Player.gold)), HUD.Instance.coinText.text);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void WaitingAndTappingTheHudDealNoDamage()
+    {
+        World.Start("PlayScene");
+        double hp = Monster.GetMonsterCurrentHP();
+        Engine.RunSeconds(5f);
+        Engine.Tap(540, 200);
+        Engine.Step(4);
+        Assert.Equal(hp, Monster.GetMonsterCurrentHP());
+        Assert.Equal(0, AchievementModel.Instance.GetAchievmentInfo(AchievementType.TapCount).progress);
+    }
+
+    [Fact]
+    public void CriticalTapsComeAtTheCritChanceAndDealBetweenTheMultipliers()
+    {
+        World.Start("PlayScene");
+        Assert.Equal(ServerVarsModel.playerCritChance, Player.critChance, 6);
+        for (int i = 0; i < 100; i++)
+        {
+            double damage = Player.GetCriticalDamage();
+            Assert.InRange(damage, Player.currentDamage * ServerVarsModel.playerCritMinMult, Player.currentDamage * ServerVarsModel.playerCritMaxMult);
+        }
+        BonusModel.Instance.ModifyBonus(BonusType.CritChance, 5, "test");
+        Assert.Equal(ServerVarsModel.maxCritChance, Player.critChance, 6);
+        for (int i = 0; i < 20; i++) Tap();
+        Assert.InRange(AchievementModel.Instance.GetAchievmentInfo(AchievementType.CriticalCount).progress, 4, 16);
+    }
+
+    [Fact]
+    public void ABossThatOutlivesItsTimerSendsTheStageBackToItsFirstMonster()
+    {
+        World.Start("PlayScene");
+        BonusModel.Instance.ModifyBonus(BonusType.BossTimer, 10, "longer boss");
+        KillToTheBoss();
+        BonusModel.Instance.RemoveBonus("test");
+        Engine.RunSeconds(StageLogic.BOSS_TIME + 9);
+        Assert.True(Monster.isBoss);
+        Engine.RunSeconds(2f);
+        Assert.False(Monster.isBoss);
+        Assert.Equal(1, Stages.currentStage);
+        Assert.Equal("0/10", Stages.progressText.text);
+        Assert.Contains(Engine.AllObjects, g => g.name == "BossBattleFailedPanel(Clone)");
+    }
+
+    [Fact]
+    public void GoldGrowsWithTheStageAndAKillPaysTheMonstersGold()
+    {
+        World.Start("PlayScene");
+        Assert.True(Monster.GetMonsterHP(2) > Monster.GetMonsterHP(1) && Monster.GetMonsterGold(2) > Monster.GetMonsterGold(1));
+        Assert.Equal(Monster.GetMonsterHP(1) * ServerVarsModel.themeMultiplierSequence[0], Monster.GetBossHP(1), 6);
+        Assert.Equal(Monster.GetMonsterGold(3) * (ServerVarsModel.bossGoldMultiplier + 2 * ServerVarsModel.bossGoldMultiplierSlope), Monster.GetBossGold(3), 6);
+        double gold = Monster.GetMonsterGold(1);
+        BonusModel.Instance.ModifyBonus(BonusType.GoldAll, 2, "more gold");
+        Assert.Equal(2 * gold, Monster.GetMonsterGold(1), 6);
+
+        BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1000, "test");
+        double drop = Monster.GetMonsterCurrentGold();
+        Tap();
+        Engine.RunSeconds(3f);
+        Assert.Equal(drop, Player.gold, 6);
+    }
+
+    [Fact]
+    public void CoinsInFlightLandAtQuitAndTimeAwayPaysOnlyWhatTheHeroesEarn()
+    {
+        string data = World.Start("PlayScene");
+        BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1000, "test");
+        double drop = Monster.GetMonsterCurrentGold();
+        Tap();
+        Engine.Quit();
+        Engine.Step();
+
+        World.Start("PlayScene", data);
+        Assert.Equal(drop, Player.gold, 6);
+        GHTime.Instance.InactiveElapsedTime(3600);
+        Assert.Equal(0.0, (double)InactiveGameplayModel.Instance.CalculateStageAdvance(3600)["goldAccumulated"]);
+        Assert.False(HUD.Instance.inactiveGoldButton.GetComponent<UILocationInfo>().isIn);
+        HUD.Instance.inactiveGoldButton.SimulateClick();
+        Engine.RunSeconds(2f);
+        Assert.Equal(drop, Player.gold, 6);
+    }
+}
