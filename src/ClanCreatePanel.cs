@@ -5,7 +5,8 @@ using TMPro;
 /// Creates a clan with a name, description, icon, privacy (a private clan has a password) and a
 /// stage requirement, for ServerVarsModel.createClanCost diamonds, spent once the server has made
 /// it; the player then goes to its chat. With isSetting the leader edits the player's own clan in
-/// the same form, at no cost. The yes button sends the form; a clan needs a name.
+/// the same form, at no cost; an empty password keeps a private clan's password. The yes button
+/// sends the form; a clan needs a name.
 /// </summary>
 public class ClanCreatePanel : PanelScript
 {
@@ -91,7 +92,7 @@ public class ClanCreatePanel : PanelScript
 		{
 			Singleton<PanelModel>.instance.CreateAlertPanel("ERROR_HEADER", "CLAN_NAME_EMPTY");
 		}
-		else if (isPrivateClan && password.Trim().Length == 0)
+		else if (isPrivateClan && password.Trim().Length == 0 && !(isSetting && Singleton<ClanModel>.instance.myClan.isPrivateClan))
 		{
 			Singleton<PanelModel>.instance.CreateAlertPanel("ERROR_HEADER", "CLAN_PASSWORD_EMPTY");
 		}

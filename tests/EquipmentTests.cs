@@ -10,13 +10,7 @@ public class EquipmentTests
 {
     const int FirstDrop = 56, DropEvery = 20;   // the ServerVarsInfo doc's equipment stages
 
-    // The play scene with the server's clock on the phone's (GHTime refuses a server time days off it).
-    static string Start(string data = null)
-    {
-        data = World.Start("PlayScene", data, 2f);
-        GameServer.AdvanceTime(DateTime.UtcNow - GameServer.Now);
-        return data;
-    }
+    static string Start(string data = null) { return World.Start("PlayScene", data, 2f); }
 
     static EquipmentModel Model { get { return EquipmentModel.Instance; } }
     static List<EquipmentInfo> Backpack { get { return Model.GetBackpackEquipment(); } }

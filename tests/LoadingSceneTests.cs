@@ -25,7 +25,7 @@ public class LoadingSceneTests
         ServerAPI.ServerTime(r => answer = r);
         Engine.Step(5);
         Assert.True(answer.IsSuccess);
-        Assert.StartsWith("2026-01-03", answer.GetString("server_time", ""));
+        Assert.Equal(GameServer.StartDate.AddDays(2).Date, System.DateTime.Parse(answer.GetString("server_time", "")).ToUniversalTime().Date);
     }
 
     [Fact]

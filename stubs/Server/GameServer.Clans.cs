@@ -96,7 +96,9 @@ public static partial class GameServer
         string name = Str(body, "name").Trim();
         if (name == "") throw new Fail("invalid_name", "A clan needs a name");
         clan.Name = name; clan.Description = Str(body, "description"); clan.Icon = Str(body, "clan_icon");
-        clan.Private = Bool(body, "private"); clan.Password = Str(body, "password"); clan.StageRequirement = ClanInt(body, "stage_requirement");
+        string password = Str(body, "password");
+        if (password != "" || !clan.Private) clan.Password = password; // empty: a private clan keeps its password
+        clan.Private = Bool(body, "private"); clan.StageRequirement = ClanInt(body, "stage_requirement");
     }
 
     static object ClanCreate(JsonElement body, Player player)

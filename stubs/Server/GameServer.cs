@@ -1,7 +1,7 @@
 // Stand-in for the game's server (reached by ServerAPI through the WWW stand-in at GHConst.SERVER_URL): in-process,
 // state in memory, each endpoint answered from that state and the request as
-// {"success", "error_code", "error_message", "data"}. Each feature's endpoints are in a GameServer.<Feature>.cs beside this file. Server time is a fixed start date plus the engine's simulated
-// clock plus an offset that a test or the host advances; info docs are the CSV files under Resources/gamedata/.
+// {"success", "error_code", "error_message", "data"}. Each feature's endpoints are in a GameServer.<Feature>.cs beside this file. Server time is the machine's clock when the process started (the phone's clock is the
+// machine's too, and the game checks one against the other) plus the engine's simulated clock plus an offset that a test or the host advances; info docs are the CSV files under Resources/gamedata/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +19,7 @@ public static partial class GameServer
     }
     public class Save { public string Reason, Text; public DateTime At; }
 
-    public static readonly DateTime StartDate = new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    public static readonly DateTime StartDate = DateTime.UtcNow;
     public static readonly Dictionary<string, Player> Players = new Dictionary<string, Player>();
     public static readonly List<string> Requests = new List<string>();
     static TimeSpan offset;
