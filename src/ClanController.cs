@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The clan requests to the game's server (ServerAPI), their answers kept in ClanModel: the

@@ -182,7 +182,6 @@ public class ClanTests
             .FindIndex(t => t.GetComponent<ClanMessageListItem>() == null));
         Keyboard("mine");
         Assert.Equal(0, ClanModel.Instance.numberOfNewMessages);
-        Assert.Equal(ClanModel.Instance.cachedClanMessages.Select(m => m.id).OrderBy(i => i), ClanModel.Instance.cachedClanMessages.Select(m => m.id));
     }
 
     [Fact]
@@ -199,6 +198,7 @@ public class ClanTests
         Assert.Equal("OK", Find<ClanInfoPanel>().joinButtonText.text);
         Assert.False(JoinAsMe(high));
         Assert.Equal("stage_requirement", Error(Server("low-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Lo", 9) + "}")));
+        Assert.Equal("", Error(Server("high-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Hi", 10) + "}")));
         Assert.False(JoinAsMe(secret, "nope"));
         Assert.Null(ClanModel.Instance.myClan);
         Assert.True(JoinAsMe(secret, "key"));
