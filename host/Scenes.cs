@@ -24,7 +24,7 @@ public static class Scenes
         typeof(InactiveGameplayModel), typeof(NotificationModel), typeof(BackgroundModel), typeof(BackgroundController),
         typeof(GlobinController), typeof(QTEController), typeof(RewardAnimationController), typeof(PanelModel),
         typeof(TouchManager), typeof(TouchController), typeof(PlayerController), typeof(HUD), typeof(RelicsQueue),
-        typeof(EquipmentQueue), typeof(CoinsQueue), typeof(FadingTextQueue), typeof(TapPsQueue), typeof(StatsDisplayScript), typeof(MenuBar), typeof(PlayerTabScript),
+        typeof(EquipmentQueue), typeof(CoinsQueue), typeof(FadingTextQueue), typeof(TapPsQueue), typeof(StatsDisplayScript), typeof(MenuBar), typeof(PlayerTabScript), typeof(PrestigeListItem),
         typeof(HelperTabScript), typeof(LoadingController), typeof(GameController),
     };
 
@@ -55,6 +55,14 @@ public static class Scenes
         var panel = bar.AddComponent<BoxCollider>();
         panel.center = new Vector3(0f, -7.2f, 0f);
         panel.size = new Vector3(10.8f, 4.8f, 1f);
+        // The HUD's active skill buttons, one a skill, under its activeSkillButtonsGO.
+        Transform skillButtons = roots[Array.IndexOf(PlaySceneRoots, typeof(HUD))].GetComponent<HUD>().activeSkillButtonsGO.transform;
+        foreach (var skill in new[] { ActiveSkillID.BurstDamage, ActiveSkillID.TapBoost, ActiveSkillID.CritBoost, ActiveSkillID.HelperBoost, ActiveSkillID.HandOfMidas, ActiveSkillID.ShadowClone })
+        {
+            var button = new GameObject(skill.ToString());
+            button.transform.SetParent(skillButtons, false);
+            button.AddComponent<ActiveSkillButton>().activeSkillID = skill;
+        }
         Engine.WakeScene(roots);
     }
 }

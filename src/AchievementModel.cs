@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// Keeps the progress of every achievement type and tells listeners when one changes.
+/// Keeps the progress of every achievement type and tells listeners when one changes. Each type
+/// has goals (AchievementInfo doc); a goal reached is collected, one at a time in rising order,
+/// for a local diamond reward.
 /// </summary>
 public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGlobal>, ISavableGlobal
 {
@@ -78,11 +81,9 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
     public int GetCollectableCount()
     {
         int count = 0;
-        foreach (KeyValuePair<AchievementType, List<double>> pair in goals)
+        foreach (AchievementType type in goals.Keys)
         {
-            int collected;
-            collectedGoals.TryGetValue(pair.Key, out collected);
-            if (collected < pair.Value.Count && GetAchievmentInfo(pair.Key).progress >= pair.Value[collected])
+            if (IsCollectable(type))
             {
                 count++;
             }
@@ -92,7 +93,53 @@ public class AchievementModel : Singleton<AchievementModel>, ISavable<ISavableGl
 
     public void CreateAchievementPanel()
     {
-        throw new NotImplementedException();
+        GameObject panel = Singleton<PanelModel>.instance.CreatePanel(Resources.Load("Prefabs/AchievementPanelPrefab") as GameObject, Vector2.zero, "ACHIEVEMENTS");
+        panel.GetComponent<AchievementPanelScript>().Init(new List<AchievementType>(goals.Keys));
+    }
+
+    /// <summary>
+    /// The next goal to collect, or -1 when every goal of the type is collected.
+    /// </summary>
+    public double GetNextGoal(AchievementType type)
+    {
+        List<double> typeGoals;
+        int collected = GetCollectedCount(type);
+        return goals.TryGetValue(type, out typeGoals) && collected < typeGoals.Count ? typeGoals[collected] : -1;
+    }
+
+    /// <summary>
+    /// Diamonds for the next goal: localDiamondRewardBase, and localDiamondRewardInc more for each
+    /// goal of the type collected before.
+    /// </summary>
+    public int GetNextReward(AchievementType type)
+    {
+        return ServerVarsModel.localDiamondRewardBase + ServerVarsModel.localDiamondRewardInc * GetCollectedCount(type);
+    }
+
+    public bool IsCollectable(AchievementType type)
+    {
+        double goal = GetNextGoal(type);
+        return goal >= 0 && GetAchievmentInfo(type).progress >= goal;
+    }
+
+    /// <summary>
+    /// Collects the next goal of the type when it is reached: its diamonds are given.
+    /// </summary>
+    public void Collect(AchievementType type)
+    {
+        if (!IsCollectable(type))
+            return;
+        int reward = GetNextReward(type);
+        collectedGoals[type] = GetCollectedCount(type) + 1;
+        Singleton<PlayerModel>.instance.AddDiamondsWithAnimation(reward, DiamondTransactionType.Local);
+        ProgressUpdated(type);
+    }
+
+    private int GetCollectedCount(AchievementType type)
+    {
+        int collected;
+        collectedGoals.TryGetValue(type, out collected);
+        return collected;
     }
 
     private void ProgressUpdated(AchievementType type)

@@ -1,7 +1,9 @@
+using System;
 using UnityEngine;
 
 /// <summary>
-/// Ads and the store page. No ad is ever shown here.
+/// Ads and the store page. Rewarded videos come from the phone's ad service; when it has no ad,
+/// the player is told so and gets nothing.
 /// </summary>
 public class AdsModel : Singleton<AdsModel>
 {
@@ -11,5 +13,19 @@ public class AdsModel : Singleton<AdsModel>
     public void ShowRateGamePage()
     {
         Application.OpenURL("market://details?id=" + GameModel.bundleIdentifier);
+    }
+
+    /// <summary>
+    /// onWatched runs only once the whole video was watched.
+    /// </summary>
+    public void ShowRewardedVideo(string placement, Action onWatched)
+    {
+        VideoAds.ShowRewardedVideo(placement, (bool watched) =>
+        {
+            if (watched)
+                onWatched();
+            else
+                Singleton<NotificationModel>.instance.ShowNotification(LocalizationModel.GetLocalizedString("VIDEO_NOT_AVAILABLE"), 5f);
+        });
     }
 }

@@ -2,7 +2,7 @@
 
 public enum AchievementType { BossKill, Chesterson, CollectGold, CollectRelics, CriticalCount, EquipmentCollected, FairyCount, MonsterKill, ParticipatedTournament, PrestigeCount, ReachStage, TapCount, UnlockHeroes }
 public enum ActiveSkillID { None, BurstDamage, CritBoost, HandOfMidas, HelperBoost, SeventhSkill, ShadowClone, TapBoost }
-public enum ArtifactID { }
+public enum ArtifactID { Crown, Amulet, Sword }
 public enum AudioGroupEnum { DungeonMusic, DungeonSoundEffects, Music, SoundEffects, Special }
 public enum AvatarID { None, Avatar1, Avatar2, Avatar3, Avatar4, Avatar5, Avatar6 }
 public enum BackgroundType { None, ArcaneFields, BushidoValley, EnchantedForest, FalloutLand, FlamingCavern, MechFactory }
@@ -12,21 +12,21 @@ public enum ClanIconID { None, ClanIcon1, ClanIcon2, ClanIcon3 }
 public enum ClanMessageType { Message, SystemMessage, Join, Leave, Kick, Promote, Demote, LevelUp, MakeItRain }
 public enum ClanRole { Initiate, Member, Elder, CoLeader, Leader }
 public enum DailyRewardPrizeType { DIAMONDS, EGG, EQUIPMENT, HELPER_WEAPON, MONSTER_GOLD, PERK, SKILL_POINT }
-public enum DamageType { ActiveSkillFireGolem, ActiveSkillHeavenlyStrike, ActiveSkillShadowClone, Helper, Tap, TapCrit }
+public enum DamageType { ActiveSkillFireGolem, ActiveSkillHeavenlyStrike, ActiveSkillShadowClone, Helper, Pet, Tap, TapCrit }
 public enum DeviceType { android, ios, iOS }
 public enum DiamondSourceType { DailyReward, IAP, SellEquipment, Tournament }
-public enum DiamondTransactionType { Server }
+public enum DiamondTransactionType { Server, Local }
 public enum DroppedItemType { diamond, equipment, gold, relic }
 public enum DungeonMonsterAnimations { Idle, Hit1, Hit2, Hit3, Death }
 public enum EquipmentAction { Add, Equip, Feed, Hide, Init, Lock }
 public enum EquipmentCategory { Weapon, Hat, Suit, Aura, Slash, None }
 public enum EquipmentDropAnimations { Rise, Fall, Idle }
 public enum EquipmentID { None, AuraDefault, HatDefault, SlashDefault, SuitDefault, WeaponDefault, WeaponBroadsword, WeaponFlameBlade, HatIronHelm, HatCrown, SuitLeather, SuitDragonMail, AuraSpark, AuraHalo, SlashArc, SlashStorm }
-public enum FairyAnimations { }
+public enum FairyAnimations { Fly }
 public enum FairyReward { None, ActiveSkillBurstDamage, ActiveSkillCritBoost, ActiveSkillHandMidas, ActiveSkillHelperBoost, ActiveSkillShadowClone, ActiveSkillTapBoost, DropCoins, FatFairyPerkClanMakeItRain, FatFairyPerkDoom, FatFairyPerkDoubleDamage, FatFairyPerkMakeItRain, FatFairyPerkPowerOfSwipe, MakeItRainFairy, VideoAdsCoins, VideoAdsDiamonds, VideoAdsManaRefill }
 public enum GHFont { KoreanAdobeGothic, OpenSans, RoWArialBlack, Yuanti }
 public enum GHtk2dFont { Battle, BigBoss, MiniBoss, RedOutline, StageBlue, StageGreen, StagePurple, StageRed, TitanOrange, TitanRed, TitanWhite }
-public enum GlobinAnimations { }
+public enum GlobinAnimations { Hover }
 public enum GlobinState { Hovering, Dead }
 public enum HelperID { None, H01, H02, H03 }
 public enum IAPItem { diamonds1, diamonds2, diamonds3, diamonds4, diamonds5, diamonds6, special1, special2 }
@@ -37,11 +37,11 @@ public enum MusicEnum { ClanDungeonMusic, MainMusic }
 public enum PayerStatus { Cheap, Payer, Whale }
 public enum PerkID { None, ClanMakeItRain, Doom, DoubleDamage, MakeItRain, ManaPotion, PowerOfSwipe }
 public enum PetAnimations { Idle }
-public enum PetID { Invalid = -1, None }
+public enum PetID { Invalid = -1, None, Dragon, Wolf, Owl }
 public enum PlatformPosition { TopLeft, TopRight, MiddleTopRight, MiddleBottomRight, BottomLeft, BottomRight, All, None }
-public enum PlayerAnimations { idle, attack_1, attack_2, attack_3, critical_attack, idle_stand, idle_stand_loop, idle_rest_1, idle_rest_2 }
+public enum PlayerAnimations { idle, attack_1, attack_2, attack_3, critical_attack, idle_stand, idle_stand_loop, idle_rest_1, idle_rest_2, prestige, heavenly_strike, heavenly_strike_up, start_shadow, end_shadow, golem_player_attack }
 public enum PurchaseType { Bank, BearShop, ClanDungeonRetry, Unknown }
-public enum QTEType { Fairy }
+public enum QTEType { Fairy, Globin }
 public enum ResourceType { Diamond }
 public enum RewardAnimationType { Diamond, Equipment, Gold, HelperWeapon, ManaPotion, Perk, Pet, Relic, SkillPoint }
 public enum ShadowHeroAnimations { EnterRise, EnterFall, EnterLand, AttackLoop, ExitStart, ExitRise }

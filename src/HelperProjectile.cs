@@ -19,9 +19,22 @@ public class HelperProjectile : MonoBehaviour
     [HideInInspector] public bool hasCollided;
     [HideInInspector] public Queue<HelperProjectile> projectileQueue;
 
+    /// <summary>
+    /// Sends the shot off with its damage; it goes back to requeueTo after its hit.
+    /// </summary>
     public virtual void DoAttack(double damage, Queue<HelperProjectile> requeueTo)
     {
-        throw new NotImplementedException();
+        this.damage = damage;
+        destroyTimer = 0;
+        projectileQueue = requeueTo;
+        hasCollided = false;
+        gameObject.SetActive(true);
+        if (creationPS != null)
+            creationPS.Play();
+        if (projectileSprite != null)
+            projectileSprite.gameObject.SetActive(true);
+        if (explosionPS != null)
+            explosionPS.gameObject.SetActive(false);
     }
 
     protected virtual void OnTriggerEnter(Collider hitCollider)

@@ -17,11 +17,12 @@ public class PerkModel : Singleton<PerkModel>, ISavable<ISavableGlobal>, ISavabl
     }
 
     /// <summary>
-    /// The gold a make-it-rain perk drops.
+    /// The gold a make-it-rain perk drops: the gold of makeItRainChestersonCount chestersons of
+    /// the current stage.
     /// </summary>
     public double GetTotalMakeItRainAmount()
     {
-        throw new NotImplementedException();
+        return Singleton<MonsterModel>.instance.GetChestersonGold() * ServerVarsModel.makeItRainChestersonCount;
     }
 
     public void SaveToSaveDict(SaveDict<ISavableGlobal> saveDict)

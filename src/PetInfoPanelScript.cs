@@ -1,5 +1,5 @@
 /// <summary>
-/// Info panel for one pet. It shows the pet's name; its level and bonus belong to the pets job.
+/// Info panel for one pet: its name, its level, and its damage and bonus at that level.
 /// </summary>
 public class PetInfoPanelScript : PanelScript
 {
@@ -9,5 +9,10 @@ public class PetInfoPanelScript : PanelScript
 	{
 		petID = ID;
 		SetTitle("PET_NAME_" + petID);
+		PetInfo info = Singleton<PetModel>.instance.GetPetInfo(petID);
+		BonusModel bonusModel = Singleton<BonusModel>.instance;
+		SetDescription(GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("LEVEL_SHORT"), "{0}", info.level.ToString())
+			+ "\n" + bonusModel.GetBonusDisplayString(info.GetActiveDamage(info.level), BonusType.PetDamage)
+			+ "\n" + bonusModel.GetBonusDisplayString(info.GetActiveBonus(info.level), info.bonusType));
 	}
 }

@@ -25,7 +25,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     public double gold { get; private set; }
     public int Diamonds { get; private set; }
     public double relics { get; private set; }
-    private int skillPoints;
+    public int skillPoints { get; private set; }
     private int maxStageReached;
 
     public int level { get; private set; }
@@ -41,6 +41,9 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     public float currentMana { get; private set; }
     public float currentManaCap { get; private set; }
     public float currentManaRegen { get; private set; }
+    // The free mana potion: whether one is waiting, and when the last one was taken.
+    private bool manaPotionAvailable;
+    private DateTime lastManaPotionTime;
 
     // Cost, tap damage gain and level count of the next purchase, following the upgrade amount
     // option (and, for Max, the gold held).
@@ -88,7 +91,10 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         }
         Singleton<GameController>.instance.GameLoadedDelegate += RefreshTapDamage;
         Singleton<BonusModel>.instance.bonusUpdatedDelegate += BonusUpdatedHandler;
+        Singleton<GameController>.instance.GameLoadedDelegate += RefreshMana;
+        Singleton<GameController>.instance.GameResumeDelegate += RegenerateManaAway;
         Singleton<HelperModel>.instance.AllHelperDPSChangedDelegate += AllHelperDPSChangedHandler;
+        Singleton<PrestigeModel>.instance.prestigeDelegate += PrestigeHandler;
     }
 
     #region Resources
@@ -152,11 +158,14 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
     /// <summary>
     /// The counter shows the relics not still flying to it, so it counts up as they land
-    /// (RelicsQueue calls this with 0 for each landing).
+    /// (RelicsQueue calls this with 0 for each landing). Relics earned count for the CollectRelics
+    /// achievement.
     /// </summary>
     public void AddRelics(double amount)
     {
         relics += amount;
+        if (amount > 0)
+            Singleton<AchievementModel>.instance.AddProgress(AchievementType.CollectRelics, amount);
         if (RelicChangedDelegate != null)
             RelicChangedDelegate(relics - RelicsQueue.amountFlying);
     }
@@ -219,9 +228,96 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
             ManaChangedDelegate(currentMana);
     }
 
+    /// <summary>
+    /// Taking the free mana potion fills the mana to the cap and starts the wait for the next one.
+    /// </summary>
     public void CollectManaPotionLocal()
     {
-        throw new NotImplementedException();
+        if (!manaPotionAvailable)
+            return;
+        manaPotionAvailable = false;
+        lastManaPotionTime = GHTime.currentTimeUTC;
+        AddMana(currentManaCap);
+    }
+
+    /// <summary>
+    /// Mana regenerates at currentManaRegen a second up to the cap. With canGetFreeManaPotion, a
+    /// free mana potion comes manaPotionTime seconds (server clock) after the last one was taken,
+    /// the first at once.
+    /// </summary>
+    void Update()
+    {
+        AddMana(currentManaRegen * Time.deltaTime);
+        if (!manaPotionAvailable && ServerVarsModel.canGetFreeManaPotion && GameController.isGameLoaded
+            && (GHTime.currentTimeUTC - lastManaPotionTime).TotalSeconds >= ServerVarsModel.manaPotionTime)
+        {
+            manaPotionAvailable = true;
+            if (ManaPotionAvailableDelegate != null)
+                ManaPotionAvailableDelegate();
+        }
+    }
+
+    /// <summary>
+    /// Adds mana, up to the cap.
+    /// </summary>
+    public void AddMana(float amount)
+    {
+        float mana = Mathf.Min(currentMana + amount, currentManaCap);
+        if (mana <= currentMana)
+            return;
+        currentMana = mana;
+        if (ManaChangedDelegate != null)
+            ManaChangedDelegate(currentMana);
+    }
+
+    /// <summary>
+    /// Takes the mana if there is that much; false and nothing taken if not.
+    /// </summary>
+    public bool SpendMana(float amount)
+    {
+        if (currentMana < amount)
+            return false;
+        currentMana -= amount;
+        if (ManaChangedDelegate != null)
+            ManaChangedDelegate(currentMana);
+        return true;
+    }
+
+    /// <summary>
+    /// The cap is manaCapInitial, plus manaCapPerSkill for each active skill level learnt, plus the
+    /// ManaPoolCap bonus; the regeneration is manaRegenBaseInMinutes plus the ManaRegen bonus a
+    /// minute, kept a second. A lowered cap cuts the mana to it (a cap rising at load does not).
+    /// </summary>
+    public void RefreshMana()
+    {
+        BonusModel bonusModel = Singleton<BonusModel>.instance;
+        float cap = (float)(ServerVarsModel.manaCapInitial + ServerVarsModel.manaCapPerSkill * Singleton<ActiveSkillModel>.instance.GetTotalSkillLevels() + bonusModel.GetBonus(BonusType.ManaPoolCap));
+        float regen = (float)((ServerVarsModel.manaRegenBaseInMinutes + bonusModel.GetBonus(BonusType.ManaRegen)) / 60);
+        if (regen != currentManaRegen)
+        {
+            currentManaRegen = regen;
+            if (ManaRegenChangedDelegate != null)
+                ManaRegenChangedDelegate(currentManaRegen);
+        }
+        if (cap == currentManaCap)
+            return;
+        bool cut = cap < currentManaCap && currentMana > cap;
+        currentManaCap = cap;
+        if (ManaCapChangedDelegate != null)
+            ManaCapChangedDelegate(currentManaCap);
+        if (cut)
+        {
+            currentMana = cap;
+            if (ManaChangedDelegate != null)
+                ManaChangedDelegate(currentMana);
+        }
+    }
+
+    // Mana regenerates while the game is away too.
+    private void RegenerateManaAway(float seconds)
+    {
+        RefreshMana();
+        AddMana(currentManaRegen * seconds);
     }
     #endregion
 
@@ -365,6 +461,25 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     {
         if (bonusType == BonusType.TapDamage || bonusType == BonusType.AllDamage || bonusType == BonusType.TapDamageFromHelpers)
             RefreshTapDamage();
+        else if (bonusType == BonusType.ManaPoolCap || bonusType == BonusType.ManaRegen)
+            RefreshMana();
+    }
+
+    /// <summary>
+    /// A prestige takes the gold and the levels: the gold and the heroes' DPS count as lost to
+    /// prestige, and the sword master starts again at level 1.
+    /// </summary>
+    private void PrestigeHandler()
+    {
+        goldLostToPrestige += gold;
+        dpsLostToPrestige += Singleton<HelperModel>.instance.GetAllHelperDPS();
+        gold = 0;
+        level = 1;
+        if (GoldChangedDelegate != null)
+            GoldChangedDelegate(gold);
+        if (LevelChangedDelegate != null)
+            LevelChangedDelegate(level);
+        RefreshTapDamage();
     }
 
     private void AllHelperDPSChangedHandler(HelperInfo helperInfo)
@@ -384,6 +499,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         saveDict.Add("totalTapDamage", totalTapDamage);
         saveDict.Add("level", level);
         saveDict.Add("currentMana", currentMana);
+        saveDict.Add("lastManaPotionTime", lastManaPotionTime);
         saveDict.Add("diamondReceivedServer", diamondReceivedServer);
         saveDict.Add("diamondReceivedFairy", diamondReceivedFairy);
         saveDict.Add("goldLostToPrestige", goldLostToPrestige);
@@ -404,6 +520,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
         // A new game starts at level 1.
         level = saveDict.GetValueOrDefault("level", 1);
         currentMana = saveDict.GetValueOrDefault("currentMana", 0f);
+        lastManaPotionTime = saveDict.GetValueOrDefault("lastManaPotionTime", DateTime.MinValue);
         diamondReceivedServer = saveDict.GetValueOrDefault("diamondReceivedServer", 0);
         diamondReceivedFairy = saveDict.GetValueOrDefault("diamondReceivedFairy", 0);
         goldLostToPrestige = saveDict.GetValueOrDefault("goldLostToPrestige", 0d);

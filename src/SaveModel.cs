@@ -26,6 +26,25 @@ public class SaveModel : Singleton<SaveModel>
 	private bool loaded;
 	private readonly Dictionary<Type, int> saveCounts = new Dictionary<Type, int>();
 
+	// Each time the clock is synced with the server, the server's values are synced too
+	// (ServerSave.Sync). A scene without the clock has no server to sync with.
+	private void Awake()
+	{
+		if (GHTime.Instance != null)
+			GHTime.Instance.ServerTimeSyncedDelegate += ServerTimeSyncedHandler;
+	}
+
+	private void OnDestroy()
+	{
+		if (GHTime.Instance != null)
+			GHTime.Instance.ServerTimeSyncedDelegate -= ServerTimeSyncedHandler;
+	}
+
+	private void ServerTimeSyncedHandler(DateTime serverTime)
+	{
+		ServerSave.Sync();
+	}
+
 	#region Files
 
 	private static string GetSaveFilePath(Type saveType)

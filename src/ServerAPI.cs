@@ -178,6 +178,16 @@ public static class ServerAPI
 		Request("shop_purchase", Args("item", itemID, "cost", diamondCost, "removable_equipment", removableEquipment), callback, sender);
 	}
 
+	/// <summary>
+	/// The server's values of what the IServerSave models keep, for their SyncToServer (see
+	/// ServerSave.Sync); answers data {"next_tournament": the start of the next tournament the
+	/// player can join}.
+	/// </summary>
+	public static void Sync(Action<ServerResponse> callback, object sender = null)
+	{
+		Request("sync", null, callback, sender);
+	}
+
 	public static void TournamentClaimRewards(List<int> removableEquipment, Action<ServerResponse> callback, object sender = null)
 	{
 		Request("tournament_claim_rewards", Args("removable_equipment", removableEquipment), callback, sender);

@@ -74,6 +74,7 @@ public static partial class GameServer
             { "max_stage", m.Player.MaxStage }, { "current_avatar", m.Player.CurrentAvatar }, { "highest_pet_id", m.Player.PetId },
             { "rank", clan.Members.IndexOf(m) + 1 }, { "clan_name", clan.Name }, { "clan_icon", clan.Icon } };
         if (m.Player.WornLooks != null) d["equipment"] = m.Player.WornLooks.Value;
+        foreach (var kv in DungeonMemberData(m.Player)) d[kv.Key] = kv.Value;
         return d;
     }
 

@@ -79,6 +79,17 @@ public static partial class GameServer
                 case "clan_promote": data = ClanPromote(body, player); break;
                 case "clan_demote": data = ClanDemote(body, player); break;
                 case "report_cheater": data = ReportCheater(body, player); break;
+                case "dungeon_contributions": data = DungeonContributions(player); break;
+                case "dungeon_contribute": data = DungeonContribute(body, player); break;
+                case "clan_share_perk": data = ClanSharePerk(body, player); break;
+                case "sync": data = Sync(player); break;
+                case "tournament_next": data = TournamentNext(player); break;
+                case "tournament_join": data = TournamentJoin(body, player); break;
+                case "tournament_save_score": data = TournamentSaveScore(body, player); break;
+                case "tournament_leaderboard": data = TournamentLeaderboard(player); break;
+                case "tournament_claim_rewards": data = TournamentClaimRewards(body, player); break;
+                case "fat_fairy_reward": data = FatFairyReward(player); break;
+                case "collect_daily_reward": data = CollectDailyReward(body, player); break;
                 default: throw new Fail("unknown_endpoint", "No endpoint " + endpoint);
             }
             reply["success"] = true; reply["error_code"] = ""; reply["error_message"] = ""; reply["data"] = data;

@@ -1,0 +1,130 @@
+// Tournaments: join from the HUD's tournament button, the score sent as the stages go by, the leaderboard among the
+// other entrants (players made through the server stand-in), the prizes of the final rank; through the game's own code.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class TournamentTests
+{
+    static TournamentModel Model { get { return TournamentModel.Instance; } }
+    static GameServer.Player Me { get { return GameServer.PlayerOf(Phone.AndroidId); } }
+    static T Panel<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+    // A game whose player has prestiged once, one minute into a tournament by the server's clock.
+    static void Start()
+    {
+        World.Start("PlayScene", seconds: 3f);
+        AchievementModel.Instance.AddProgress(AchievementType.PrestigeCount, 1);
+        AdvanceTo(GameServer.TournamentStart(GameServer.OpenTournament + 1).AddMinutes(1));
+    }
+
+    // The server's clock moves on; the game takes it (and the server's values) when it comes back to the foreground.
+    static void AdvanceTo(DateTime time)
+    {
+        GameServer.AdvanceTime(time - GameServer.Now);
+        Engine.SendPause(true);
+        Engine.Step();
+        Engine.SendPause(false);
+        Engine.RunSeconds(1f);
+    }
+
+    static void Click(tk2dUIItem item) { item.SimulateClick(); Engine.RunSeconds(2f); }
+    static void ClickTournamentButton() { Click(HUD.Instance.tournamentButton.GetComponent<TournamentButton>().button); }
+
+    // Joins through the join panel and the prestige warning.
+    static void Join()
+    {
+        ClickTournamentButton();
+        Click(Panel<TournamentJoinPanelScript>().yesButton);
+        Click(Panel<PrestigeWarningPanelScript>().yesButton);
+        Engine.RunSeconds(5f);
+    }
+
+    // Another player, in the bracket of the stage given, with the score given.
+    static void Entrant(string device, string name, int stage, int score)
+    {
+        GameServer.Call(device, "change_display_name", "{\"name\":\"" + name + "\"}");
+        Assert.Contains("\"success\":true", GameServer.Call(device, "tournament_join", "{\"stage\":" + stage + "}"));
+        GameServer.Call(device, "tournament_save_score", "{\"stage\":" + score + "}");
+    }
+
+    static void ReachStage(int stage)
+    {
+        BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1e6, "test");
+        while (StageLogicController.Instance.currentStage < stage) { Engine.Tap(540, 1200); Engine.Step(4); Engine.RunSeconds(0.3f); }
+    }
+
+    [Fact]
+    public void JoiningFromTheButtonShowsRulesAndPrizesPrestigesAndMakesTheTournamentActive()
+    {
+        Start();
+        Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
+        ClickTournamentButton();
+        var panel = Panel<TournamentJoinPanelScript>();
+        Assert.Equal(Model.GetTournamentRules(), panel.ruleText.text);
+        Assert.NotEqual("", panel.ruleText.text);
+        Assert.Equal("<sprite=\"textSprites\" index=0> 100 Diamonds", panel.rewardItem.prize1Text.text);
+        Assert.Equal("<sprite=\"textSprites\" index=7> 2 Rare equipment", panel.rewardItem.prize2Text.text);
+
+        int prestiges = PrestigeModel.Instance.GetPrestigeCount();
+        Click(panel.yesButton);
+        Click(Panel<PrestigeWarningPanelScript>().yesButton);
+        Engine.RunSeconds(5f);
+        Assert.Null(Panel<TournamentJoinPanelScript>());
+        Assert.Equal(prestiges + 1, PrestigeModel.Instance.GetPrestigeCount());
+        Assert.Equal(TournamentStatus.Active, Model.tournamentStatus);
+        Assert.Equal("tournamentActiveIcon", HUD.Instance.tournamentButton.GetComponent<TournamentButton>().buttonSprite.spriteName);
+        Assert.Equal(GameServer.OpenTournament, Me.Tournaments.Single().Number);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void TheScoreIsSentAndTheLeaderboardShowsThePlayerAmongTheEntrantsByScore()
+    {
+        Start();
+        Join();
+        Entrant("rival1", "Ada", 50, 30);
+        Entrant("rival2", "Bo", 50, 1);
+        Entrant("other", "Far", 2000, 90);
+        ReachStage(3);
+        Engine.SendPause(true);
+        Engine.Step();
+        Engine.SendPause(false);
+        Engine.RunSeconds(2f);
+        Assert.Equal(3, Me.Tournaments.Single().Score);
+
+        ClickTournamentButton();
+        var rows = Panel<TournamentLeaderboardPanelScript>().positionItems;
+        Assert.Equal(new[] { "Ada", "", "Bo" }, rows.Take(3).Select(r => r.nameText.text));
+        Assert.Equal(new[] { "30", "3", "1" }, rows.Take(3).Select(r => r.stageText.text));
+        Assert.Equal(new[] { "1", "2", "3" }, rows.Take(3).Select(r => r.rankText.text));
+        Assert.Equal(2, Model.GetCurrentRank());
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void AfterTheEndTheClaimGivesThePrizesOfTheRank()
+    {
+        Start();
+        Join();
+        Entrant("rival1", "Ada", 50, 30);
+        AdvanceTo(Model.currentTournament.endTime.AddMinutes(1));
+        Assert.Equal(TournamentStatus.Ended, Model.tournamentStatus);
+
+        ClickTournamentButton();
+        var panel = Panel<TournamentLeaderboardPanelScript>();
+        Assert.Equal("You finished at rank <#54B2E4>2</color>!", panel.endDescription.text);
+        Assert.Equal("<sprite=\"textSprites\" index=0> 50 Diamonds", panel.endRewardItem.prize1Text.text);
+        int diamonds = PlayerModel.Instance.Diamonds, granted = Me.DiamondsGranted, items = EquipmentModel.Instance.GetBackpackEquipment().Count;
+        Click(panel.yesButton);
+        Engine.RunSeconds(20f);
+        Assert.Null(Panel<TournamentLeaderboardPanelScript>());
+        Assert.Equal(diamonds + 50, PlayerModel.Instance.Diamonds);
+        Assert.Equal(granted + 50, Me.DiamondsGranted);
+        Assert.Equal(items + 1, EquipmentModel.Instance.GetBackpackEquipment().Count);
+        Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+}
