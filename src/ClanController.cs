@@ -280,6 +280,7 @@ public class ClanController : Singleton<ClanController>
     /// </summary>
     public void LoadClanMemberCustomization(ClanMember member, PlayerLWFSprite playerSprite, DungeonPlayerAnimationStateHandler stateHandler)
     {
+        stateHandler.sprite = playerSprite;
         foreach (KeyValuePair<EquipmentCategory, EquipmentID> look in member.equipment)
         {
             if (look.Key != EquipmentCategory.None)
@@ -406,6 +407,9 @@ public class ClanController : Singleton<ClanController>
         message.avatarID = data.GetValueOrDefault("current_avatar", AvatarID.Avatar1);
         message.timeStamp = data.GetValueOrDefault("time", GHTime.currentTimeUTC).ToString("s");
         message.isMe = message.memberPlayerId == Singleton<AccountModel>.instance.supportCode;
+        // A shared perk's message names the perk.
+        if (message.clanMessageType == ClanMessageType.MakeItRain)
+            message.perkID = GHTool.GetEnum<PerkID>(message.message);
         return message;
     }
 }

@@ -12,7 +12,7 @@ public enum ClanIconID { None, ClanIcon1, ClanIcon2, ClanIcon3 }
 public enum ClanMessageType { Message, SystemMessage, Join, Leave, Kick, Promote, Demote, LevelUp, MakeItRain }
 public enum ClanRole { Initiate, Member, Elder, CoLeader, Leader }
 public enum DailyRewardPrizeType { DIAMONDS, EGG, EQUIPMENT, HELPER_WEAPON, MONSTER_GOLD, PERK, SKILL_POINT }
-public enum DamageType { ActiveSkillFireGolem, ActiveSkillHeavenlyStrike, ActiveSkillShadowClone, Helper, Pet, Tap, TapCrit }
+public enum DamageType { ActiveSkillFireGolem, ActiveSkillHeavenlyStrike, ActiveSkillShadowClone, ClanShip, Helper, Pet, Tap, TapCrit }
 public enum DeviceType { android, ios, iOS }
 public enum DiamondSourceType { DailyReward, IAP, SellEquipment, Tournament }
 public enum DiamondTransactionType { Server, Local }
@@ -39,7 +39,7 @@ public enum PerkID { None, ClanMakeItRain, Doom, DoubleDamage, MakeItRain, ManaP
 public enum PetAnimations { Idle }
 public enum PetID { Invalid = -1, None, Dragon, Wolf, Owl }
 public enum PlatformPosition { TopLeft, TopRight, MiddleTopRight, MiddleBottomRight, BottomLeft, BottomRight, All, None }
-public enum PlayerAnimations { idle, attack_1, attack_2, attack_3, critical_attack, idle_stand, idle_stand_loop, idle_rest_1, idle_rest_2, prestige, heavenly_strike, heavenly_strike_up, start_shadow, end_shadow, golem_player_attack }
+public enum PlayerAnimations { idle, attack_1, attack_2, attack_3, critical_attack, idle_stand, idle_stand_loop, idle_rest_1, idle_rest_2, prestige, heavenly_strike, heavenly_strike_up, start_shadow, end_shadow, golem_player_attack, cheering }
 public enum PurchaseType { Bank, BearShop, ClanDungeonRetry, Unknown }
 public enum QTEType { Fairy, Globin }
 public enum ResourceType { Diamond }

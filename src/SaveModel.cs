@@ -26,8 +26,8 @@ public class SaveModel : Singleton<SaveModel>
 	private bool loaded;
 	private readonly Dictionary<Type, int> saveCounts = new Dictionary<Type, int>();
 
-	// Each time the clock is synced with the server, the server's values are synced too
-	// (ServerSave.Sync). A scene without the clock has no server to sync with.
+	// The server's values are synced on each save, and each time the clock is synced with the
+	// server, so that they are read against the server's time.
 	private void Awake()
 	{
 		if (GHTime.Instance != null)
@@ -105,7 +105,8 @@ public class SaveModel : Singleton<SaveModel>
 	}
 
 	/// <summary>
-	/// Writes the game's save and, with saveSystem, the system save.
+	/// Writes the game's save and, with saveSystem, the system save, then syncs the server's
+	/// values (ServerSave.Sync).
 	/// </summary>
 	public void Save(bool saveSystem = true)
 	{
@@ -114,6 +115,7 @@ public class SaveModel : Singleton<SaveModel>
 		Write<ISavableGlobal>();
 		if (saveSystem)
 			Write<ISavableSystem>();
+		ServerSave.Sync();
 	}
 
 	/// <summary>

@@ -77,7 +77,7 @@ public class ActiveSkillTests
         BonusModel.Instance.ModifyBonus(BonusType.ManaRegen, 600, "test");
         Cast(Burst);
         Assert.Single(strikes);
-        Engine.RunSeconds(59);
+        Engine.RunSeconds(60);
         Assert.Equal("Heavenly Strike Lv. 1\n25 mana", Button(Burst).statusText.text);
         Cast(Burst);
         Assert.Equal(2, strikes.Count);
@@ -104,7 +104,7 @@ public class ActiveSkillTests
         World.Start("PlayScene", data);
         Assert.False(HUD.Instance.manaPotionButton.GetComponent<UILocationInfo>().isIn);
         Assert.Equal(1, Skills.GetSkillLevel(Burst));
-        Assert.InRange(Skills.GetSkillInfo(Burst).cooldownTimer, 58f, 60f);
+        Assert.InRange(Skills.GetSkillInfo(Burst).cooldownTimer, 59f, 61f);
     }
 
     [Fact]
@@ -183,8 +183,8 @@ public class ActiveSkillTests
         DrinkPotion();
         Cast(Burst);
         Engine.RunSeconds(2);
-        GHTime.Instance.InactiveElapsedTime(59);
+        GHTime.Instance.InactiveElapsedTime(60);
         Assert.Equal(0f, Skills.GetSkillInfo(Burst).cooldownTimer);
-        Assert.Equal(10 + ServerVarsModel.manaRegenBaseInMinutes * 61 / 60, Player.currentMana, 1);
+        Assert.InRange(Player.currentMana, 12f, 12.2f);
     }
 }

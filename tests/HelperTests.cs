@@ -171,7 +171,7 @@ public class HelperTests
         Heroes.UpgradeHelper(HelperID.H02);
         Heroes.UpgradeHelper(HelperID.H02);
         // 50 gold scaled by dMGScaleDown, less helperInefficiency for one hero before it at level 20, x2 from level 10.
-        double perLevel = 50 * ServerVarsModel.dMGScaleDown * (1 - ServerVarsModel.helperInefficiency);
+        double perLevel = 50.0 * ServerVarsModel.dMGScaleDown * (1 - (double)ServerVarsModel.helperInefficiency);
         Assert.Equal(20 * perLevel * 2, h.currentDPS, 6);
 
         Heroes.AddHelperWeapon(HelperID.H02);

@@ -56,8 +56,9 @@ public class PetAchievementTests
         World.Start("PlayScene");
         PetInfo dragon = Pets.GetPetInfo(PetID.Dragon);   // PetInfo doc: base 5, then 0.5, 1 and 2 a level
         Assert.Equal(0, dragon.GetActiveDamage(0));
-        Assert.Equal(5 + 0.5 * 39, dragon.GetActiveDamage(ServerVarsModel.petDamageIncLevel1), 6);
-        Assert.Equal(5 + 0.5 * 39 + 1 * 40 + 2 * 1, dragon.GetActiveDamage(ServerVarsModel.petDamageIncLevel2 + 1), 6);
+        int level1 = ServerVarsModel.petDamageIncLevel1, level2 = ServerVarsModel.petDamageIncLevel2;
+        Assert.Equal(5 + 0.5 * (level1 - 1), dragon.GetActiveDamage(level1), 6);
+        Assert.Equal(5 + 0.5 * (level1 - 1) + 1 * (level2 - level1) + 2 * 1, dragon.GetActiveDamage(level2 + 1), 6);
         Assert.Equal(1.05 + 0.01 * 9, dragon.GetActiveBonus(10), 6);
 
         Pets.AddPetLevel(PetID.Wolf, 3);

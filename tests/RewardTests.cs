@@ -178,4 +178,40 @@ public class RewardTests
         Assert.Equal(2, DailyRewardModel.Instance.dailyRewardDayNumberLastCollected);
         Assert.Equal(0, Engine.ExceptionCount);
     }
+    static ServerResponse Collect()
+    {
+        ServerResponse answer = null;
+        ServerAPI.CollectDailyReward(r => answer = r);
+        Engine.RunSeconds(0.5f);
+        return answer;
+    }
+
+    [Fact]
+    public void DailyRewardDaysFollowDayAfterDayRoundTheirCycleAndStartAgainAfterAMissedDay()
+    {
+        World.Start("PlayScene");
+        Assert.Equal(1, Collect().GetServerResponse("rewards").GetValueOrDefault("monster_gold", 0));
+        Server.RewardLastCollected = GameServer.Now.AddDays(-1);
+        ServerResponse day2 = Collect();
+        Assert.Equal(2, day2.GetValueOrDefault("num_days", 0));
+        Assert.Equal(10, day2.GetServerResponse("rewards").GetValueOrDefault("diamonds", 0));
+        Server.RewardDays = 14;
+        Server.RewardLastCollected = GameServer.Now.AddDays(-1);
+        ServerResponse day15 = Collect();
+        Assert.Equal(15, day15.GetValueOrDefault("num_days", 0));
+        Assert.Equal(1, day15.GetServerResponse("rewards").GetValueOrDefault("monster_gold", 0));
+        Server.RewardLastCollected = GameServer.Now.AddDays(-2);
+        Assert.Equal(1, Collect().GetValueOrDefault("num_days", 0));
+
+        DailyRewardModel model = DailyRewardModel.Instance;
+        model.dailyRewardDayNumberLastCollected = 5;
+        model.dailyRewardDateLastCollected = GHTime.currentTimeUTC.AddDays(-1);
+        Assert.Equal(DailyRewardState.CAN_COLLECT_TODAY, model.GetCollected());
+        model.dailyRewardDateLastCollected = GHTime.currentTimeUTC.AddDays(-2);
+        Assert.Equal(DailyRewardState.MISSED_COLLECT_RESET, model.GetCollected());
+        PanelModel.Instance.CreateDailyRewardPanel();
+        Engine.RunSeconds(1f);
+        Assert.Equal(0, model.dailyRewardDayNumberLastCollected);
+        Assert.Equal("Day 1", Object.FindObjectOfType<DailyRewardPanelScript>().descriptionTitleDayNumber.text);
+    }
 }

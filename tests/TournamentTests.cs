@@ -119,7 +119,8 @@ public class TournamentTests
         Assert.Equal("<sprite=\"textSprites\" index=0> 50 Diamonds", panel.endRewardItem.prize1Text.text);
         int diamonds = PlayerModel.Instance.Diamonds, granted = Me.DiamondsGranted, items = EquipmentModel.Instance.GetBackpackEquipment().Count;
         Click(panel.yesButton);
-        Engine.RunSeconds(20f);
+        for (RewardScreenScript screen; (screen = Panel<RewardScreenScript>()) != null; Engine.RunSeconds(2f))
+            screen.darkScreen.SimulateClick();
         Assert.Null(Panel<TournamentLeaderboardPanelScript>());
         Assert.Equal(diamonds + 50, PlayerModel.Instance.Diamonds);
         Assert.Equal(granted + 50, Me.DiamondsGranted);
