@@ -175,6 +175,23 @@ public class ActiveSkillTests
     }
 
     [Fact]
+    public void TheWarCryMultipliesTheHeroesDpsWhileItRuns()
+    {
+        World.Start("PlayScene");
+        SwordMasterTo(25);
+        Player.AddGold(5000);
+        LevelUp(ActiveSkillID.HelperBoost);
+        LevelUp(ActiveSkillID.HelperBoost);
+        DrinkPotion();
+        HelperTabScript.Instance.GetHelperListItem(HelperID.H01).buyButton.SimulateClick();
+        double dps = HelperModel.Instance.GetAllHelperDPS();
+        Cast(ActiveSkillID.HelperBoost);
+        Assert.Equal(dps * Skills.GetSkillAmount(ActiveSkillID.HelperBoost, 2), HelperModel.Instance.GetAllHelperDPS(), 6);
+        Engine.RunSeconds(30);
+        Assert.Equal(dps, HelperModel.Instance.GetAllHelperDPS(), 6);
+    }
+
+    [Fact]
     public void TimeAwayRunsTheCooldownsAndRegeneratesMana()
     {
         World.Start("PlayScene");

@@ -86,7 +86,7 @@ public class TournamentTests
         Start();
         Join();
         Entrant("rival1", "Ada", 50, 30);
-        Entrant("rival2", "Bo", 50, 1);
+        Entrant("rival2", "Bo", 50, 3);
         Entrant("other", "Far", 2000, 90);
         ReachStage(3);
         Engine.SendPause(true);
@@ -97,10 +97,11 @@ public class TournamentTests
 
         ClickTournamentButton();
         var rows = Panel<TournamentLeaderboardPanelScript>().positionItems;
-        Assert.Equal(new[] { "Ada", "", "Bo" }, rows.Take(3).Select(r => r.nameText.text));
-        Assert.Equal(new[] { "30", "3", "1" }, rows.Take(3).Select(r => r.stageText.text));
-        Assert.Equal(new[] { "1", "2", "3" }, rows.Take(3).Select(r => r.rankText.text));
-        Assert.Equal(2, Model.GetCurrentRank());
+        // By score, the one who reached it first ahead on a tie; the entrant of another bracket is not there.
+        Assert.Equal(new[] { "Ada", "Bo", "", "" }, rows.Take(4).Select(r => r.nameText.text));
+        Assert.Equal(new[] { "30", "3", "3", "" }, rows.Take(4).Select(r => r.stageText.text));
+        Assert.Equal(new[] { "1", "2", "3", "" }, rows.Take(4).Select(r => r.rankText.text));
+        Assert.Equal(3, Model.GetCurrentRank());
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
@@ -127,5 +128,46 @@ public class TournamentTests
         Assert.Equal(items + 1, EquipmentModel.Instance.GetBackpackEquipment().Count);
         Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
         Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void TheStatusFollowsTheClock()
+    {
+        Start();
+        Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
+        Join();
+        DateTime end = Model.currentTournament.endTime;
+        ClickTournamentButton();
+        Click(Panel<TournamentLeaderboardPanelScript>().noButton);
+        Click(Panel<AlertPanelScript>().yesButton);
+        Assert.Equal(TournamentStatus.Retired, Model.tournamentStatus);
+        AdvanceTo(end.AddSeconds(-10));
+        Assert.Equal(TournamentStatus.Retired, Model.tournamentStatus);
+        AdvanceTo(end.AddSeconds(10));
+        Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
+        Join();
+        Assert.Equal(TournamentStatus.Active, Model.tournamentStatus);
+        AdvanceTo(Model.currentTournament.endTime.AddSeconds(10));
+        Assert.Equal(TournamentStatus.Ended, Model.tournamentStatus);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void TheBracketComesFromTheStageAndThePrizeFromTheRankInIt()
+    {
+        Start();
+        Assert.Equal(new[] { 1, 1, 2, 3, 1 }, new[] { 1, 100, 101, 3500, 3501 }.Select(Model.CalculateBucketIDFromStage));
+        PlayerModel.Instance.SetMaxStageReached(600);
+        Assert.Equal(3, Model.GetTournamentBracket());
+        Assert.Equal("<sprite=\"textSprites\" index=0> 500 Diamonds", Model.GetTournamentPrize(1).prizes[0]);
+        Assert.Equal("<sprite=\"textSprites\" index=0> 250 Diamonds", Model.GetTournamentPrize(10).prizes[0]);
+        Assert.Null(Model.GetTournamentPrize(51));
+
+        // The server ranks within the bracket and gives the prize of the rank once.
+        Entrant("far1", "Far", 2000, 90);
+        Entrant("far2", "Near", 3000, 40);
+        GameServer.AdvanceTime(GameServer.TournamentLength);
+        Assert.Contains("\"diamonds\":250", GameServer.Call("far2", "tournament_claim_rewards"));
+        Assert.Contains("\"error_code\":\"404\"", GameServer.Call("far2", "tournament_claim_rewards"));
     }
 }

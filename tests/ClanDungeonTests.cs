@@ -1,0 +1,148 @@
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+// The clan ship and the clan dungeon, in a clan made on the server stand-in (other members are other devices).
+[Collection("engine")]
+public class ClanDungeonTests
+{
+    static JsonElement Server(string device, string endpoint, string json = "{}")
+    {
+        JsonElement reply = JsonDocument.Parse(GameServer.Call(device, endpoint, json)).RootElement;
+        return reply.GetProperty("success").GetBoolean() ? reply.GetProperty("data") : reply;
+    }
+    static string Member(string name, int stage) { return "{\"name\":\"" + name + "\",\"max_stage\":" + stage + "}"; }
+
+    // The player joins the clan that the first mate leads; the others join it first. No mates: the player's own clan.
+    static void StartInClan(params (string device, string name, int stage)[] mates)
+    {
+        World.Start("PlayScene", seconds: 3f);
+        if (mates.Length == 0)
+        {
+            ClanController.Instance.ClanCreate(new Clan { name = "Solo" }, "", ok => { });
+            Engine.RunSeconds(0.5f);
+            return;
+        }
+        string code = Server(mates[0].device, "clan_create", "{\"name\":\"Wolves\",\"member\":" + Member(mates[0].name, mates[0].stage) + "}")
+            .GetProperty("clan").GetProperty("clan_code").GetString();
+        foreach (var m in mates.Skip(1)) Server(m.device, "clan_join", "{\"clan_code\":\"" + code + "\",\"member\":" + Member(m.name, m.stage) + "}");
+        ClanController.Instance.ClanFind(code, clan => ClanController.Instance.ClanJoin(code, ok => { }, clan, ""));
+        Engine.RunSeconds(0.5f);
+    }
+    static T Find<T>() where T : Component { return Object.FindObjectOfType<T>(); }
+    static void Click(tk2dUIItem item) { item.SimulateClick(); Engine.RunSeconds(0.5f); }
+    static void OpenDungeonPanel()
+    {
+        Click(HUD.Instance.clanButton);
+        Click(Find<ClanChatPanel>().clanShipAttackButton);
+    }
+    static ClanDungeonScript StartFight(tk2dUIItem button)
+    {
+        Click(button);
+        ClanDungeonScript dungeon = Find<ClanDungeonScript>();
+        Engine.RunSeconds(dungeon.fadetime + dungeon.cheerDelay + dungeon.cheerTime);
+        return dungeon;
+    }
+    static void Taps(int count) { for (int i = 0; i < count; i++) { Engine.Tap(540, 900); Engine.Step(4); } }
+    static string[] Rows()
+    {
+        return Find<ClanDungeonPanel>().GetComponentsInChildren<ContributionListItemScript>()
+            .Select(r => r.rankText.text + " " + r.nameText.text + " " + r.contributionText.text).ToArray();
+    }
+    static GameServer.ClanRecord MyClanOnServer() { return GameServer.Clans.First(c => c.Code == ClanModel.Instance.myClan.clanID); }
+
+    [Fact]
+    public void ShipSailsInWithItsSailorsAttacksAndASharedMakeItRainDropsCratesOpenedWhenClicked()
+    {
+        StartInClan(("bo", "Bo", 80));
+        ClanShipScript ship = Find<ClanShipScript>();
+        Engine.RunSeconds(ship.sailTime);
+        Assert.Equal(ship.sailPoint, ship.transform.position);
+        Assert.Equal(new[] { true, false }, ship.sailors.Take(2).Select(s => s.activeSelf));
+        double hp = MonsterModel.Instance.GetMonsterCurrentHP();
+        Engine.RunSeconds(ServerVarsModel.clanShipAttackRate - ship.sailTime);
+        Assert.Equal(hp - ClanModel.Instance.GetClanShipAttackDamage(), MonsterModel.Instance.GetMonsterCurrentHP(), 6);
+
+        Server("bo", "clan_share_perk", "{\"perk_id\":\"ClanMakeItRain\"}");
+        ClanModel.Instance.forceClanChatMessagesCheck = true;
+        Engine.RunSeconds(3f);
+        var crates = ClanShipController.Instance.cratesOnScreen;
+        // Four crates fell; past the three a stage holds, the oldest opened by itself.
+        Assert.Equal(ServerVarsModel.numberOfClanCratesOnStage, crates.Count);
+        Assert.All(crates, c => Assert.Equal(new Crate(true, "Bo"), c.GetCrateInfo()));
+        double perCrate = MonsterModel.Instance.GetChestersonGold() * ServerVarsModel.clanMakeItRainChestersonCount
+            / ServerVarsModel.clanMakeItRainChestCount * ServerVarsModel.clanMakeItRainPercent;
+        Assert.Equal(perCrate, PlayerModel.Instance.gold, 6);
+        crates[0].button.SimulateClick();
+        Engine.RunSeconds(3f);
+        Assert.Equal(2, crates.Count);
+        Assert.Equal(2 * perCrate, PlayerModel.Instance.gold, 6);
+    }
+
+    [Fact]
+    public void DungeonFromTheChatTapsDamageScoreSentPanelListsMainStageAgainAndRetryCostsDiamonds()
+    {
+        StartInClan(("bo", "Bo", 80));
+        PlayerModel.Instance.AddDiamonds(25, DiamondTransactionType.Server);
+        OpenDungeonPanel();
+        ClanDungeonScript dungeon = StartFight(Find<ClanDungeonPanel>().attackButton);
+        Assert.NotSame(StageLogicController.Instance.mainStageLogic, StageLogicController.Instance.currentStageLogic);
+        Taps(20);
+        Assert.StartsWith((12000 - 20 * 50 - 80 * (int)ServerVarsModel.clanDungoenHeroTaps).ToString(), dungeon.healthText.text);
+        Engine.RunSeconds(ServerVarsModel.clanDungoenPlayTime + 1);
+        // Bo, the helper, is credited his whole fight: 80 a hit, 3 hits a second for 30 seconds.
+        Assert.Equal("You tapped 20 times", dungeon.tappedXTimeText.text);
+        Assert.Equal(12000 - 20 * 50 - 7200, GameServer.DungeonOf(MyClanOnServer()).HP);
+        Assert.Equal(new[] { "1 Sword Master 8200", "2 Bo 0", "3  0", "4  0", "5  0" }, Rows());
+
+        Engine.RunSeconds(3f);
+        Taps(1);
+        Assert.Null(Find<ClanDungeonScript>());
+        Assert.Same(StageLogicController.Instance.mainStageLogic, StageLogicController.Instance.currentStageLogic);
+
+        ClanDungeonPanel panel = Find<ClanDungeonPanel>();
+        Assert.False(panel.attackButton.gameObject.activeSelf);
+        Assert.Equal("10", panel.costText.text);
+        StartFight(panel.diamondButton);
+        Engine.RunSeconds(ServerVarsModel.clanDungoenPlayTime + 1);
+        Assert.Equal(15, PlayerModel.Instance.Diamonds);
+    }
+
+    [Fact]
+    public void PartsBreakAtEvenHealthStepsAndTheKillRaisesTheClanScoreAndOpensTheNextLevelLater()
+    {
+        StartInClan();
+        Assert.Equal(new[] { "ArmLowerLeft01", "HandRight", "HeadArmor01", "UpperArmLeft01", "UpperArm01" }, ClanDungeonModel.Instance.GetBrakeList(9));
+        OpenDungeonPanel();
+        ClanDungeonScript dungeon = StartFight(Find<ClanDungeonPanel>().attackButton);
+        Taps(47);
+        Assert.Empty(dungeon.monster.erasedParts);
+        Taps(1); // 9600 of 12000 left: 80%
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(new[] { "HeadArmor01" }, dungeon.monster.erasedParts);
+        Taps(192);
+        Engine.RunSeconds(2f);
+        Assert.Equal(ClanDungeonModel.Instance.GetBrakeList(1), dungeon.monster.erasedParts);
+        Assert.Equal(1, MyClanOnServer().Score);
+        JsonElement next = Server(GameServer.Players.Values.First(p => p.Clan != null).DeviceId, "dungeon_contributions");
+        Assert.False(next.GetProperty("active").GetBoolean());
+        Assert.Equal(2, next.GetProperty("clan_level").GetInt32());
+        Assert.Equal("2", MyClanOnServer().Messages.Last(m => m.Type == "LevelUp").Text);
+        GameServer.AdvanceTime(System.TimeSpan.FromMinutes(60));
+        Assert.Equal(30000, GameServer.DungeonOf(MyClanOnServer()).HP);
+    }
+
+    [Fact]
+    public void ContributionsListBiggestFirstThenMembersWithNoneAndAFreeAttackWaitsWhileAPaidOneDoesNot()
+    {
+        StartInClan(("bo", "Bo", 80), ("cy", "Cy", 60));
+        Server("cy", "dungeon_contribute", "{\"taps\":100}");
+        Server("bo", "dungeon_contribute", "{\"taps\":10}");
+        Assert.Equal("free_play_not_ready", Server("bo", "dungeon_contribute", "{\"taps\":10}").GetProperty("error_code").GetString());
+        Server("bo", "dungeon_contribute", "{\"taps\":10,\"used_diamond\":true}");
+        OpenDungeonPanel();
+        // Taps hit for max(stage, 50), helpers for max(stage, 50) x 3 x 30: Cy 6000 + Bo 7200 + the player 4500; Bo twice 800 + Cy 5400 + 4500.
+        Assert.Equal(new[] { "1 Bo 21400", "2 Cy 17700", "3 Sword Master 0", "4  0", "5  0" }, Rows());
+    }
+}
