@@ -68,6 +68,8 @@ public static class Program
             case "screen": Screen(); break;
             case "pause": Engine.SendPause(true); Engine.Step(); break;
             case "resume": Engine.SendPause(false); Engine.Step(); break;
+            // later S: the server's clock moves S seconds on (the phone's clock is the machine's and does not).
+            case "later": GameServer.AdvanceTime(TimeSpan.FromSeconds(Number(parts[1]))); break;
             case "server": Console.WriteLine(GameServer.Call(parts[1], parts[2].Split(' ')[0], parts[2].Contains(' ') ? parts[2].Substring(parts[2].IndexOf(' ') + 1) : "{}")); Engine.Step(); break;
             default: Console.Error.WriteLine("host: unknown command " + parts[0]); break;
         }

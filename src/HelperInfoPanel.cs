@@ -29,7 +29,7 @@ public class HelperInfoPanel : PanelScript
 		storyButton.gameObject.SetActive(storyUnlocked);
 
 		statsText.text = GHTool.Format(LocalizationModel.GetLocalizedString("LEVEL_SHORT"), info.level) + "\n"
-			+ GHTool.Format(LocalizationModel.GetLocalizedString("DPS_AMOUNT"), GHTool.ShowDoubleInShortString(info.currentDPS, true)) + helperModel.getHelperTypeIcon(info) + "\n"
+			+ GHTool.Format(LocalizationModel.GetLocalizedString("DPS_AMOUNT"), GHTool.ShowDoubleInShortString(info.currentDPS, true)) + " " + helperModel.getHelperTypeIcon(info) + "\n"
 			+ LocalizationModel.GetLocalizedString("HELPER_MASTERIES") + ": " + info.GetWeaponLevel();
 		string skills = string.Empty;
 		for (int i = 0; i < info.helperSkills.Count; i++)

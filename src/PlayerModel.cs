@@ -286,7 +286,8 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     /// <summary>
     /// The cap is manaCapInitial, plus manaCapPerSkill for each active skill level learnt, plus the
     /// ManaPoolCap bonus; the regeneration is manaRegenBaseInMinutes plus the ManaRegen bonus a
-    /// minute, kept a second. A lowered cap cuts the mana to it (a cap rising at load does not).
+    /// minute, kept a second. Only a cap lowered from its last value cuts the mana to it, so mana
+    /// loaded before the cap's bonuses are back is kept.
     /// </summary>
     public void RefreshMana()
     {

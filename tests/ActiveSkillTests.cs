@@ -179,14 +179,14 @@ public class ActiveSkillTests
     {
         World.Start("PlayScene");
         SwordMasterTo(25);
-        Player.AddGold(5000);
-        LevelUp(ActiveSkillID.HelperBoost);
+        Player.AddGold(4020);
+        LevelUp(Burst);
         LevelUp(ActiveSkillID.HelperBoost);
         DrinkPotion();
         HelperTabScript.Instance.GetHelperListItem(HelperID.H01).buyButton.SimulateClick();
         double dps = HelperModel.Instance.GetAllHelperDPS();
         Cast(ActiveSkillID.HelperBoost);
-        Assert.Equal(dps * Skills.GetSkillAmount(ActiveSkillID.HelperBoost, 2), HelperModel.Instance.GetAllHelperDPS(), 6);
+        Assert.Equal(dps * Skills.GetSkillAmount(ActiveSkillID.HelperBoost, 1), HelperModel.Instance.GetAllHelperDPS(), 6);
         Engine.RunSeconds(30);
         Assert.Equal(dps, HelperModel.Instance.GetAllHelperDPS(), 6);
     }

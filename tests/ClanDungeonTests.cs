@@ -18,12 +18,7 @@ public class ClanDungeonTests
     static void StartInClan(params (string device, string name, int stage)[] mates)
     {
         World.Start("PlayScene", seconds: 3f);
-        if (mates.Length == 0)
-        {
-            ClanController.Instance.ClanCreate(new Clan { name = "Solo" }, "", ok => { });
-            Engine.RunSeconds(0.5f);
-            return;
-        }
+        HUD.Instance.clanButton.gameObject.SetActive(true); // shown once the clan tutorial is done
         string code = Server(mates[0].device, "clan_create", "{\"name\":\"Wolves\",\"member\":" + Member(mates[0].name, mates[0].stage) + "}")
             .GetProperty("clan").GetProperty("clan_code").GetString();
         foreach (var m in mates.Skip(1)) Server(m.device, "clan_join", "{\"clan_code\":\"" + code + "\",\"member\":" + Member(m.name, m.stage) + "}");
@@ -89,11 +84,12 @@ public class ClanDungeonTests
         ClanDungeonScript dungeon = StartFight(Find<ClanDungeonPanel>().attackButton);
         Assert.NotSame(StageLogicController.Instance.mainStageLogic, StageLogicController.Instance.currentStageLogic);
         Taps(20);
-        Assert.StartsWith((12000 - 20 * 50 - 80 * (int)ServerVarsModel.clanDungoenHeroTaps).ToString(), dungeon.healthText.text);
+        // 20 taps of 50, and Bo (stage 80) hit 5 times for 80 in those 1.3 seconds.
+        Assert.Equal((40000 - 20 * 50 - 5 * 80) + " / 40000 HP", dungeon.healthText.text);
         Engine.RunSeconds(ServerVarsModel.clanDungoenPlayTime + 1);
         // Bo, the helper, is credited his whole fight: 80 a hit, 3 hits a second for 30 seconds.
         Assert.Equal("You tapped 20 times", dungeon.tappedXTimeText.text);
-        Assert.Equal(12000 - 20 * 50 - 7200, GameServer.DungeonOf(MyClanOnServer()).HP);
+        Assert.Equal(40000 - 20 * 50 - 7200, GameServer.DungeonOf(MyClanOnServer()).HP);
         Assert.Equal(new[] { "1 Sword Master 8200", "2 Bo 0", "3  0", "4  0", "5  0" }, Rows());
 
         Engine.RunSeconds(3f);
@@ -112,25 +108,24 @@ public class ClanDungeonTests
     [Fact]
     public void PartsBreakAtEvenHealthStepsAndTheKillRaisesTheClanScoreAndOpensTheNextLevelLater()
     {
-        StartInClan();
+        StartInClan(("bo", "Bo", 50));
         Assert.Equal(new[] { "ArmLowerLeft01", "HandRight", "HeadArmor01", "UpperArmLeft01", "UpperArm01" }, ClanDungeonModel.Instance.GetBrakeList(9));
+        // Bo's two fights (118 taps of 50 and the player's help, 4500, each) leave 19200 of 40000: 48%.
+        Server("bo", "dungeon_contribute", "{\"taps\":118}");
+        Server("bo", "dungeon_contribute", "{\"taps\":118,\"used_diamond\":true}");
         OpenDungeonPanel();
         ClanDungeonScript dungeon = StartFight(Find<ClanDungeonPanel>().attackButton);
-        Taps(47);
-        Assert.Empty(dungeon.monster.erasedParts);
-        Taps(1); // 9600 of 12000 left: 80%
-        Engine.RunSeconds(0.5f);
-        Assert.Equal(new[] { "HeadArmor01" }, dungeon.monster.erasedParts);
-        Taps(192);
+        Assert.Equal(ClanDungeonModel.Instance.GetBrakeList(1).Take(2), dungeon.monster.erasedParts);
+        Taps(400);
         Engine.RunSeconds(2f);
         Assert.Equal(ClanDungeonModel.Instance.GetBrakeList(1), dungeon.monster.erasedParts);
         Assert.Equal(1, MyClanOnServer().Score);
-        JsonElement next = Server(GameServer.Players.Values.First(p => p.Clan != null).DeviceId, "dungeon_contributions");
+        Assert.Equal("2", MyClanOnServer().Messages.Last().Text);
+        JsonElement next = Server("bo", "dungeon_contributions");
         Assert.False(next.GetProperty("active").GetBoolean());
         Assert.Equal(2, next.GetProperty("clan_level").GetInt32());
-        Assert.Equal("2", MyClanOnServer().Messages.Last(m => m.Type == "LevelUp").Text);
         GameServer.AdvanceTime(System.TimeSpan.FromMinutes(60));
-        Assert.Equal(30000, GameServer.DungeonOf(MyClanOnServer()).HP);
+        Assert.Equal(100000, GameServer.DungeonOf(MyClanOnServer()).HP);
     }
 
     [Fact]

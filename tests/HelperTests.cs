@@ -87,9 +87,9 @@ public class HelperTests
     }
 
     [Fact]
-    public void ACollectedWeaponShowsInTheWeaponPanelAndRaisesItsHerosDamage()
+    public void ACollectedWeaponShowsInTheWeaponPanelAndRaisesItsHerosDamageAndLastsOverARestart()
     {
-        World.Start("PlayScene");
+        string data = World.Start("PlayScene");
         Player.AddGold(100);
         Click(Item(HelperID.H01).buyButton);
         double dps = Info(HelperID.H01).currentDPS;
@@ -109,6 +109,14 @@ public class HelperTests
         Assert.True(panel.slots[0].numberText.enabled && !panel.slots[1].numberText.enabled);
         Assert.Same(Info(HelperID.H01), panel.selectedInfo);
         Assert.Contains("+50%", panel.selectedDesc.text);
+
+        double boosted = Info(HelperID.H01).currentDPS;
+        Engine.Quit();
+        Engine.Step();
+        World.Start("PlayScene", data);
+        Assert.Equal(1, Heroes.GetHelperWeaponLevel(HelperID.H01));
+        Assert.Equal(boosted, Info(HelperID.H01).currentDPS, 6);
+        Assert.Equal(new[] { HelperID.H01 }, Heroes.helperStoryUnlocked);
         Assert.Equal(0, Engine.ExceptionCount);
     }
 

@@ -36,20 +36,29 @@ public class RewardTests
     {
         World.Start("PlayScene");
         AchievementModel.Instance.SetProgress(AchievementType.ReachStage, ServerVarsModel.fairyStartStage);
-        FairyScript fairy = Wait<FairyScript>(60);
-        Assert.Equal(FairyReward.DropCoins, fairy.fairyReward);
-        double gold = FairyController.Instance.GetFairyGoldAmount();
-        fairy.fairyButton.SimulateClick();
-        Engine.RunSeconds(2f);
-        Assert.True(fairy == null);
-        Assert.Equal(gold, Player.gold, 6);
-        Assert.Equal("+" + GHTool.ShowDoubleInShortString(gold, true) + " gold", Bar());
+        float coins = ServerVarsModel.fairyDropCoinsChance;
+        ServerVarsModel.fairyDropCoinsChance = 1f;
+        try
+        {
+            FairyScript fairy = Wait<FairyScript>(60);
+            Assert.Equal(FairyReward.DropCoins, fairy.fairyReward);
+            double gold = FairyController.Instance.GetFairyGoldAmount();
+            fairy.fairyButton.SimulateClick();
+            Engine.RunSeconds(2f);
+            Assert.True(fairy == null);
+            Assert.Equal(gold, Player.gold, 6);
+            Assert.Equal("+" + GHTool.ShowDoubleInShortString(gold, true) + " gold", Bar());
 
-        fairy = Wait<FairyScript>(60);
-        Engine.RunSeconds(170f);
-        Assert.True(fairy == null);
-        Assert.Equal(1, AchievementModel.Instance.GetAchievmentInfo(AchievementType.FairyCount).progress);
-        Assert.Equal(0, Engine.ExceptionCount);
+            fairy = Wait<FairyScript>(60);
+            Engine.RunSeconds(170f);
+            Assert.True(fairy == null);
+            Assert.Equal(gold, Player.gold, 6);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+        finally
+        {
+            ServerVarsModel.fairyDropCoinsChance = coins;
+        }
     }
 
     [Fact]
@@ -146,8 +155,8 @@ public class RewardTests
         button.dailyRewardButton.SimulateClick();
         Engine.RunSeconds(1f);
         DailyRewardPanelScript panel = Object.FindObjectOfType<DailyRewardPanelScript>();
-        Assert.Equal("1 gold", panel.descriptionText.text.Replace(GHTool.ShowDoubleInShortString(MonsterModel.Instance.GetMonsterBaseGold(), true), "1"));
         double gold = MonsterModel.Instance.GetMonsterBaseGold();
+        Assert.Equal(GHTool.ShowDoubleInShortString(gold, true) + " gold", panel.descriptionText.text);
         panel.collectButton.SimulateClick();
         Engine.RunSeconds(2f);
         RewardPS reward = Object.FindObjectOfType<RewardPS>();

@@ -126,6 +126,9 @@ public class TournamentTests
         Assert.Equal(diamonds + 50, PlayerModel.Instance.Diamonds);
         Assert.Equal(granted + 50, Me.DiamondsGranted);
         Assert.Equal(items + 1, EquipmentModel.Instance.GetBackpackEquipment().Count);
+        var perks = new SaveDict<ISavableGlobal>();
+        PerkModel.Instance.SaveToSaveDict(perks);
+        Assert.Equal(5, ((System.Collections.Generic.Dictionary<PerkID, int>)perks["perkCredits"]).Values.Sum());
         Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
         Assert.Equal(0, Engine.ExceptionCount);
     }
