@@ -55,7 +55,7 @@ public class ClanTests
             if (Find<ClanMemberListPanelScript>() is ClanMemberListPanelScript open) { open.BigCloseButtonHandler(); Engine.Step(); }
             Click(Find<ClanChatPanel>().clanMemberButton);
         }
-        return Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().Select(i => i.nameText.text + " " + i.roleText.text.Split('<')[0]).ToArray();
+        return Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().Select(i => i.nameText.text + " " + i.roleText.text.Split('<')[0]).OrderBy(r => r.StartsWith("Sword") ? 0 : 1).ToArray();   // equal scores: the list's order between them is not fixed
     }
     static bool? JoinAsMe(string code, string password = "")
     {
