@@ -63,20 +63,7 @@ public class HelperModel : Singleton<HelperModel>, ISavable<ISavableGlobal>, ISa
             }
         }
 
-        doc = InfoDocs.GetInfoDoc("HelperImprovementsInfo");
-        if (doc != null)
-        {
-            SortedDictionary<int, double> rows = new SortedDictionary<int, double>();
-            for (int i = 0; i < doc.GetRowCount(); i++)
-            {
-                int improvementLevel;
-                double amount;
-                if (doc.TryGetCell<int>(i, "Level", out improvementLevel) && doc.TryGetCell<double>(i, "Amount", out amount))
-                    rows[improvementLevel] = amount;
-            }
-            improvementLevels.AddRange(rows.Keys);
-            improvementAmounts.AddRange(rows.Values);
-        }
+        InfoDocs.LoadImprovements("HelperImprovementsInfo", improvementLevels, improvementAmounts);
 
         doc = InfoDocs.GetInfoDoc("HelperSkillInfo");
         if (doc != null)

@@ -75,20 +75,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
 
     void Awake()
     {
-        InfoDoc doc = InfoDocs.GetInfoDoc("PlayerImprovementsInfo");
-        if (doc != null)
-        {
-            SortedDictionary<int, double> rows = new SortedDictionary<int, double>();
-            for (int i = 0; i < doc.GetRowCount(); i++)
-            {
-                int improvementLevel;
-                double amount;
-                if (doc.TryGetCell<int>(i, "Level", out improvementLevel) && doc.TryGetCell<double>(i, "Amount", out amount))
-                    rows[improvementLevel] = amount;
-            }
-            improvementLevels.AddRange(rows.Keys);
-            improvementAmounts.AddRange(rows.Values);
-        }
+        InfoDocs.LoadImprovements("PlayerImprovementsInfo", improvementLevels, improvementAmounts);
         Singleton<GameController>.instance.GameLoadedDelegate += RefreshTapDamage;
         Singleton<BonusModel>.instance.bonusUpdatedDelegate += BonusUpdatedHandler;
         Singleton<GameController>.instance.GameLoadedDelegate += RefreshMana;
