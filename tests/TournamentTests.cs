@@ -24,6 +24,11 @@ public class TournamentTests
     static void AdvanceTo(DateTime time)
     {
         GameServer.AdvanceTime(time - GameServer.Now);
+        ComeBack();
+    }
+
+    static void ComeBack()
+    {
         Engine.SendPause(true);
         Engine.Step();
         Engine.SendPause(false);
@@ -89,10 +94,7 @@ public class TournamentTests
         Entrant("rival2", "Bo", 50, 3);
         Entrant("other", "Far", 2000, 90);
         ReachStage(3);
-        Engine.SendPause(true);
-        Engine.Step();
-        Engine.SendPause(false);
-        Engine.RunSeconds(2f);
+        ComeBack();
         Assert.Equal(3, Me.Tournaments.Single().Score);
 
         ClickTournamentButton();
