@@ -4,10 +4,11 @@ using UnityEngine;
 using Xunit;
 
 // Clans through the HUD's clan button and the clan panels; a second player is another device on the server stand-in.
-// (While the player is in a clan the clan ship, issue 15, throws when told of the member count: exceptions not asserted.)
 [Collection("engine")]
-public class ClanTests
+public class ClanTests : System.IDisposable
 {
+    public void Dispose() { Assert.Equal(0, Engine.ExceptionCount); }
+
     const string Ada = "ada-device", Bo = "bo-device";
 
     static void Start(int diamonds = 0)
@@ -46,15 +47,11 @@ public class ClanTests
         return Find<ClanChatPanel>().messageContainer.GetComponentsInChildren<ClanMessageListItem>()
             .Select(m => m.chatMsgGO.activeSelf ? m.memberNameText.text + ": " + m.chatMsgText.text : m.sysMsgText.text).ToArray();
     }
-    // The member list opened from the chat: "name role" rows. It is opened twice: the first opening asks for the
-    // members, and the open list is told of them only through the member count, which the clan ship stops (issue 15).
+    // The member list opened from the chat: "name role" rows.
     static string[] MemberRows()
     {
-        for (int i = 0; i < 2; i++)
-        {
-            if (Find<ClanMemberListPanelScript>() is ClanMemberListPanelScript open) { open.BigCloseButtonHandler(); Engine.Step(); }
-            Click(Find<ClanChatPanel>().clanMemberButton);
-        }
+        if (Find<ClanMemberListPanelScript>() is ClanMemberListPanelScript open) { open.BigCloseButtonHandler(); Engine.Step(); }
+        Click(Find<ClanChatPanel>().clanMemberButton);
         return Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().Select(i => i.nameText.text + " " + i.roleText.text.Split('<')[0]).OrderBy(r => r.StartsWith("Sword") ? 0 : 1).ToArray();   // equal scores: the list's order between them is not fixed
     }
     static bool? JoinAsMe(string code, string password = "")

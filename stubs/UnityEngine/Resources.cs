@@ -130,7 +130,7 @@ namespace UnityEngine
         internal static GameObject FieldPrefab(FieldInfo f, Type componentType)
         {
             for (var t = componentType; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                if (Table().TryGetValue(t.Name + "." + f.Name, out var v)) return v.StartsWith("child ") ? null : Prefab(t.Name + "." + f.Name, v);
+                if (Table().TryGetValue(TableName(t) + "." + f.Name, out var v)) return v.StartsWith("child ") ? null : Prefab(TableName(t) + "." + f.Name, v);
             return null;
         }
         // `Type.field = child A, B`: the field's blank child in the scene also gets components A and B.
@@ -138,7 +138,7 @@ namespace UnityEngine
         {
             var l = new List<Type>();
             for (var t = componentType; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                if (Table().TryGetValue(t.Name + "." + f.Name, out var v) && v.StartsWith("child "))
+                if (Table().TryGetValue(TableName(t) + "." + f.Name, out var v) && v.StartsWith("child "))
                 {
                     foreach (var n in v.Substring(6).Split(','))
                         if (FindType(n.Trim()) is Type x) l.Add(x); else Debug.LogError("prefabs.txt: no component type '" + n.Trim() + "'");
@@ -147,13 +147,19 @@ namespace UnityEngine
             return l;
         }
 
+        // A type as the table names it: "LWFSprite<PetAnimations>" for a generic one.
+        static string TableName(Type t)
+        {
+            return t.IsGenericType ? t.Name.Substring(0, t.Name.IndexOf('`')) + "<" + string.Join(",", Array.ConvertAll(t.GetGenericArguments(), TableName)) + ">" : t.Name;
+        }
+
         // The table's plain values (string, number, bool, enum, lists, [Serializable] items) for the component's fields.
         internal static void ApplyValues(Component c)
         {
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var kv in Table())
                 {
-                    if (!IsFieldKey(kv.Key) || kv.Key.Substring(0, kv.Key.LastIndexOf('.')) != t.Name) continue;
+                    if (!IsFieldKey(kv.Key) || kv.Key.Substring(0, kv.Key.LastIndexOf('.')) != TableName(t)) continue;
                     var f = t.GetField(kv.Key.Substring(kv.Key.LastIndexOf('.') + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null || typeof(Object).IsAssignableFrom(f.FieldType) || ObjectItemType(f.FieldType) != null) continue;
                     try { f.SetValue(c, Parse(f.FieldType, kv.Value)); }
@@ -170,7 +176,7 @@ namespace UnityEngine
         {
             Type et = ObjectItemType(f.FieldType);
             string v = null;
-            for (var t = c.GetType(); et != null && v == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType) Table().TryGetValue(t.Name + "." + f.Name, out v);
+            for (var t = c.GetType(); et != null && v == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType) Table().TryGetValue(TableName(t) + "." + f.Name, out v);
             if (v == null) return null;
             var items = v.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             var a = Array.CreateInstance(et, items.Length);
