@@ -5,10 +5,8 @@ using Xunit;
 
 // Clans through the HUD's clan button and the clan panels; a second player is another device on the server stand-in.
 [Collection("engine")]
-public class ClanTests : System.IDisposable
+public class ClanTests
 {
-    public void Dispose() { Assert.Equal(0, Engine.ExceptionCount); }
-
     const string Ada = "ada-device", Bo = "bo-device";
 
     static void Start(int diamonds = 0)

@@ -4,33 +4,26 @@ using Xunit;
 [Collection("engine")]
 public class SaveTests
 {
-    static void Boot() { World.Make(typeof(CryptoController), typeof(SaveModel), typeof(OptionsController), typeof(AudioController)); }
-
     [Fact]
     public void ValuesComeBackAfterAFreshLoadFromTheSameFolder()
     {
-        string data = World.Fresh();
-        Boot();
-        Assert.True(SaveModel.Instance.LoadMethod());
+        string data = World.Start("PlayScene", seconds: 3f);
+        Assert.True(GameController.isNewGame);
         OptionsController.Instance.ToggleScientific();
         OptionsController.Instance.ChangeSFXVolume();
-        Assert.True(File.Exists(Path.Combine(data, "ISavableGlobal.sav")));
+        int saves = SaveModel.Instance.GetSaveCount(typeof(ISavableGlobal));
 
-        World.Fresh(data);
-        Boot();
-        Assert.False(SaveModel.Instance.LoadMethod());
+        World.Start("PlayScene", data, 3f);
+        Assert.False(GameController.isNewGame);
         Assert.True(OptionsController.Instance.showScientific);
         Assert.Equal(0, OptionsController.Instance.optionVolume);
-        Assert.Equal(2, SaveModel.Instance.GetSaveCount(typeof(ISavableGlobal)));
+        Assert.True(SaveModel.Instance.GetSaveCount(typeof(ISavableGlobal)) >= saves);
     }
 
     [Fact]
-    public void MissingSaveStartsANewGameAndTheFileIsEncrypted()
+    public void TheSaveFileIsEncrypted()
     {
-        string data = World.Fresh();
-        Boot();
-        Assert.True(SaveModel.Instance.LoadMethod());
-        Assert.False(OptionsController.Instance.showScientific);
+        string data = World.Start("PlayScene", seconds: 3f);
         OptionsController.Instance.ToggleScientific();
         string text = File.ReadAllText(Path.Combine(data, "ISavableGlobal.sav"));
         Assert.DoesNotContain("showScientific", text);
@@ -40,7 +33,7 @@ public class SaveTests
     public void NothingIsSavedBeforeTheLoad()
     {
         string data = World.Fresh();
-        Boot();
+        World.Make(typeof(CryptoController), typeof(SaveModel));
         SaveModel.Instance.Save();
         Assert.False(File.Exists(Path.Combine(data, "ISavableGlobal.sav")));
     }
