@@ -103,22 +103,25 @@ public class TapTests
     }
 
     [Fact]
-    public void CoinsInFlightLandAtQuitAndTimeAwayPaysOnlyWhatTheHeroesEarn()
+    public void CoinsInFlightLandAtQuitAndTimeAwayPaysWhatTheHeroesEarn()
     {
         string data = World.Start("PlayScene");
+        Player.AddGold(100);
+        Assert.True(HelperModel.Instance.UpgradeHelper(HelperID.H01));
         BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1000, "test");
-        double drop = Monster.GetMonsterCurrentGold();
+        double gold = Player.gold + Monster.GetMonsterCurrentGold();
         Tap();
         Engine.Quit();
         Engine.Step();
 
         World.Start("PlayScene", data);
-        Assert.Equal(drop, Player.gold, 6);
+        Assert.Equal(gold, Player.gold, 6);
         GHTime.Instance.InactiveElapsedTime(3600);
-        Assert.Equal(0.0, (double)InactiveGameplayModel.Instance.CalculateStageAdvance(3600)["goldAccumulated"]);
-        Assert.False(HUD.Instance.inactiveGoldButton.GetComponent<UILocationInfo>().isIn);
+        double offered = (double)InactiveGameplayModel.Instance.CalculateStageAdvance(3600)["goldAccumulated"];
+        Assert.True(offered > 0);
+        Assert.True(HUD.Instance.inactiveGoldButton.GetComponent<UILocationInfo>().isIn);
         HUD.Instance.inactiveGoldButton.SimulateClick();
-        Engine.RunSeconds(2f);
-        Assert.Equal(drop, Player.gold, 6);
+        Engine.RunSeconds(3f);
+        Assert.Equal(gold + offered, Player.gold, 3);
     }
 }
