@@ -9,11 +9,9 @@ public class ContributionListItemScript : MonoBehaviour
     public TextMeshPro rankText;
     public TextMeshPro nameText;
     public TextMeshPro contributionText;
-    string playerCode;
 
     public void Init(int rank, string playerName, int contribution, string playerCode)
     {
-        this.playerCode = playerCode;
         rankText.text = rank.ToString();
         nameText.text = playerName;
         contributionText.text = contribution.ToString();

@@ -5,14 +5,12 @@
 /// </summary>
 public class FundingPanelScript : PanelScript
 {
-	private int amountNeeded;
 	private PurchaseType purchaseType;
 	private string itemName;
 	private IAPItem iapItem;
 
 	public void Initialize(int amountNeeded, PurchaseType purchaseType, string itemName)
 	{
-		this.amountNeeded = amountNeeded;
 		this.purchaseType = purchaseType;
 		this.itemName = itemName;
 		iapItem = Singleton<IAPModel>.instance.GetCheapDiamondPack(amountNeeded);

@@ -11,16 +11,12 @@ public class ShopChestInfoPanelScript : PanelScript
 	public TextMeshPro contentText;
 	public ShopChestScript chest;
 
-	private int chestIndex;
 	private int cost;
-	private ShopChestInfo shopChestInfo;
 	private string itemServerName = string.Empty;
 
 	public void Init(int chestIndex, int cost, ShopChestInfo shopChestInfo)
 	{
-		this.chestIndex = chestIndex;
 		this.cost = cost;
-		this.shopChestInfo = shopChestInfo;
 
 		// The chest slot is the last digit of the chest's server name minus one.
 		ShopItemInfo itemInfo = Singleton<ShopModel>.instance.shopItemInfoList.Find(info => info.shopItemID == ShopItemID.Chests

@@ -11,12 +11,10 @@ public class ShopItemInfoPanelScript : PanelScript
 	public TextMeshPro statsText;
 
 	private ShopItemInfo shopItemInfo;
-	private tk2dSpriteCollectionData collection;
 
 	public void Init(ShopItemInfo shopItemInfo, tk2dSpriteCollectionData collection)
 	{
 		this.shopItemInfo = shopItemInfo;
-		this.collection = collection;
 		SetTitle(shopItemInfo.itemNameText);
 		SetDescription(shopItemInfo.itemDescText);
 		statsText.text = shopItemInfo.itemStatsText;

@@ -61,7 +61,6 @@ namespace LWF.UnityRenderer
         public static ResourceCache SharedInstance() { return instance; }
         internal void Add(string path) { loaded.Add(path); }
         public void UnloadLWFData(string path) { loaded.Remove(path); }
-        public bool IsLoaded(string path) { return loaded.Contains(path); }
     }
 }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get { return Engine.DataPath; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static string version { get { return "1.0"; } }
         public static string identifier { get { return "com.headless.device"; } }
         public static string bundleIdentifier { get { return identifier; } }

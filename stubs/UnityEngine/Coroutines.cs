@@ -114,7 +114,6 @@ namespace UnityEngine
         {
             invokes.RemoveAll(i => i.owner == (object)owner && (name == null || i.name == name));
         }
-        internal static bool IsInvoking(MonoBehaviour owner, string name) { return invokes.Exists(i => i.owner == (object)owner && i.name == name); }
 
         static void RunInvokes()
         {

@@ -36,7 +36,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default(T); }
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
-        public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (c is T t) l.Add(t); return l.ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -51,22 +50,10 @@ namespace UnityEngine
             foreach (var c in g.comps) if (c is T t) l.Add(t);
             foreach (var k in g.tr.kids) Collect(k.go, l, inactive);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = tr; t != null; t = t.parentT) { var c = t.go.GetComponent<T>(); if (c != null && t.go.ActiveChain) return c; }
-            return default(T);
-        }
-
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             if (!Engine.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Engine.Warn("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (var g in Engine.Tree(this)) if (g.activeInHierarchy) any |= Engine.SendToObject(g, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Engine.Warn("BroadcastMessage " + methodName + " has no receiver!");
         }
     }
 }

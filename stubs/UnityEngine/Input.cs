@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Input, KeyCode, Touch, TouchPhase and TouchScreenKeyboard (Unity engine): the
-// touches, mouse buttons and keys that the host injects (Engine.Tap, Engine.PressKey) for the coming frame.
+// touches and keys that the host injects (Engine.Tap, Engine.PressKey) for the coming frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,48 +26,39 @@ namespace UnityEngine
         static readonly List<Vector2> pendingTaps = new List<Vector2>();
         static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
         static readonly List<Touch> touchList = new List<Touch>();
-        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static Vector2? releaseNext;
-        static bool mouseDown, mouseUp, mouseHeld;
 
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
-        public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 
         internal static void Reset()
         {
-            pendingTaps.Clear(); pendingKeys.Clear(); touchList.Clear(); keysDown.Clear(); keysUp.Clear(); keysHeld.Clear();
-            releaseNext = null; mouseDown = mouseUp = mouseHeld = false; mousePosition = Vector3.zero;
+            pendingTaps.Clear(); pendingKeys.Clear(); touchList.Clear(); keysDown.Clear();
+            releaseNext = null;
             TouchScreenKeyboard.Reset();
         }
         internal static void InjectTap(float x, float y) { pendingTaps.Add(new Vector2(x, y)); }
         internal static void InjectKey(KeyCode key) { pendingKeys.Add(key); }
 
-        // A tap: the touch (and left mouse button) goes down this frame and comes up the next.
+        // A tap: the touch goes down this frame and comes up the next.
         internal static void BeginFrame()
         {
-            touchList.Clear(); mouseDown = mouseUp = false;
+            touchList.Clear();
             if (releaseNext is Vector2 r)
             {
                 touchList.Add(new Touch { fingerId = 0, position = r, phase = TouchPhase.Ended });
-                mouseUp = true; mouseHeld = false; releaseNext = null;
+                releaseNext = null;
             }
             else if (pendingTaps.Count > 0)
             {
                 var p = pendingTaps[0]; pendingTaps.RemoveAt(0);
                 touchList.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
-                mousePosition = new Vector3(p.x, p.y, 0f);
-                mouseDown = mouseHeld = true; releaseNext = p;
+                releaseNext = p;
             }
-            keysUp.Clear(); keysUp.UnionWith(keysHeld); keysHeld.Clear(); keysDown.Clear();
-            keysDown.UnionWith(pendingKeys); keysHeld.UnionWith(pendingKeys); pendingKeys.Clear();
+            keysDown.Clear(); keysDown.UnionWith(pendingKeys); pendingKeys.Clear();
         }
     }
 

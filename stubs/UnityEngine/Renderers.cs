@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Bounds bounds;
-        public int sortingOrder;
         public Material sharedMaterial = new Material();
     }
 

@@ -27,7 +27,6 @@ namespace UnityEngine
         readonly WWWReply reply;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -60,8 +59,6 @@ namespace UnityEngine
     {
         public readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         public AssetBundle(string name) { this.name = name; }
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-        public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name, Type type) { return assets.TryGetValue(name, out var o) && type.IsInstanceOfType(o) ? o : null; }
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
     }
