@@ -1,17 +1,7 @@
 /// <summary>
-/// Asks the player to make an account (title and text from PanelModel). Its buttons close it.
+/// Asks the player to make an account (title and text from PanelModel). Its buttons close it, as an
+/// alert's do.
 /// </summary>
-public class PromptAccountPanelScript : PanelScript
+public class PromptAccountPanelScript : AlertPanelScript
 {
-	protected override void YesButtonHandler()
-	{
-		base.YesButtonHandler();
-		DestroyPanel();
-	}
-
-	protected override void NoButtonHandler()
-	{
-		base.NoButtonHandler();
-		DestroyPanel();
-	}
 }

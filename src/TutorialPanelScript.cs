@@ -1,22 +1,11 @@
 /// <summary>
-/// Tutorial panel, opened from the options: tells how the game is played. Its buttons close it.
+/// Tutorial panel, opened from the options: tells how the game is played. Its buttons close it, as
+/// an alert's do.
 /// </summary>
-public class TutorialPanelScript : PanelScript
+public class TutorialPanelScript : AlertPanelScript
 {
 	void Start()
 	{
 		SetDescription("TUTORIAL_DESC");
-	}
-
-	protected override void YesButtonHandler()
-	{
-		base.YesButtonHandler();
-		DestroyPanel();
-	}
-
-	protected override void NoButtonHandler()
-	{
-		base.NoButtonHandler();
-		DestroyPanel();
 	}
 }
