@@ -76,6 +76,7 @@ public class StageLogicController : Singleton<StageLogicController>, ISavable<IS
     {
         Singleton<PlayerModel>.instance.SetMaxStageReached(currentStage);
         Singleton<AchievementModel>.instance.SetProgress(AchievementType.ReachStage, currentStage);
+        Singleton<TournamentModel>.instance.UpdateProgress(currentStage);
         Singleton<BackgroundController>.instance.LoadCreateBackgroundByStageLevel(currentStage);
         // Equipment waits to be collected from each drop stage passed since the last collection.
         if (Singleton<EquipmentModel>.instance.GetUncollectedEquipments() > 0)

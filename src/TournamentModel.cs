@@ -14,6 +14,7 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 
 	public TournamentStatus tournamentStatus { get; private set; }
 
+	private const string TOURNAMENT_BONUS_ID = "TournamentBonus";
 	private TournamentStatus lastTournamentStatus; 
 	private DateTime retiredUntil = DateTime.MinValue;
 	private Dictionary<string, List<PrizeInfo>> allPrizeInfos = new Dictionary<string, List<PrizeInfo>>();
@@ -152,10 +153,34 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 		// Listeners are told only when the status changes, not on every refresh.
 		if (lastTournamentStatus != tournamentStatus) {
 			lastTournamentStatus = tournamentStatus;
+			ApplyTournamentBonus();
 
 			if (onStatusUpdate != null) 
 				onStatusUpdate(tournamentStatus);
 		}
+	}
+
+	/// <summary>
+	/// The bonus of the tournament's type counts while the player's tournament is Active.
+	/// </summary>
+	private void ApplyTournamentBonus() {
+		BonusType bonusType = BonusType.None;
+		double amount = 0;
+		if (tournamentStatus == TournamentStatus.Active) {
+			switch (currentTournament.tournamentType) {
+				case TournamentType.Helper:      bonusType = BonusType.AllHelperDamage;    amount = ServerVarsModel.tournamentBonusHelper; break;
+				case TournamentType.MeleeHelper: bonusType = BonusType.MeleeHelperDamage;  amount = ServerVarsModel.tournamentBonusMeleeHelper; break;
+				case TournamentType.RangeHelper: bonusType = BonusType.RangedHelperDamage; amount = ServerVarsModel.tournamentBonusRangeHelper; break;
+				case TournamentType.SpellHelper: bonusType = BonusType.SpellHelperDamage;  amount = ServerVarsModel.tournamentBonusSpellHelper; break;
+				case TournamentType.CritChance:  bonusType = BonusType.CritChance;         amount = ServerVarsModel.tournamentBonusCritChance; break;
+				case TournamentType.DoubleFairy: bonusType = BonusType.DoubleFairyChance;  amount = ServerVarsModel.tournamentBonusDoubleFairy; break;
+				case TournamentType.ManaPool:    bonusType = BonusType.ManaPoolCap;        amount = ServerVarsModel.tournamentBonusManaPool; break;
+				case TournamentType.ManaRegen:   bonusType = BonusType.ManaRegen;          amount = ServerVarsModel.tournamentBonusManaRegen; break;
+				case TournamentType.TapDamage:   bonusType = BonusType.TapDamage;          amount = ServerVarsModel.tournamentBonusTapDamage; break;
+			}
+		}
+		// A zero amount takes the bonus off.
+		BonusModel.instance.ModifyOrRemoveBonus(bonusType, amount, TOURNAMENT_BONUS_ID);
 	}
 
 	public TimeSpan GetRemainingActiveTime() {

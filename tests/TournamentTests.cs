@@ -2,6 +2,7 @@
 // other entrants (players made through the server stand-in), the prizes of the final rank; through the game's own code.
 using System;
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -86,17 +87,19 @@ public class TournamentTests
     }
 
     [Fact]
-    public void TheScoreIsSentAndTheLeaderboardShowsThePlayerAmongTheEntrantsByScore()
+    public void EachStageReachedIsSentAndTheLeaderboardShowsThePlayerAmongTheEntrantsByScore()
     {
         Start();
         Join();
         Entrant("rival1", "Ada", 50, 30);
         Entrant("rival2", "Bo", 50, 3);
         Entrant("other", "Far", 2000, 90);
+        ClickTournamentButton();
+        Click(Panel<TournamentLeaderboardPanelScript>().closeButton);
         ReachStage(3);
-        ComeBack();
         Assert.Equal(3, Me.Tournaments.Single().Score);
 
+        // Reopened without a pause, it syncs again for the stage reached since.
         ClickTournamentButton();
         var rows = Panel<TournamentLeaderboardPanelScript>().positionItems;
         // By score, the one who reached it first ahead on a tie; the entrant of another bracket is not there.
@@ -133,6 +136,21 @@ public class TournamentTests
         Assert.Equal(5, ((System.Collections.Generic.Dictionary<PerkID, int>)perks["perkCredits"]).Values.Sum());
         Assert.Equal(TournamentStatus.Available, Model.tournamentStatus);
         Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void ATapDamageTournamentMultipliesTheTapDamageWhileActive()
+    {
+        Start();
+        while (Model.nextTournament.tournamentType != TournamentType.TapDamage)
+            AdvanceTo(GameServer.TournamentStart(GameServer.OpenTournament + 1).AddMinutes(1));
+        TextMeshPro damage = Panel<SwordMasterListItemScript>().damageText;
+        Assert.Equal("DMG: 1", damage.text);
+        Join();
+        Assert.Equal("DMG: " + ServerVarsModel.tournamentBonusTapDamage, damage.text);
+        AdvanceTo(Model.currentTournament.endTime.AddMinutes(1));
+        Assert.Equal(TournamentStatus.Ended, Model.tournamentStatus);
+        Assert.Equal("DMG: 1", damage.text);
     }
 
     [Fact]
