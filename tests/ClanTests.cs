@@ -180,10 +180,11 @@ public class ClanTests
     }
 
     [Fact]
-    public void JoiningNeedsTheStageRequirementAndThePasswordOfAPrivateClan()
+    public void JoiningNeedsTheStageRequirementAndSearchListsOnlyClansWithinIt()
     {
         Start();
-        string high = NewClan(Ada, "Peak", requirement: 10), secret = NewClan(Bo, "Vault", password: "key");
+        string high = NewClan(Ada, "Peak", requirement: 10);
+        NewClan(Bo, "Vault", password: "key");
         Click(HUD.Instance.clanButton);
         Click(Find<ClanMainPanelScript>().clanSearchButton);
         Assert.Equal(new[] { "Vault" }, Object.FindObjectsOfType<ClanSearchListItem>().Select(i => i.clanNameText.text));
@@ -194,9 +195,30 @@ public class ClanTests
         Assert.False(JoinAsMe(high));
         Assert.Equal("stage_requirement", Error(Server("low-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Lo", 9) + "}")));
         Assert.Equal("", Error(Server("high-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Hi", 10) + "}")));
-        Assert.False(JoinAsMe(secret, "nope"));
+    }
+
+    [Fact]
+    public void APrivateClanIsJoinedWithThePasswordTypedInItsPasswordPanelAndAWrongOneIsRefused()
+    {
+        Start();
+        NewClan(Bo, "Vault", password: "key");
+        Click(HUD.Instance.clanButton);
+        Click(Find<ClanMainPanelScript>().clanSearchButton);
+        Click(Find<ClanSearchListItem>().button);
+        Click(Find<ClanInfoPanel>().joinButton);
+        Click(Find<AlertPanelScript>().noButton); // keep the default name
+        PanelScript panel = Object.FindObjectsOfType<PanelScript>().Single(p => p.name == "ClanPasswordPanel(Clone)");
+        var input = panel.transform.Find("Panel/MainContent/CodeInputField/UIBox/InputField").GetComponent<UnityEngine.UI.InputField>();
+        Assert.True(input.isFocused);
+        input.text = "nope";
+        Click(panel.yesButton);
+        Assert.Equal("Wrong password.", Find<AlertPanelScript>().description.text);
         Assert.Null(ClanModel.Instance.myClan);
-        Assert.True(JoinAsMe(secret, "key"));
+        Click(Find<AlertPanelScript>().yesButton);
+        input.text = "key";
+        Click(panel.yesButton);
         Assert.Equal("Vault", ClanModel.Instance.myClan.name);
+        Assert.Null(Find<ClanInfoPanel>());
+        Assert.NotNull(Find<ClanChatPanel>());
     }
 }

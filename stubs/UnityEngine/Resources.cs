@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Resources (Unity engine). The prefab table Resources/prefabs.txt holds, one a line:
 //   Prefabs/OptionsPanelPrefab = OptionsPanelScript, Other    a prefab (a GameObject with those components)
+//   Prefabs/OptionsPanelPrefab/Panel/Box = Canvas             a child of that prefab at that path, with those components
 //   PanelModel.alertPanelPrefab = AlertPanelScript             the prefab for a GameObject/Component field
 //   PanelModel.somePrefab = Prefabs/OptionsPanelPrefab         ... or a prefab of the table, by path
 //   LWF/Player/Player_sheet = Texture2D                       the asset type an untyped Load of that path finds (blank)
@@ -95,11 +96,18 @@ namespace UnityEngine
             {
                 var g = new GameObject(key.Substring(key.LastIndexOfAny(new[] { '/', '.' }) + 1));
                 cache["prefab|" + key] = g;
-                foreach (var n in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (var kv in Table())
                 {
-                    var t = FindType(n.Trim());
-                    if (t == null) Debug.LogError("prefabs.txt: no component type '" + n.Trim() + "' for " + key);
-                    else Engine.AddComponent(g, t);
+                    if (kv.Key != key && !kv.Key.StartsWith(key + "/")) continue;
+                    var o = g;   // the prefab, or its child at the path under it
+                    foreach (var n in kv.Key.Substring(key.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                        o = o.transform.Find(n)?.gameObject ?? Engine.BlankChild(o, n);
+                    foreach (var n in kv.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        var t = FindType(n.Trim());
+                        if (t == null) Debug.LogError("prefabs.txt: no component type '" + n.Trim() + "' for " + kv.Key);
+                        else Engine.AddComponent(o, t);
+                    }
                 }
                 return g;
             }
