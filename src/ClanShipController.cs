@@ -138,7 +138,7 @@ public class ClanShipController : Singleton<ClanShipController>, ISavable<ISavab
 
     private IEnumerator ClanShipThemeChange(string colorName) {
         yield return new WaitForEndOfFrame();
-        LWF.CombinedMeshRenderer.CombinedMeshComponent lwfRender = clanShipInstance.ship.GetComponentInChildren<LWF.CombinedMeshRenderer.CombinedMeshComponent>();
+        LWF.CombinedMeshRenderer.CombinedMeshComponent lwfRender = clanShipInstance.ship.GetComponentInChildren<LWF.CombinedMeshRenderer.CombinedMeshComponent>(true);
 
         // The old sheet texture is unloaded before the renderer is rebuilt and the new coloured
         // sheet is set on the shared material.

@@ -221,4 +221,22 @@ public class ClanTests
         Assert.Null(Find<ClanInfoPanel>());
         Assert.NotNull(Find<ClanChatPanel>());
     }
+
+    [Fact]
+    public void TheClanShipTakesEachBackgroundsColourAlsoWhenParkedAfterLeaving()
+    {
+        Start(diamonds: ServerVarsModel.createClanCost);
+        CreateClan("Blades");
+        Engine.RunSeconds(3f);
+        ClanShipScript ship = Find<ClanShipScript>();
+        BackgroundController.Instance.LoadAndCreateBackground(BackgroundType.ArcaneFields);
+        Engine.Step(2);
+        Assert.Equal("ClanShip_sheet_purple", ship.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture.name);
+        ClanController.Instance.ClanLeave(ok => { });
+        Engine.RunSeconds(ServerVarsModel.clanShipAttackRate + ship.sailTime + 1f);
+        Assert.False(ship.gameObject.activeSelf);
+        BackgroundController.Instance.LoadAndCreateBackground(BackgroundType.FlamingCavern);
+        Engine.Step(2);
+        Assert.Equal("ClanShip_sheet_red", ship.GetComponentInChildren<MeshRenderer>(true).sharedMaterial.mainTexture.name);
+    }
 }
