@@ -110,6 +110,7 @@ public class ClanTests
         Join(Ada, "Ada", ClanModel.Instance.myClan.clanID);
         Poll();
         Assert.Equal(new[] { "Sword Master Leader", "Ada Member" }, MemberRows());
+        Assert.Equal(new[] { "Ada 1", "Sword Master 2" }, Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().Select(i => i.nameText.text + " " + i.rankText.text));
         foreach (var (button, after) in new[] { ("promote", "Ada Elder"), ("demote", "Ada Member"), ("kick", null) })
         {
             Click(Find<ClanMemberListPanelScript>().GetComponentsInChildren<ClanMemberListItemScript>().First(i => i.nameText.text == "Ada").infoButton);

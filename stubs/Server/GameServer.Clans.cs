@@ -72,7 +72,7 @@ public static partial class GameServer
         var d = new Dictionary<string, object> {
             { "player_code", m.Player.Code }, { "name", m.Player.DisplayName }, { "role", Roles[m.Role] }, { "stage", m.Player.Stage },
             { "max_stage", m.Player.MaxStage }, { "current_avatar", m.Player.CurrentAvatar }, { "highest_pet_id", m.Player.PetId },
-            { "rank", clan.Members.IndexOf(m) + 1 }, { "clan_name", clan.Name }, { "clan_icon", clan.Icon } };
+            { "rank", clan.Members.Count(o => o.Player.MaxStage > m.Player.MaxStage) + 1 }, { "clan_name", clan.Name }, { "clan_icon", clan.Icon } };
         if (m.Player.WornLooks != null) d["equipment"] = m.Player.WornLooks.Value;
         foreach (var kv in DungeonMemberData(m.Player)) d[kv.Key] = kv.Value;
         return d;
