@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// The player's account on the game's server: support code (the player's code there), display
-/// name and email. A player who never set a name goes by the localized "SWORDMASTER".
+/// name and email. A player who never set a name goes by the localized "SWORDMASTER". The account
+/// is synced while the server has answered its registration, or a sync, this run.
 /// </summary>
-public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, ISavableGlobal
+public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, ISavableGlobal, IServerSave
 {
     public Action displayNameChangedDelegate;
 
@@ -57,12 +59,36 @@ public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, I
     }
 
     /// <summary>
-    /// Opens the account panel. A forced one (the game asking rather than the player) has no close
-    /// button, so the player answers it with its own buttons.
+    /// Makes the account: the server registers the player and answers the player's code, which
+    /// becomes the support code; the shop list is then fetched, as the load does for a registered
+    /// player. A refusal leaves the player unregistered.
+    /// </summary>
+    public void Register()
+    {
+        ServerAPI.RegisterPlayer(delegate(ServerResponse response)
+        {
+            if (!response.IsSuccess)
+            {
+                GHDebug.LogError("Registration failed: " + response.ErrorCode + " " + response.ErrorMessage);
+                Singleton<PanelModel>.instance.CreateAlertPanel("ERROR_HEADER", "ERROR_PROCESSING_REQUEST");
+                return;
+            }
+            supportCode = response.GetString("player_code", supportCode);
+            IsPlayerRegistered = true;
+            syncedToServer = true;
+            SaveModel.Instance.Save();
+            Singleton<ShopModel>.instance.Refresh();
+        });
+    }
+
+    /// <summary>
+    /// Opens the account panel; its confirm button makes the account. A forced one (the game asking
+    /// rather than the player) has no close button, so the player answers it with its own buttons.
     /// </summary>
     public void ShowAccountPanel(bool forced)
     {
         PromptAccountPanelScript panel = Singleton<PanelModel>.instance.CreatePromptAccountPanel();
+        panel.yesButtonDelegate += delegate { Register(); };
         if (forced)
         {
             panel.closeButton.gameObject.SetActive(false);
@@ -83,5 +109,21 @@ public class AccountModel : Singleton<AccountModel>, ISavable<ISavableGlobal>, I
         chosenDisplayName = saveDict.GetValueOrDefault("displayName", string.Empty);
         email = saveDict.GetValueOrDefault("email", string.Empty);
         IsPlayerRegistered = saveDict.GetValueOrDefault("isPlayerRegistered", false);
+    }
+
+    public void SyncToServer(Dictionary<string, object> data)
+    {
+        if (IsPlayerRegistered)
+        {
+            syncedToServer = true;
+        }
+    }
+
+    public void SaveToServer(Dictionary<string, object> saveDict)
+    {
+    }
+
+    public void LoadFromServer(Dictionary<string, object> saveDict)
+    {
     }
 }

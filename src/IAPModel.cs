@@ -414,11 +414,13 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
     private void AddDelegates()
     {
         Singleton<GameController>.instance.GameLoadedDelegate += InitIAPOnGameLoad;
+        IAPInitializedDelegate += IAPProductInitializedHandler;
     }
 
     private void RemoveDelegates()
     {
         Singleton<GameController>.instance.GameLoadedDelegate -= InitIAPOnGameLoad;
+        IAPInitializedDelegate -= IAPProductInitializedHandler;
     }
 
     #endregion

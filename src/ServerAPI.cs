@@ -98,6 +98,15 @@ public static class ServerAPI
 	}
 
 	/// <summary>
+	/// Signs the player in with the account service and registers the player; answers data
+	/// {"player_code": the player's code}.
+	/// </summary>
+	public static void RegisterPlayer(Action<ServerResponse> callback, object sender = null)
+	{
+		Request("register_player", null, callback, sender);
+	}
+
+	/// <summary>
 	/// The name other players see; answers data {"name": the name kept}.
 	/// </summary>
 	public static void ChangeDisplayName(string name, Action<ServerResponse> callback, object sender = null)

@@ -214,4 +214,36 @@ public class OptionsTests : System.IDisposable
         Assert.Equal(1, BackgroundModel.Instance.GetTimesCycled());
         Assert.Equal(0, Engine.ExceptionCount);
     }
+
+    [Fact]
+    public void TheAccountPromptRegistersThePlayerWhoseCodeShowsInTheOptionsAfterARestartAndARefusalLeavesThemUnregistered()
+    {
+        string data = World.Start("PlayScene");
+        WWW.RegisterHandler(GHConst.SERVER_URL + "/", (url, post, headers) => null);
+        OptionsPanelScript options = OpenOptions();
+        options.accountButton.SimulateClick();
+        Engine.Step();
+        Panel<PromptAccountPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(1f);
+        Assert.False(AccountModel.Instance.IsPlayerRegistered);
+        AlertPanelScript refusal = Panel<AlertPanelScript>();
+        Assert.Equal("The request could not be processed.", refusal.description.text);
+        refusal.yesButton.SimulateClick();
+
+        GameServer.Register();
+        options.accountButton.SimulateClick();
+        Engine.Step();
+        Panel<PromptAccountPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(1f);
+        string code = GameServer.PlayerOf(Phone.AndroidId).Code;
+        Assert.True(AccountModel.Instance.IsPlayerRegistered && AccountModel.Instance.IsSyncedToServer());
+        Assert.Equal(code, AccountModel.Instance.supportCode);
+        Assert.NotEmpty(ShopModel.Instance.shopItemInfoList);
+        Engine.Quit();
+        Engine.Step();
+
+        World.Start("PlayScene", data);
+        Assert.True(AccountModel.Instance.IsPlayerRegistered);
+        Assert.Equal("Support Code: " + code, OpenOptions().supportCodeText.text);
+    }
 }

@@ -120,16 +120,23 @@ public class ShopTests
         Assert.DoesNotContain("verify_receipt_android", GameServer.Requests);
     }
 
+    // The receipt check of a paid pack fails once; the account, registered in the save but not yet synced this run, is
+    // synced by the sync that the check's save starts, so the check's retry goes and the pack's diamonds come once.
     [Fact]
-    public void APaidPackAddsItsDiamondsOnceAndItsReceiptPassesOnce()
+    public void APaidPacksFailedReceiptCheckIsRetriedOnceSyncedAndItsDiamondsComeOnce()
     {
         Start(0, registered: true);
+        int failures = 1;
+        WWW.RegisterHandler(GHConst.SERVER_URL + "/verify_receipt_android", (url, post, headers) => failures-- > 0 ? null
+            : new WWWReply { bytes = System.Text.Encoding.UTF8.GetBytes(GameServer.Call(Phone.AndroidId, "verify_receipt_android", System.Text.Encoding.UTF8.GetString(post))) });
+        Assert.False(AccountModel.Instance.IsSyncedToServer());
         HUD.Instance.optionsButton.SimulateClick();
         Engine.Step();
         Click("bankButton");
         FakeStore.PayNextPurchase(IAPModel.GetIAPIdentifier(IAPItem.diamonds1));
         Click("buyButton");
         Engine.RunSeconds(20f);
+        Assert.Equal(-1, failures);
         Assert.Equal(180, PlayerModel.Instance.Diamonds);
         Assert.Equal(PayerStatus.Payer, IAPModel.Instance.payerStatus);
 
@@ -137,6 +144,10 @@ public class ShopTests
         ServerAPI.VerifyReceiptAndroid(FakeStore.PaidReceipts.Last(), IAPModel.GetIAPIdentifier(IAPItem.diamonds1), "", "", r => again = r);
         Engine.RunSeconds(1f);
         Assert.False(again.GetValueOrDefault("purchase_valid", true));
+        int asked = FakeStore.Requests.Count;
+        Click("buyButton");
+        Engine.RunSeconds(5f);
+        Assert.Equal(asked + 1, FakeStore.Requests.Count);
         Assert.Equal(180, PlayerModel.Instance.Diamonds);
     }
 }

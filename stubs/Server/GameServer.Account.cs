@@ -1,4 +1,5 @@
-// Stand-in for the game's server, the player's public face: the display name and the avatar that other players see.
+// Stand-in for the game's server, the player's account: the sign-in (registering the device, answered with the player's
+// code) and the player's public face, the display name and the avatar that other players see.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -7,6 +8,14 @@ public static partial class GameServer
     public partial class Player
     {
         public string DisplayName = "", CurrentAvatar = "";
+        public bool Registered;
+    }
+
+    static object RegisterPlayer(Player player)
+    {
+        if (player == null) throw new Fail("invalid_player", "No device_id");
+        player.Registered = true;
+        return new Dictionary<string, object> { { "player_code", player.Code } };
     }
 
     // A name of 2 to 16 characters, not all blank.

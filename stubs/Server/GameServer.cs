@@ -57,6 +57,7 @@ public static partial class GameServer
                 case "shop_purchase": data = ShopPurchase(body, player); break;
                 case "verify_receipt_android": data = VerifyReceipt(body, player, "Google"); break;
                 case "verify_receipt_amazon": data = VerifyReceipt(body, player, "Amazon"); break;
+                case "register_player": data = RegisterPlayer(player); break;
                 case "change_display_name": data = ChangeDisplayName(body, player); break;
                 case "change_avatar": data = ChangeAvatar(body, player); break;
                 case "equipment_reward": data = EquipmentReward(body, player); break;
