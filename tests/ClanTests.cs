@@ -9,11 +9,12 @@ public class ClanTests
 {
     const string Ada = "ada-device", Bo = "bo-device";
 
-    static void Start(int diamonds = 0)
+    static string Start(int diamonds = 0, string data = null)
     {
-        World.Start("PlayScene", seconds: 3f);
+        data = World.Start("PlayScene", data, 3f);
         HUD.Instance.clanButton.gameObject.SetActive(true); // shown once the clan tutorial is done
         PlayerModel.Instance.AddDiamonds(diamonds, DiamondTransactionType.Server);
+        return data;
     }
     static T Find<T>() where T : Component { return Object.FindObjectOfType<T>(); }
     static void Click(tk2dUIItem item) { item.SimulateClick(); Engine.RunSeconds(0.2f); }
@@ -239,5 +240,35 @@ public class ClanTests
         BackgroundController.Instance.LoadAndCreateBackground(BackgroundType.FlamingCavern);
         Engine.Step(2);
         Assert.Equal("ClanShip_sheet_red", ship.GetComponentInChildren<MeshRenderer>(true).sharedMaterial.mainTexture.name);
+    }
+
+    // A restart is a new process, whose server stand-in has only what it kept in the data folder.
+    [Fact]
+    public void AfterARestartTheServerStillHasTheClanItsChatTheTournamentJoinedAndTheDailyRewardsDay()
+    {
+        string data = Start();
+        ServerAPI.CollectDailyReward(null);
+        Engine.RunSeconds(0.5f);
+        GameServer.AdvanceTime(GameServer.Now.Date.AddDays(1).AddMinutes(1) - GameServer.Now);
+        Assert.True(JoinAsMe(NewClan(Ada, "Owls")));
+        Server(Ada, "clan_post_message", "{\"message\":\"welcome\"}");
+        ServerAPI.TournamentJoin(1, null);
+        Engine.RunSeconds(0.5f);
+        Engine.Quit();
+        Engine.Step();
+
+        GameServer.Reset();
+        Start(data: data);
+        Poll();
+        Assert.DoesNotContain(Object.FindObjectsOfType<AlertPanelScript>(), a => a.title.text == "Kicked");
+        Click(HUD.Instance.clanButton);
+        Assert.Equal(new[] { "Owls Leader joined the clan.", "Sword Master joined the clan.", "Owls Leader: welcome" }, ChatLines());
+        Assert.Equal(new[] { "Sword Master Member", "Owls Leader Leader" }, MemberRows());
+        ServerResponse board = null, reward = null;
+        ServerAPI.TournamentLeaderboard(r => board = r);
+        ServerAPI.CollectDailyReward(r => reward = r);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(1, board.GetServerResponse("player_self").GetValueOrDefault("rank", 0));
+        Assert.Equal(2, reward.GetValueOrDefault("num_days", 0));
     }
 }

@@ -28,7 +28,7 @@ public static partial class GameServer
         public DateTime Start, End;
         public double HP, Goal;
         public bool Beaten;
-        public readonly Dictionary<Player, double> Contributions = new Dictionary<Player, double>();
+        public readonly Dictionary<string, double> Contributions = new Dictionary<string, double>();   // by device id
     }
 
     static readonly ConditionalWeakTable<ClanRecord, DungeonRecord> Dungeons = new ConditionalWeakTable<ClanRecord, DungeonRecord>();
@@ -91,7 +91,7 @@ public static partial class GameServer
             { "dungeon_diamond_cost", (int)DungeonVar("clanDungeonDiamondCost") }, { "clan_level", (int)clan.Score + 1 },
             { "clan_goal", (int)d.Goal }, { "current_hp", (int)Math.Ceiling(d.HP) }, { "dungeon_helpers", helpers },
             { "contributions", d.Contributions.OrderByDescending(c => c.Value).Select(c => (object)new Dictionary<string, object> {
-                { "player_code", c.Key.Code }, { "name", c.Key.DisplayName }, { "contribution", (int)c.Value } }).ToList() } };
+                { "player_code", Players[c.Key].Code }, { "name", Players[c.Key].DisplayName }, { "contribution", (int)c.Value } }).ToList() } };
         if (player.LastFreeDungeon != DateTime.MinValue) data["last_time_contributed"] = Iso(player.LastFreeDungeon);
         return data;
     }
@@ -110,7 +110,7 @@ public static partial class GameServer
         double heroes = Helpers(clan, player).Sum(p => Power(p) * DungeonVar("clanDungoenHeroTaps") * DungeonVar("clanDungoenPlayTime"));
         double damage = Math.Min(d.HP, Math.Max(0, ClanInt(body, "taps")) * Power(player) + heroes);
         d.HP -= damage;
-        d.Contributions[player] = (d.Contributions.TryGetValue(player, out double had) ? had : 0) + damage;
+        d.Contributions[player.DeviceId] = (d.Contributions.TryGetValue(player.DeviceId, out double had) ? had : 0) + damage;
         player.DungeonFights.Add(Now);
         if (d.HP <= 0)
         {

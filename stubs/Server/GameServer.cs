@@ -1,13 +1,18 @@
 // Stand-in for the game's server (reached by ServerAPI through the WWW stand-in at GHConst.SERVER_URL): in-process,
-// state in memory, each endpoint answered from that state and the request as
+// state in memory and in the data folder's server.json (read when registered, written after each request that changed
+// it), each endpoint answered from that state and the request as
 // {"success", "error_code", "error_message", "data"}. Each feature's endpoints are in a GameServer.<Feature>.cs beside this file. Server time is the machine's clock when the process started (the phone's clock is the
 // machine's too, and the game checks one against the other) plus the engine's simulated clock plus an offset that a test or the host advances; info docs are the CSV files under Resources/gamedata/.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Text.Json.Serialization.Metadata;
 using UnityEngine;
 
 public static partial class GameServer
@@ -24,10 +29,39 @@ public static partial class GameServer
     public static readonly List<string> Requests = new List<string>();
     static TimeSpan offset;
 
+    // What the file keeps: the players with every public field (read-only ones too) and all they lead to (an object met
+    // twice is written once and referred to after), the clans' dungeons by clan code, the clock's offset.
+    class State { public Dictionary<string, Player> Players = new Dictionary<string, Player>(); public Dictionary<string, DungeonRecord> Dungeons = new Dictionary<string, DungeonRecord>(); public TimeSpan Offset; }
+    static readonly JsonSerializerOptions StateJson = new JsonSerializerOptions { IncludeFields = true, ReferenceHandler = ReferenceHandler.Preserve,
+        TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { t => { foreach (var p in t.Properties) if (p.Set == null && p.AttributeProvider is FieldInfo f) p.Set = f.SetValue; } } } };
+    static string stateFile, stateText;
+
     public static DateTime Now { get { return StartDate + offset + TimeSpan.FromSeconds(Time.realtimeSinceStartup); } }
-    public static void AdvanceTime(TimeSpan by) { offset += by; }
-    public static void Register(string url = "https://game-api.example") { WWW.RegisterHandler(url + "/", Handle); }
-    public static void Reset() { Players.Clear(); Requests.Clear(); offset = TimeSpan.Zero; }
+    public static void AdvanceTime(TimeSpan by) { offset += by; Keep(); }
+    public static void Reset() { Players.Clear(); Requests.Clear(); offset = TimeSpan.Zero; stateFile = null; }
+
+    // The state becomes the data folder's file (none there: an empty server).
+    public static void Register(string url = "https://game-api.example")
+    {
+        WWW.RegisterHandler(url + "/", Handle);
+        stateFile = Path.Combine(Application.persistentDataPath, "server.json");
+        stateText = File.Exists(stateFile) ? File.ReadAllText(stateFile) : null;
+        State state = stateText != null ? JsonSerializer.Deserialize<State>(stateText, StateJson) : new State();
+        Players.Clear();
+        foreach (var p in state.Players) Players[p.Key] = p.Value;
+        foreach (var clan in Clans) if (state.Dungeons.TryGetValue(clan.Code, out var d)) Dungeons.AddOrUpdate(clan, d);
+        offset = state.Offset;
+    }
+
+    // Writes the state when it is not what the file holds.
+    static void Keep()
+    {
+        if (stateFile == null) return;
+        var state = new State { Players = Players, Dungeons = Dungeons.Where(d => Clans.Contains(d.Key)).ToDictionary(d => d.Key.Code, d => d.Value), Offset = offset };
+        string text = JsonSerializer.Serialize(state, StateJson);
+        if (text != stateText) File.WriteAllText(stateFile, stateText = text);
+    }
+
     public static Player PlayerOf(string deviceId) { return deviceId != null && Players.TryGetValue(deviceId, out var p) ? p : null; }
 
     class Fail : Exception { public readonly string code; public Fail(string code, string message) : base(message) { this.code = code; } }
@@ -100,6 +134,7 @@ public static partial class GameServer
             reply["success"] = false; reply["error_code"] = (e as Fail)?.code ?? "invalid_request"; reply["error_message"] = e.Message;
             reply["data"] = new Dictionary<string, object>();
         }
+        Keep();
         return new WWWReply { bytes = JsonSerializer.SerializeToUtf8Bytes(reply) };
     }
 
