@@ -247,6 +247,9 @@ public class HUD : Singleton<HUD> {
 
 		dailyRewardButtonScript.StartDailyRewardTimer();
 		ShowRateGamePanel();
+		if (ServerVarsModel.merchStages.Contains((int) Singleton<StageLogicController>.instance.currentStage)) {
+			Singleton<PanelModel>.instance.CreateMerchPanel();
+		}
 	}
 
 	/// <summary>

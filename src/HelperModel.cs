@@ -340,6 +340,7 @@ public class HelperModel : Singleton<HelperModel>, ISavable<ISavableGlobal>, ISa
         if (info == null)
             return;
         info.weaponLevel++;
+        Singleton<HelperWeaponController>.instance.AddWeaponToNewlyCollectedWeapons(helperID);
         UpdateWeaponSetCount();
         RefreshDPS(info);
         if (HelperWeaponLevelChangedDelegate != null)

@@ -271,6 +271,7 @@ public class HelperTabScript : Singleton<HelperTabScript> {
 	private void OpenHelperWeaponPanel() {
 		Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1.0f);
 		PanelModel.instance.CreateHelperWeaponPanel();
+		Singleton<HelperWeaponController>.instance.ClearNewlyCollectedWeapons();
 	}
 
 	private void StatsButtonClick() {

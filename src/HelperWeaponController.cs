@@ -16,6 +16,9 @@ public class HelperWeaponController : Singleton<HelperWeaponController> , ISavab
 
 	public void ClearNewlyCollectedWeapons() {
 		newlyCollectedWeapons.Clear();
+		if(newlyCollectedWeaponsChangedDelegate != null) {
+			newlyCollectedWeaponsChangedDelegate(newlyCollectedWeapons.Count);
+		}
 	}
 
 	public List<HelperID> GetListOfNewlyCollectedWeapons() {
@@ -31,6 +34,9 @@ public class HelperWeaponController : Singleton<HelperWeaponController> , ISavab
 
 	public void AddWeaponToNewlyCollectedWeapons(HelperID h) {
 		newlyCollectedWeapons.Add(h);
+		if(newlyCollectedWeaponsChangedDelegate != null) {
+			newlyCollectedWeaponsChangedDelegate(newlyCollectedWeapons.Count);
+		}
 	}
 
 	void Start() {

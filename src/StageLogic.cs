@@ -109,7 +109,9 @@ public class StageLogic
     }
 
     /// <summary>
-    /// Drops the monster's gold (ten times as much at the Goldx10 chance) and counts the kill.
+    /// Drops the monster's gold (ten times as much at the Goldx10 chance) and counts the kill. At
+    /// the mana monster chance it also sends mana strips: manaMonsterPercentage of the mana cap,
+    /// plus the ManaMonsterMana bonus.
     /// </summary>
     private void MonsterKilled(MonsterModel monster)
     {
@@ -117,6 +119,8 @@ public class StageLogic
         if (UnityEngine.Random.value < Singleton<BonusModel>.instance.Get10xGoldChance())
             gold *= 10;
         CoinsQueue.DropInGame(gold, monster.isBoss || monster.isChesterson ? COINS_PER_BOSS : COINS_PER_MONSTER);
+        if (UnityEngine.Random.value < ServerVarsModel.manaMonsterChance)
+            Singleton<HUD>.instance.SpawnManaStrips(monster.transform.position, (ServerVarsModel.manaMonsterPercentage + (float)Singleton<BonusModel>.instance.GetBonus(BonusType.ManaMonsterMana)) * Singleton<PlayerModel>.instance.currentManaCap);
 
         AchievementModel achievements = Singleton<AchievementModel>.instance;
         achievements.AddProgress(AchievementType.MonsterKill, 1);

@@ -121,6 +121,29 @@ public class HelperTests
     }
 
     [Fact]
+    public void AWeaponFromAServerRewardLightsTheNewWeaponMarkUntilTheWeaponPanelOpens()
+    {
+        World.Start("PlayScene");
+        GameObject mark = HelperTabScript.Instance.newHelperWeaponIcon;
+        Assert.False(mark.activeSelf);
+        // The server's next daily reward is day 11's, a hero weapon.
+        GameServer.Player server = GameServer.PlayerOf(Phone.AndroidId);
+        server.RewardDays = 10;
+        server.RewardLastCollected = GameServer.Now.AddDays(-1);
+        PanelModel.Instance.CreateDailyRewardPanel();
+        Engine.RunSeconds(1f);
+        Click(Only<DailyRewardPanelScript>().collectButton);
+        Engine.RunSeconds(2f);
+        Click(Only<RewardScreenScript>().darkScreen);
+        Engine.RunSeconds(3f);
+        Assert.Equal(1, Heroes.GetAllHelperInfos().Sum(info => info.GetWeaponLevel()));
+        Assert.True(mark.activeSelf);
+        Click(HelperTabScript.Instance.helperWeaponPanelButton);
+        Assert.False(mark.activeSelf);
+        Assert.Empty(HelperWeaponController.Instance.GetListOfNewlyCollectedWeapons());
+    }
+
+    [Fact]
     public void TheInfoPanelAndTheLoreBookShowAHerosStoryOnlyOnceHired()
     {
         World.Start("PlayScene");

@@ -200,6 +200,29 @@ public class OptionsTests : System.IDisposable
     }
 
     [Fact]
+    public void TheMerchPanelOpensAtTheMerchStagesItsYesOpensTheStoreAndItsNoCloses()
+    {
+        World.Start("PlayScene");
+        StageLogicController.Instance.ChangeStage(ServerVarsModel.merchStages[0] - 1);
+        Engine.Step();
+        Assert.Empty(Object.FindObjectsOfType<MerchPanelScript>());
+        StageLogicController.Instance.ChangeStage(ServerVarsModel.merchStages[0]);
+        Engine.Step();
+        Assert.Equal("Visit our merchandise store?", Panel<MerchPanelScript>().description.text);
+        Panel<MerchPanelScript>().yesButton.SimulateClick();
+        Engine.Step();
+        Assert.Empty(Object.FindObjectsOfType<MerchPanelScript>());
+        Assert.Equal(new[] { "https://store.example/collections/tap-titans" }, Engine.OpenedURLs);
+
+        StageLogicController.Instance.ChangeStage(ServerVarsModel.merchStages[1]);
+        Engine.Step();
+        Panel<MerchPanelScript>().noButton.SimulateClick();
+        Engine.Step();
+        Assert.Empty(Object.FindObjectsOfType<MerchPanelScript>());
+        Assert.Single(Engine.OpenedURLs);
+    }
+
+    [Fact]
     public void AdvancingStagesChangesTheBackgroundAsTheBackgroundDocsSay()
     {
         World.Start("PlayScene");

@@ -103,6 +103,41 @@ public class TapTests
     }
 
     [Fact]
+    public void AManaMonsterSendsStripsThatGiveItsShareOfTheManaCapRaisedByItsBonus()
+    {
+        World.Start("PlayScene");
+        BonusModel.Instance.ModifyBonus(BonusType.ManaPoolCap, 40, "cap");
+        BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1000, "test");
+        float chance = ServerVarsModel.manaMonsterChance;
+        try
+        {
+            ServerVarsModel.manaMonsterChance = 0f;
+            Tap();
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<ManaStripDroppedItem>());
+            Engine.RunSeconds(1f);
+            Assert.InRange(Player.currentMana, 0, 0.1);
+
+            // The mana regenerates meanwhile, a few hundredths.
+            ServerVarsModel.manaMonsterChance = 1f;
+            float mana = Player.currentMana;
+            Tap();
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<ManaStripDroppedItem>());
+            Engine.RunSeconds(1f);
+            Assert.InRange(Player.currentMana - mana, ServerVarsModel.manaMonsterPercentage * 40, ServerVarsModel.manaMonsterPercentage * 40 + 0.1);
+
+            BonusModel.Instance.ModifyBonus(BonusType.ManaMonsterMana, 0.25, "more mana");
+            Player.SpendMana(Player.currentMana);
+            Tap();
+            Engine.RunSeconds(1f);
+            Assert.InRange(Player.currentMana, (ServerVarsModel.manaMonsterPercentage + 0.25) * 40, (ServerVarsModel.manaMonsterPercentage + 0.25) * 40 + 0.1);
+        }
+        finally
+        {
+            ServerVarsModel.manaMonsterChance = chance;
+        }
+    }
+
+    [Fact]
     public void CoinsInFlightLandAtQuitAndTimeAwayPaysWhatTheHeroesEarn()
     {
         string data = World.Start("PlayScene");
