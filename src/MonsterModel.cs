@@ -11,6 +11,10 @@ public class MonsterModel : Singleton<MonsterModel>
     public Tuple<MonsterType, int> currentMonster { get; private set; }
     public bool isBoss { get; private set; }
     public bool isChesterson { get; private set; }
+    // Monsters that came together (a horde, at the multi monster chance): their kill counts as
+    // that many, with their gold.
+    public const int HORDE_COUNT = 3;
+    public int count { get; private set; }
     public double maxHP { get; private set; }
     private double currentHP;
 
@@ -96,13 +100,15 @@ public class MonsterModel : Singleton<MonsterModel>
     #region The monster being fought
     /// <summary>
     /// Brings out the stage's boss, or one of its monsters (of the first kinds the background cycle
-    /// allows), which is a Chesterson at the Chesterson chance.
+    /// allows), which is a Chesterson at the Chesterson chance and a horde at the multi monster
+    /// chance.
     /// </summary>
     public void SpawnMonster(int stage, bool boss)
     {
         BackgroundModel backgroundModel = Singleton<BackgroundModel>.instance;
         isBoss = boss;
         isChesterson = !boss && UnityEngine.Random.value < Singleton<BonusModel>.instance.GetChestersonChance();
+        count = !boss && UnityEngine.Random.value < Singleton<BonusModel>.instance.GetMultiMonsterChance() ? HORDE_COUNT : 1;
         if (boss)
         {
             currentMonster = backgroundModel.GetBossByLevel(stage);

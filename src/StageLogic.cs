@@ -109,13 +109,14 @@ public class StageLogic
     }
 
     /// <summary>
-    /// Drops the monster's gold (ten times as much at the Goldx10 chance) and counts the kill. At
+    /// Drops the monster's gold, a horde's for each of its monsters (ten times as much at the
+    /// Goldx10 chance), and counts the kill, a horde's as its count toward the stage. At
     /// the mana monster chance it also sends mana strips: manaMonsterPercentage of the mana cap,
     /// plus the ManaMonsterMana bonus.
     /// </summary>
     private void MonsterKilled(MonsterModel monster)
     {
-        double gold = monster.GetMonsterCurrentGold();
+        double gold = monster.GetMonsterCurrentGold() * monster.count;
         if (UnityEngine.Random.value < Singleton<BonusModel>.instance.Get10xGoldChance())
             gold *= 10;
         CoinsQueue.DropInGame(gold, monster.isBoss || monster.isChesterson ? COINS_PER_BOSS : COINS_PER_MONSTER);
@@ -133,7 +134,7 @@ public class StageLogic
         }
         else
         {
-            kills++;
+            kills += monster.count;
         }
         nextMonsterTime = ServerVarsModel.killAnimationTime;
     }

@@ -37,6 +37,7 @@ public class SwordMasterListItemScript : MonoBehaviour {
     /// </summary>
     void Awake() {
         PlayerModel.instance.TapDamageChangedDelegate += RefreshDamageText;
+        PlayerModel.instance.LevelChangedDelegate += SetLevelText;
         PlayerModel.instance.GoldChangedDelegate += FormatBuyButton;
         GameController.instance.GameLoadedDelegate += Initialize;
         AccountModel.instance.displayNameChangedDelegate += DisplayNameChangedHandler;
@@ -69,6 +70,7 @@ public class SwordMasterListItemScript : MonoBehaviour {
 
     void OnDestroy() {
         PlayerModel.instance.TapDamageChangedDelegate -= RefreshDamageText;
+        PlayerModel.instance.LevelChangedDelegate -= SetLevelText;
         PlayerModel.instance.GoldChangedDelegate -= FormatBuyButton;
         GameController.instance.GameLoadedDelegate -= Initialize;
         AccountModel.instance.displayNameChangedDelegate -= DisplayNameChangedHandler;
@@ -93,6 +95,10 @@ public class SwordMasterListItemScript : MonoBehaviour {
 	void RefreshDamageText(double dmg) {
 		damageText.text = GHTool.Format(LocalizationModel.GetLocalizedString("DMG_COLON"), GHTool.ShowDoubleInShortString(dmg, true));
 	}
+
+    void SetLevelText(int level) {
+        SetLevelText();
+    }
 
     void SetLevelText() {
         levelText.text = GHTool.Format(LocalizationModel.GetLocalizedString("LEVEL_SHORT"),  "<#52B8F0>" + PlayerModel.instance.level + "</color>");

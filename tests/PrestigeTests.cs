@@ -52,6 +52,7 @@ public class PrestigeTests
         Assert.Equal(RelicsAt(100).ToString(), HUD.Instance.relicText.text);
         Assert.Equal(1, StageLogicController.Instance.currentStage);
         Assert.Equal(1, Player.level);
+        Assert.Equal("Lv. <#52B8F0>1</color>", PlayerTabScript.Instance.playerListItem.levelText.text);
         Assert.Equal(0, Player.gold);
         Assert.Equal(gold, Player.goldLostToPrestige);
         Assert.Equal(1, PrestigeModel.Instance.GetPrestigeCount());

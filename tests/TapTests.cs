@@ -138,6 +138,39 @@ public class TapTests
     }
 
     [Fact]
+    public void WithMonsterHordeBoughtSomeMonstersAreHordesWhoseKillCountsAndPaysForEachOfThem()
+    {
+        World.Start("PlayScene");
+        float chance = ServerVarsModel.multiMonsterBaseChance;
+        try
+        {
+            ServerVarsModel.multiMonsterBaseChance = 0.49f;
+            Player.AddSkillPoints(1);
+            Assert.True(SkillTreeModel.Instance.UpgradeTalent(TalentID.MultiMonsters));
+            BonusModel.Instance.ModifyBonus(BonusType.TapDamage, 1000, "test");
+            var counted = new System.Collections.Generic.List<int>();
+            while (!Monster.isBoss)
+            {
+                int kills = Stages.mainStageLogic.kills;
+                double gold = Player.gold, oneMonster = Monster.GetMonsterCurrentGold();
+                Tap();
+                Engine.RunSeconds(3f);
+                counted.Add(Stages.mainStageLogic.kills - kills);
+                Assert.Equal(counted[counted.Count - 1] * oneMonster, Player.gold - gold, 6);
+                if (!Monster.isBoss)
+                    Assert.Equal(Stages.mainStageLogic.kills + "/10", Stages.progressText.text);
+            }
+            Assert.Contains(MonsterModel.HORDE_COUNT, counted);
+            Assert.Contains(1, counted);
+            Assert.Equal(1, Monster.count);
+        }
+        finally
+        {
+            ServerVarsModel.multiMonsterBaseChance = chance;
+        }
+    }
+
+    [Fact]
     public void CoinsInFlightLandAtQuitAndTimeAwayPaysWhatTheHeroesEarn()
     {
         string data = World.Start("PlayScene");
