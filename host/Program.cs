@@ -61,6 +61,8 @@ public static class Program
         {
             case "wait": Engine.RunSeconds(Number(parts[1])); break;
             case "tap": Engine.Tap(Number(parts[1]), Number(parts[2])); Engine.Step(2); break;
+            // swipe X1 Y1 X2 Y2: a touch that goes down, moves across in 12 frames (a fifth of a second) and comes up.
+            case "swipe": float[] n = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(Number).ToArray(); Engine.Swipe(n[0], n[1], n[2], n[3], 12); Engine.Step(14); break;
             case "click": Find<tk2dUIItem>(parts[1], parts.Length > 2 ? int.Parse(parts[2]) : 1).SimulateClick(); Engine.Step(); break;
             case "type": SetText(parts[1], parts.Length > 2 ? parts[2] : ""); Engine.Step(); break;
             case "keyboard": Engine.TypeOnKeyboard(line.Substring(Math.Min(line.Length, 9))); Engine.Step(); break;

@@ -63,6 +63,9 @@ public static class Scenes
             button.transform.SetParent(skillButtons, false);
             button.AddComponent<ActiveSkillButton>().activeSkillID = skill;
         }
+        // The player's swipe area covers the screen (touches on the HUD stay off the world).
+        var swipeArea = roots[Array.IndexOf(PlaySceneRoots, typeof(PlayerController))].GetComponent<PlayerController>().swipingController.gameObject.AddComponent<BoxCollider>();
+        swipeArea.size = new Vector3(10.8f, 19.2f, 1f);
         Engine.WakeScene(roots);
     }
 }

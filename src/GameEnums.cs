@@ -52,7 +52,7 @@ public enum SoundEnum { BladeSlice2, BladeSlice5, CrateLaunch, CymbalRoll, Fairy
 public enum StageType { Main, ClanDungeon }
 public enum Tab { TabPlayer, TabHelper, TabEquipment }
 public enum TalentID { None, BurstSkillBoost, CloneSkillBoost, CritSkillBoost, FireTapSkillBoost, HelperDmgSkillBoost, MidasSkillBoost, MultiMonsters }
-public enum TouchType { Began, Ended }
+public enum TouchType { Began, Ended, Moved }
 public enum TournamentStatus { None, Available, Active, Ended, Retired }
 public enum TournamentType { None, CritChance, DoubleFairy, Helper, ManaPool, ManaRegen, MeleeHelper, RangeHelper, SpellHelper, Standard, TapDamage }
 public enum TutorialID { Clan, Shop }

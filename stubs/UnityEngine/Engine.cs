@@ -112,6 +112,7 @@ namespace UnityEngine
 
         // ---- what the host injects ----
         public static void Tap(float x, float y) { Input.InjectTap(x, y); }
+        public static void Swipe(float x1, float y1, float x2, float y2, int moves) { Input.InjectSwipe(x1, y1, x2, y2, moves); }
         public static void PressKey(KeyCode key) { Input.InjectKey(key); }
         public static void TypeOnKeyboard(string text) { TouchScreenKeyboard.Type(text); }
         public static void SendPause(bool paused) { foreach (var c in Live(c => true)) if (c.live) Send(c, "OnApplicationPause", new object[] { paused }); }

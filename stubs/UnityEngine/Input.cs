@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Input, KeyCode, Touch, TouchPhase and TouchScreenKeyboard (Unity engine): the
-// touches and keys that the host injects (Engine.Tap, Engine.PressKey) for the coming frame.
+// touches and keys that the host injects (Engine.Tap, Engine.Swipe, Engine.PressKey) for the coming frames.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,11 +23,10 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly List<Vector2> pendingTaps = new List<Vector2>();
+        static readonly Queue<Touch> pendingTouches = new Queue<Touch>();
         static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
         static readonly List<Touch> touchList = new List<Touch>();
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static Vector2? releaseNext;
 
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
         public static int touchCount { get { return touchList.Count; } }
@@ -36,28 +35,25 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            pendingTaps.Clear(); pendingKeys.Clear(); touchList.Clear(); keysDown.Clear();
-            releaseNext = null;
+            pendingTouches.Clear(); pendingKeys.Clear(); touchList.Clear(); keysDown.Clear();
             TouchScreenKeyboard.Reset();
         }
-        internal static void InjectTap(float x, float y) { pendingTaps.Add(new Vector2(x, y)); }
+        internal static void InjectTap(float x, float y) { InjectSwipe(x, y, x, y, 0); }
+        // A touch that goes down at (x1, y1), moves to (x2, y2) in the given count of frames, and comes up there.
+        internal static void InjectSwipe(float x1, float y1, float x2, float y2, int moves)
+        {
+            pendingTouches.Enqueue(new Touch { fingerId = 0, position = new Vector2(x1, y1), phase = TouchPhase.Began });
+            for (int i = 1; i <= moves; i++)
+                pendingTouches.Enqueue(new Touch { fingerId = 0, position = new Vector2(x1 + (x2 - x1) * i / moves, y1 + (y2 - y1) * i / moves), phase = TouchPhase.Moved });
+            pendingTouches.Enqueue(new Touch { fingerId = 0, position = new Vector2(x2, y2), phase = TouchPhase.Ended });
+        }
         internal static void InjectKey(KeyCode key) { pendingKeys.Add(key); }
 
-        // A tap: the touch goes down this frame and comes up the next.
+        // One step of the injected touches a frame: a tap goes down this frame and comes up the next.
         internal static void BeginFrame()
         {
             touchList.Clear();
-            if (releaseNext is Vector2 r)
-            {
-                touchList.Add(new Touch { fingerId = 0, position = r, phase = TouchPhase.Ended });
-                releaseNext = null;
-            }
-            else if (pendingTaps.Count > 0)
-            {
-                var p = pendingTaps[0]; pendingTaps.RemoveAt(0);
-                touchList.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
-                releaseNext = p;
-            }
+            if (pendingTouches.Count > 0) touchList.Add(pendingTouches.Dequeue());
             keysDown.Clear(); keysDown.UnionWith(pendingKeys); pendingKeys.Clear();
         }
     }
