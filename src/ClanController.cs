@@ -227,20 +227,31 @@ public class ClanController : Singleton<ClanController>
         });
     }
 
-    /// <summary>
-    /// A sent message is fetched back with the others, so it shows in the chat in the server's order.
-    /// </summary>
     public void ClanPostMessage(string message, Action<bool> onComplete)
     {
+        PostToChat(ServerAPI.ClanPostMessage, message, onComplete);
+    }
+
+    public void ClanSharePerk(PerkID perkID, Action<bool> onComplete)
+    {
+        PostToChat(ServerAPI.ClanSharePerk, perkID.ToString(), onComplete);
+    }
+
+    /// <summary>
+    /// A sent message or shared perk is fetched back with the others, so it shows in the chat in
+    /// the server's order.
+    /// </summary>
+    private void PostToChat(Action<string, Action<ServerResponse>, object> request, string text, Action<bool> onComplete)
+    {
         Clan askedFor = Singleton<ClanModel>.instance.myClan;
-        ServerAPI.ClanPostMessage(message, delegate(ServerResponse response)
+        request(text, delegate(ServerResponse response)
         {
             onComplete(response.IsSuccess);
             if (response.IsSuccess)
                 ClanGetNewMessages(null);
             else
                 CheckKicked(response, askedFor);
-        });
+        }, null);
     }
 
     public void ClanKickMember(string playerID, Action<bool> onComplete)

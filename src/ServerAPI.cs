@@ -286,6 +286,14 @@ public static class ServerAPI
 		Request("clan_post_message", Args("message", message), callback, sender);
 	}
 
+	/// <summary>
+	/// The clan's chat tells of the perk shared, as a MakeItRain message naming it.
+	/// </summary>
+	public static void ClanSharePerk(string perkID, Action<ServerResponse> callback, object sender = null)
+	{
+		Request("clan_share_perk", Args("perk_id", perkID), callback, sender);
+	}
+
 	public static void ClanJoin(string clanCode, string password, Dictionary<string, object> member, Action<ServerResponse> callback, object sender = null)
 	{
 		Request("clan_join", Args("clan_code", clanCode, "password", password, "member", member), callback, sender);

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The shop: one slot for each entry of the shop model's list, made when the list is there. A list
 /// that needs a sync is fetched first; a list the server sends later (a new day) rebuilds the
-/// slots. Its items read their icons from the sprite collections here.
+/// slots. Its items read their icons from the sprite collections here. Its perks button opens the
+/// perks panel.
 /// </summary>
 public class ShopPanelScript : PanelScript
 {
@@ -14,6 +15,7 @@ public class ShopPanelScript : PanelScript
 	public tk2dSpriteCollectionData PetCollection;
 	public GameObject shopItemPrefab;
 	public GameObject shopItemsContainer;
+	public tk2dUIItem perksButton;
 
 	private List<ShopPanelItemScript> shopItems = new List<ShopPanelItemScript>();
 
@@ -21,6 +23,11 @@ public class ShopPanelScript : PanelScript
 	{
 		base.Awake();
 		Singleton<ShopModel>.instance.ShopNewItemsDelegate += ShowItems;
+		perksButton.OnClick += delegate
+		{
+			GameObject panel = Singleton<PanelModel>.instance.CreatePanel(Resources.Load("Prefabs/PerkPanelPrefab") as GameObject, Vector2.zero, "PERKS");
+			panel.GetComponent<PerkPanelScript>().Init();
+		};
 	}
 
 	protected override void OnDestroy()
