@@ -198,16 +198,16 @@ public class GameController : Singleton<GameController> {
 
             inactiveGameplayDict = InactiveGameplayModel.Instance.CalculateStageAdvance(LocalNotificationController.Instance.GetSecondsOfDays(7));
             if ((double)inactiveGameplayDict["goldAccumulated"] > 0) {
-                LocalNotificationController.Instance.SetLocalNotification(LocalNotificationController.Instance.GetSecondsOfDays(7), title, GHTool.Format(body, GHTool.ShowDoubleInShortString((double)inactiveGameplayDict["goldAccumulated"], true)), LocalNotificationController.LocalNotificationType.Retention1);
+                LocalNotificationController.Instance.SetLocalNotification(LocalNotificationController.Instance.GetSecondsOfDays(7), title, GHTool.Format(body, GHTool.ShowDoubleInShortString((double)inactiveGameplayDict["goldAccumulated"], true)), LocalNotificationController.LocalNotificationType.Retention2);
             } else {
-                LocalNotificationController.Instance.SetRetentionNotification(7, LocalNotificationController.LocalNotificationType.Retention1);
+                LocalNotificationController.Instance.SetRetentionNotification(7, LocalNotificationController.LocalNotificationType.Retention2);
             }
 
             inactiveGameplayDict = InactiveGameplayModel.Instance.CalculateStageAdvance(LocalNotificationController.Instance.GetSecondsOfDays(10));
             if ((double)inactiveGameplayDict["goldAccumulated"] > 0) {
-                LocalNotificationController.Instance.SetLocalNotification(LocalNotificationController.Instance.GetSecondsOfDays(10), title, GHTool.Format(body, GHTool.ShowDoubleInShortString((double)inactiveGameplayDict["goldAccumulated"], true)), LocalNotificationController.LocalNotificationType.Retention1);
+                LocalNotificationController.Instance.SetLocalNotification(LocalNotificationController.Instance.GetSecondsOfDays(10), title, GHTool.Format(body, GHTool.ShowDoubleInShortString((double)inactiveGameplayDict["goldAccumulated"], true)), LocalNotificationController.LocalNotificationType.Retention3);
             } else {
-                LocalNotificationController.Instance.SetRetentionNotification(10, LocalNotificationController.LocalNotificationType.Retention1);
+                LocalNotificationController.Instance.SetRetentionNotification(10, LocalNotificationController.LocalNotificationType.Retention3);
             }
         } else {
             LocalNotificationController.Instance.SetRetentionNotification(2, LocalNotificationController.LocalNotificationType.Retention1);

@@ -121,6 +121,19 @@ public class OptionsTests : System.IDisposable
     }
 
     [Fact]
+    public void WithAHeroHiredTheRemindersQuoteItsGoldEachUnderItsOwnIdSoAllThreeStay()
+    {
+        World.Start("PlayScene");
+        PlayerModel.Instance.AddGold(1000);
+        HelperTabScript.Instance.GetHelperListItem(HelperID.H01).buyButton.SimulateClick();
+        Engine.Step();
+        Engine.SendPause(true);
+        Assert.Equal(new[] { 0, 1, 2 }, Phone.ScheduledNotifications.Select(n => n.Id));
+        Assert.Equal(new[] { 2 * 86400, 7 * 86400, 10 * 86400 }, Phone.ScheduledNotifications.Select(n => n.WaitSeconds));
+        Assert.All(Phone.ScheduledNotifications, n => Assert.StartsWith("Your heroes collected ", n.Text));
+    }
+
+    [Fact]
     public void SupportTicketCarriesTheChosenSubjectAndTheSaveOnlyWhereSupportInfoSaysAndNeedsAMessage()
     {
         SupportDesk.Tickets.Clear();
