@@ -134,8 +134,8 @@ public class DailyRewardPanelScript : PanelScript
 			tomorrow = GHTime.currentTimeUTC.AddDays(1.0).Date;
 			resetCollected();
 			ResetSlotData();
-			Singleton<PanelModel>.instance.CreateAlertPanel( LocalizationModel.GetLocalizedString("DAILY_REWARD_EXPIRED"), 
-				LocalizationModel.GetLocalizedString("DAILY_REWARD_EXPIRED_TITLE") );
+			Singleton<PanelModel>.instance.CreateAlertPanel( LocalizationModel.GetLocalizedString("DAILY_REWARD_EXPIRED_TITLE"), 
+				LocalizationModel.GetLocalizedString("DAILY_REWARD_EXPIRED") );
 		}
 
 		timerText.text = timerPrefix.Format( "<#A5F430FF>" + "{0:D2}:{1:D2}:{2:D2}".Format(timer.Hours, timer.Minutes, timer.Seconds) + "</color>");
