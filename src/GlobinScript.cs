@@ -40,12 +40,6 @@ public class GlobinScript : MonoBehaviour {
         // units per second.
         screenWidth = MainCamera.Instance.camera.orthographicSize * MainCamera.Instance.camera.aspect * 2; // actual width of screen -- sizeY * aspect gets half of the width, so * 2 for full
 		unitMovePerSecond = screenWidth / FLY_DURATION; 
-		
-		flyDirection = 1;
-		// One spawned on the right flies left, so it always crosses toward the other edge.
-		if(transform.position.x > 0) {
-			flyDirection = -1;
-		}
     }
 
     void Update() {
@@ -77,6 +71,11 @@ public class GlobinScript : MonoBehaviour {
     #region methods
 
     public void InitAndFlyInGlobin(float time) {
+		flyDirection = 1;
+		// One spawned on the right flies left, so it always crosses toward the other edge.
+		if(transform.position.x > 0) {
+			flyDirection = -1;
+		}
 		PlayHoverAnimation();
 		globinButton.OnClick += GlobinClickHandler;
         

@@ -62,6 +62,20 @@ public class RewardTests
     }
 
     [Fact]
+    public void AGlobinFliesInFromTheEdgeItComesAtTowardTheOther()
+    {
+        World.Start("PlayScene");
+        for (int i = 0; i < 6; i++) GlobinController.Instance.SpawnGlobin();
+        GlobinScript[] globins = Object.FindObjectsOfType<GlobinScript>();
+        float[] starts = globins.Select(g => g.transform.position.x).ToArray();
+        Engine.RunSeconds(2f);
+        Assert.Contains(starts, x => x > 0);
+        Assert.Contains(starts, x => x < 0);
+        for (int i = 0; i < globins.Length; i++)
+            Assert.True(Math.Abs(globins[i].transform.position.x) < Math.Abs(starts[i]));
+    }
+
+    [Fact]
     public void TheFatFairyComesOncePerRewardTimeThenAVideoFairyThenTheCommonRewards()
     {
         World.Start("PlayScene");
