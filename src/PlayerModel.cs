@@ -32,7 +32,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavable<ISavableGlobal>, ISa
     public double currentDamage { get; private set; }
     // A tap is critical at the base chance plus the CritChance bonus, at most maxCritChance, and
     // then deals between critMinMult and critMaxMult times the tap damage.
-    public double critChance { get { return Math.Min(ServerVarsModel.playerCritChance + Singleton<BonusModel>.instance.GetBonus(BonusType.CritChance), ServerVarsModel.maxCritChance); } }
+    public float critChance { get { return (float)Math.Min(ServerVarsModel.playerCritChance + Singleton<BonusModel>.instance.GetBonus(BonusType.CritChance), ServerVarsModel.maxCritChance); } }
     public double critMinMult { get { return ServerVarsModel.playerCritMinMult; } }
     public double critMaxMult { get { return ServerVarsModel.playerCritMaxMult; } }
     // All the damage the taps have dealt.
