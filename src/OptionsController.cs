@@ -67,6 +67,7 @@ public class OptionsController : Singleton<OptionsController>, ISavable<ISavable
     {
         roundUpgrades = !roundUpgrades;
         SaveModel.Instance.Save();
+        if (UpgradeAmountChangedDelegate != null) UpgradeAmountChangedDelegate();
     }
 
     public void ToggleScientific()

@@ -134,6 +134,23 @@ public class OptionsTests : System.IDisposable
     }
 
     [Fact]
+    public void TurningLevelRoundingOnShowsTheTenLevelButtonsNewAmountAndCostAtOnce()
+    {
+        World.Start("PlayScene");
+        PlayerTabScript tab = PlayerTabScript.Instance;
+        tab.multiplierButton.SimulateClick();
+        Engine.Step(3);
+        tab.x10Button.SimulateClick();
+        Engine.RunSeconds(0.2f);
+        Assert.StartsWith("Level Up x10\n", tab.playerListItem.buttonPromptText.text);
+
+        OpenOptions().roundingLevelsButton.SimulateClick();
+        Engine.RunSeconds(0.2f);
+        Assert.StartsWith("Level Up x9\n", tab.playerListItem.buttonPromptText.text);
+        Assert.EndsWith(">" + GHTool.ShowDoubleInShortString(PlayerModel.Instance.upgradeCost, true), tab.playerListItem.buttonCostText.text);
+    }
+
+    [Fact]
     public void SupportTicketCarriesTheChosenSubjectAndTheSaveOnlyWhereSupportInfoSaysAndNeedsAMessage()
     {
         SupportDesk.Tickets.Clear();
