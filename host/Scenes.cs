@@ -55,6 +55,11 @@ public static class Scenes
         var panel = bar.AddComponent<BoxCollider>();
         panel.center = new Vector3(0f, -7.2f, 0f);
         panel.size = new Vector3(10.8f, 4.8f, 1f);
+        // Its tabs' panels, in Tab order: the sword master tab (with its prestige row), the heroes tab, the equipment list.
+        GameObject playerTab = roots[Array.IndexOf(PlaySceneRoots, typeof(PlayerTabScript))];
+        roots[Array.IndexOf(PlaySceneRoots, typeof(PrestigeListItem))].transform.SetParent(playerTab.transform, false);
+        bar.GetComponent<MenuBar>().tabPanels = new[] { playerTab, roots[Array.IndexOf(PlaySceneRoots, typeof(HelperTabScript))],
+            roots[Array.IndexOf(PlaySceneRoots, typeof(EquipmentController))].GetComponent<EquipmentController>().scrollList.gameObject };
         // The HUD's active skill buttons, one a skill, under its activeSkillButtonsGO.
         Transform skillButtons = roots[Array.IndexOf(PlaySceneRoots, typeof(HUD))].GetComponent<HUD>().activeSkillButtonsGO.transform;
         foreach (var skill in new[] { ActiveSkillID.BurstDamage, ActiveSkillID.TapBoost, ActiveSkillID.CritBoost, ActiveSkillID.HelperBoost, ActiveSkillID.HandOfMidas, ActiveSkillID.ShadowClone })

@@ -8,15 +8,15 @@ using Xunit;
 [Collection("engine")]
 public class EquipmentTests
 {
-    const int FirstDrop = 56, DropEvery = 20;   // the ServerVarsInfo doc's equipment stages
+    internal const int FirstDrop = 56, DropEvery = 20;   // the ServerVarsInfo doc's equipment stages
 
-    static string Start(string data = null) { return World.Start("PlayScene", data, 2f); }
+    static string Start(string data = null) { data = World.Start("PlayScene", data, 2f); World.OpenTab(Tab.TabEquipment); return data; }
 
     static EquipmentModel Model { get { return EquipmentModel.Instance; } }
     static List<EquipmentInfo> Backpack { get { return Model.GetBackpackEquipment(); } }
 
     // Reaches the stage, taps the drop that comes, and closes the reward screens; the drop's count text.
-    static string CollectAt(int stage)
+    internal static string CollectAt(int stage)
     {
         StageLogicController.Instance.ChangeStage(stage);
         Engine.RunSeconds(2f);

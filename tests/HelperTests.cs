@@ -14,6 +14,7 @@ public class HelperTests
     static HelperPanelListItem Item(HelperID id) { return HelperTabScript.Instance.GetHelperListItem(id); }
     static T Only<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().Single(); }
     static void Click(tk2dUIItem button) { button.SimulateClick(); Engine.Step(2); }
+    static string Start(string data = null) { data = World.Start("PlayScene", data); World.OpenTab(Tab.TabHelper); return data; }
 
     static void ChooseTen()
     {
@@ -35,7 +36,7 @@ public class HelperTests
     [Fact]
     public void BuyButtonsHireAndLevelByTenForTheirCostAndTheHeroesHitTheMonsterEachSecond()
     {
-        World.Start("PlayScene");
+        Start();
         Player.AddGold(1000);
         Click(Item(HelperID.H01).buyButton);
         Assert.Equal(1, Info(HelperID.H01).level);
@@ -66,7 +67,7 @@ public class HelperTests
     [Fact]
     public void ASkillUnlockedAtItsLevelRaisesTheHerosDpsAndLastsOverARestart()
     {
-        string data = World.Start("PlayScene");
+        string data = Start();
         HireAndLevelTen();
         HelperSkillInfo cleave = Heroes.GetHelperSkillInfo(1);
         double dps = Info(HelperID.H01).currentDPS, gold = Player.gold;
@@ -79,7 +80,7 @@ public class HelperTests
 
         Engine.Quit();
         Engine.Step();
-        World.Start("PlayScene", data);
+        Start(data);
         Assert.Equal(11, Info(HelperID.H01).level);
         Assert.True(Heroes.GetHelperSkillInfo(1).isUnlocked);
         Assert.Equal(dps * cleave.amount, Info(HelperID.H01).currentDPS, 6);
@@ -89,7 +90,7 @@ public class HelperTests
     [Fact]
     public void ACollectedWeaponShowsInTheWeaponPanelAndRaisesItsHerosDamageAndLastsOverARestart()
     {
-        string data = World.Start("PlayScene");
+        string data = Start();
         Player.AddGold(100);
         Click(Item(HelperID.H01).buyButton);
         double dps = Info(HelperID.H01).currentDPS;
@@ -113,7 +114,7 @@ public class HelperTests
         double boosted = Info(HelperID.H01).currentDPS;
         Engine.Quit();
         Engine.Step();
-        World.Start("PlayScene", data);
+        Start(data);
         Assert.Equal(1, Heroes.GetHelperWeaponLevel(HelperID.H01));
         Assert.Equal(boosted, Info(HelperID.H01).currentDPS, 6);
         Assert.Equal(new[] { HelperID.H01 }, Heroes.helperStoryUnlocked);
@@ -146,7 +147,7 @@ public class HelperTests
     [Fact]
     public void TheInfoPanelAndTheLoreBookShowAHerosStoryOnlyOnceHired()
     {
-        World.Start("PlayScene");
+        Start();
         Player.AddGold(100);
         Click(Item(HelperID.H02).listItemButton);
         Assert.DoesNotContain(LocalizationModel.GetLocalizedString("HELPERSTORY_H02"), Only<HelperInfoPanel>().description.text);
@@ -169,7 +170,7 @@ public class HelperTests
     [Fact]
     public void UpgradeCostGrowsByTheUpgradeBaseLessTheBonusAndStopsForTheEvolveAtItsCostMultiplier()
     {
-        World.Start("PlayScene");
+        Start();
         HelperInfo h = Info(HelperID.H02);
         double b = ServerVarsModel.helperUpgradeBase, first = h.GetUpgradeCost(1);
         Assert.Equal(50, first, 6);
@@ -195,7 +196,7 @@ public class HelperTests
     [Fact]
     public void DpsIsLevelsTimesImprovementsTimesWeaponAndSetBonuses()
     {
-        World.Start("PlayScene");
+        Start();
         HelperInfo h = Info(HelperID.H02);
         Player.AddGold(1e6);
         OptionsController.Instance.SetNumUpgrades(UpgradeAmount.Upgrade10);
@@ -221,7 +222,7 @@ public class HelperTests
     [Fact]
     public void ASkillUnlocksOnlyFromItsLevelForItsCostInGold()
     {
-        World.Start("PlayScene");
+        Start();
         HelperInfo h = Info(HelperID.H03);
         HelperSkillInfo skill = Heroes.GetHelperSkillInfo(21);
         Player.AddGold(1e9);

@@ -85,6 +85,7 @@ public class PlayerTests
     {
         World.Start("PlayScene");
         for (int i = 0; i < 5; i++) { Engine.Tap(540, 1200); Engine.Step(4); }
+        World.OpenTab(Tab.TabHelper);
         HelperTabScript.Instance.statsButton.SimulateClick();
         Engine.Step(2);
         var rows = Panel<StatsPanelScript>().GetComponentsInChildren<StatsListItemScript>();

@@ -33,6 +33,13 @@ public static class World
         return dataPath;
     }
 
+    /// <summary>Opens a tab of the tab bar by a click on its button.</summary>
+    public static void OpenTab(Tab tab)
+    {
+        MenuBar.Instance.tabButtons[(int)tab].SimulateClick();
+        Engine.Step();
+    }
+
     /// <summary>Root objects with these components, all made before any Awake, as a scene does.</summary>
     public static void Make(params Type[] types)
     {
