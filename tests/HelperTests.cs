@@ -124,7 +124,7 @@ public class HelperTests
     [Fact]
     public void AWeaponFromAServerRewardLightsTheNewWeaponMarkUntilTheWeaponPanelOpens()
     {
-        World.Start("PlayScene");
+        Start();
         GameObject mark = HelperTabScript.Instance.newHelperWeaponIcon;
         Assert.False(mark.activeSelf);
         // The server's next daily reward is day 11's, a hero weapon.

@@ -124,6 +124,7 @@ public class OptionsTests : System.IDisposable
     public void WithAHeroHiredTheRemindersQuoteItsGoldEachUnderItsOwnIdSoAllThreeStay()
     {
         World.Start("PlayScene");
+        World.OpenTab(Tab.TabHelper);
         PlayerModel.Instance.AddGold(1000);
         HelperTabScript.Instance.GetHelperListItem(HelperID.H01).buyButton.SimulateClick();
         Engine.Step();
