@@ -16,9 +16,7 @@ public class HelperWeaponController : Singleton<HelperWeaponController> , ISavab
 
 	public void ClearNewlyCollectedWeapons() {
 		newlyCollectedWeapons.Clear();
-		if(newlyCollectedWeaponsChangedDelegate != null) {
-			newlyCollectedWeaponsChangedDelegate(newlyCollectedWeapons.Count);
-		}
+		NewlyCollectedWeaponsChanged();
 	}
 
 	public List<HelperID> GetListOfNewlyCollectedWeapons() {
@@ -34,6 +32,10 @@ public class HelperWeaponController : Singleton<HelperWeaponController> , ISavab
 
 	public void AddWeaponToNewlyCollectedWeapons(HelperID h) {
 		newlyCollectedWeapons.Add(h);
+		NewlyCollectedWeaponsChanged();
+	}
+
+	private void NewlyCollectedWeaponsChanged() {
 		if(newlyCollectedWeaponsChangedDelegate != null) {
 			newlyCollectedWeaponsChangedDelegate(newlyCollectedWeapons.Count);
 		}
@@ -42,9 +44,7 @@ public class HelperWeaponController : Singleton<HelperWeaponController> , ISavab
 	void Start() {
 		// Start runs after loading, so listeners get the restored count of newly collected
 		// weapons.
-		if(newlyCollectedWeaponsChangedDelegate != null) {
-			newlyCollectedWeaponsChangedDelegate(newlyCollectedWeapons.Count);
-		}
+		NewlyCollectedWeaponsChanged();
 	}
 
 	void Update() {
