@@ -3,15 +3,15 @@ using UnityEngine;
 
 /// <summary>
 /// Coordinates backpack changes with the server; local state changes only after a successful
-/// response, except the feeding flag and queue, which are set before the request.
+/// response, except the feeding flag and queue, which are set before the request and cleared
+/// again when it fails.
 /// </summary>
 public class EquipmentController : Singleton<EquipmentController>
 {
 
     EquipmentModel eMod;
     /// <summary>
-    /// Unique IDs of items with a feed request in flight; an ID is removed only when the server
-    /// confirms, so a failed feed leaves it here.
+    /// Unique IDs of items with a feed request in flight; an ID is removed when the server answers.
     /// </summary>
     public List<int> feedingLine { get; private set; }
 
@@ -64,7 +64,7 @@ public class EquipmentController : Singleton<EquipmentController>
         feedingLine.Add(iEquipment.uniqueID);
         scrollList.FeedAnim(iEquipment, true);
 
-        ServerAPI.EquipmentFeed(iEquipment.uniqueID, FeedCallBack);
+        ServerAPI.EquipmentFeed(iEquipment.uniqueID, FeedCallBack, iEquipment);
     }
 
     /// <summary>
@@ -205,6 +205,12 @@ public class EquipmentController : Singleton<EquipmentController>
         }
         else
         {
+            // The item sent with the request is released, so it can be fed or equipped again.
+            EquipmentInfo info = (EquipmentInfo)result.Sender;
+            info.Feeding(false);
+            feedingLine.Remove(info.uniqueID);
+            scrollList.FeedAnim(info, false);
+
             Singleton<NotificationModel>.instance.ShowNotification("<sprite=\"textSprites\" index=7> " + LocalizationModel.GetLocalizedString("NEED_INTERNET_TO_SALVAGE_EQUIPMENT"), 5.0f);
         }
     }

@@ -24,7 +24,7 @@ public class EquipmentDropScript : MonoBehaviour
 
     static float START_Y = 3.85f;
     /// <summary>
-    /// Creates at most one drop; calls made while one exists do nothing.
+    /// Creates at most one drop; calls made while one waits to be collected do nothing.
     /// </summary>
     public static void DropEquipment(bool doAnimation = true)
     {
@@ -59,6 +59,11 @@ public class EquipmentDropScript : MonoBehaviour
         Singleton<StageLogicController>.instance.StageChangedDelegate += StageChangeHandler;
     }
 
+    void OnDestroy()
+    {
+        Singleton<StageLogicController>.instance.StageChangedDelegate -= StageChangeHandler;
+    }
+
     void OnClickHandler()
     {
         // Taps are ignored until the drop has reached its looping Idle state.
@@ -74,6 +79,8 @@ public class EquipmentDropScript : MonoBehaviour
                     // The handler is removed before the destroy half a second later, so the same
                     // drop cannot request twice.
                     touchableButton.OnClick -= OnClickHandler;
+                    // No longer the waiting drop, so a failed reward can drop a new one.
+                    instance = null;
                     flashPS.Play();
                     Singleton<EquipmentController>.instance.AddEquipment();
                     Invoke("Remove", 0.5f);
@@ -107,6 +114,7 @@ public class EquipmentDropScript : MonoBehaviour
     {
         if (lwfSprite.currentAnimation == EquipmentDropAnimations.Idle)
         {
+            numberText.gameObject.SetActive(true);
             // A count of 0 or 1 shows no number; 3 shows "x3".
             if (Singleton<EquipmentModel>.instance.GetUncollectedEquipments() > 1)
             {
@@ -119,8 +127,7 @@ public class EquipmentDropScript : MonoBehaviour
         }
         else
         {
-            // Once hidden here, only the object's own state brings the text back; Idle does not
-            // reactivate it.
+            // Hidden while rising and falling; Idle shows it again.
             numberText.gameObject.SetActive(false);
         }
     }

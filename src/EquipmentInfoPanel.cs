@@ -41,13 +41,16 @@ public class EquipmentInfoPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Rows are built only on the first call; later calls just reshow the panel, keeping the first
-    /// category and original look.
+    /// Rows are built only on the first call; later calls reshow the panel in place of the salvage
+    /// panel, keeping the first category and taking the equipped item's look as the original.
     /// </summary>
     public void InitLookPanel(GameObject salvagePanel, EquipmentCategory category)
     {
         if (isInit)
         {
+            salvagePanelGO.SetActive(false);
+            originalLook = Singleton<EquipmentModel>.instance.GetEquippedInfo(currentCategory).lookID;
+            finalLook = originalLook;
             lookPanel.SetActive(true);
             panelContainer.SetActive(true);
         }
@@ -179,9 +182,10 @@ public class EquipmentInfoPanel : MonoBehaviour
     void CallServer()
     {
         EquipmentInfo equippedEquipment = Singleton<EquipmentModel>.instance.GetEquippedInfo(currentCategory);
-        // Copied so the callback reverts the category that was edited even if the field changes
-        // later.
+        // Copied so the callback reverts the category and look that were edited even if the fields
+        // change later.
         EquipmentCategory previousCategory = currentCategory;
+        EquipmentID previousLook = originalLook;
         if (originalLook != finalLook)
         {
             ServerAPI.EquipmentChangeLook(
@@ -191,7 +195,7 @@ public class EquipmentInfoPanel : MonoBehaviour
                 {
                     if (!result.IsSuccess)
                     {
-                        Singleton<EquipmentModel>.instance.UpdateEquippedEquipmentLook(previousCategory, originalLook);
+                        Singleton<EquipmentModel>.instance.UpdateEquippedEquipmentLook(previousCategory, previousLook);
                     }
                 });
         }

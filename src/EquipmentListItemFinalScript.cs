@@ -18,6 +18,11 @@ public class EquipmentListItemFinalScript : EquipmentListItemScript
         helpButton.OnClick += HelpHandler;
     }
 
+    void OnDestroy()
+    {
+        Singleton<LocalizationModel>.instance.LanguageChangedDelegate -= UpdateText;
+    }
+
     void HelpHandler()
     {
         Debug.LogError("Info Panel");

@@ -37,9 +37,9 @@ public class EquipmentQueue : DroppedItemQueue {
 
     //spawns and flies equipment to the relic counter button on HUD
     public static void FlyInHUD(Vector3 beginPos) {
-        // Caller passes a HUD-relative position; converted to world space here.
+        // Caller passes a HUD-relative position; both ends are converted to world space here.
         beginPos += HUD.instance.transform.position;
-        DroppedItemQueue.SpawnAndFlyHelper(instance, 1, 1, beginPos, instance.equipmentCounterPosHUD, DroppedItemType.equipment, 8);
+        DroppedItemQueue.SpawnAndFlyHelper(instance, 1, 1, beginPos, instance.equipmentCounterPosHUD + HUD.instance.transform.position, DroppedItemType.equipment, 8);
     }
 
     public static void DropInGame() {
@@ -49,7 +49,7 @@ public class EquipmentQueue : DroppedItemQueue {
         dropPos.z = -16f;
 
         //drop it
-        DroppedItemQueue.DropItemHelper(instance, 1, 1, dropPos, instance.equipmentCounterPosHUD, DroppedItemType.equipment);
+        DroppedItemQueue.DropItemHelper(instance, 1, 1, dropPos, instance.equipmentCounterPosHUD + HUD.instance.transform.position, DroppedItemType.equipment);
     }
 
     public static void CollectAllItems() {

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -20,14 +21,29 @@ public class EquipmentTests
     {
         StageLogicController.Instance.ChangeStage(stage);
         Engine.RunSeconds(2f);
+        string count = TapDrop();
+        for (RewardScreenScript screen; (screen = UnityEngine.Object.FindObjectOfType<RewardScreenScript>()) != null; Engine.RunSeconds(2f))
+            screen.darkScreen.SimulateClick();
+        return count;
+    }
+
+    // Taps the drop there is and runs two seconds; the drop's count text.
+    static string TapDrop()
+    {
         var drop = UnityEngine.Object.FindObjectOfType<EquipmentDropScript>();
         string count = drop.numberText.text;
         Vector3 at = Camera.main.WorldToScreenPoint(drop.touchableButton.transform.position);
         Engine.Tap(at.x, at.y);
         Engine.RunSeconds(2f);
-        for (RewardScreenScript screen; (screen = UnityEngine.Object.FindObjectOfType<RewardScreenScript>()) != null; Engine.RunSeconds(2f))
-            screen.darkScreen.SimulateClick();
         return count;
+    }
+
+    // The server's next answer at the endpoint fails as with no connection; later ones are its own.
+    static void FailOnce(string endpoint)
+    {
+        int failures = 1;
+        WWW.RegisterHandler(GHConst.SERVER_URL + "/" + endpoint, (url, post, headers) => failures-- > 0 ? null
+            : new WWWReply { bytes = Encoding.UTF8.GetBytes(GameServer.Call(Phone.AndroidId, endpoint, Encoding.UTF8.GetString(post))) });
     }
 
     static void Click(tk2dUIItem button) { button.SimulateClick(); Engine.Step(2); }
@@ -58,6 +74,7 @@ public class EquipmentTests
         Assert.Equal(new[] { 1, 2 }, Backpack.Select(e => e.level));
         Assert.Equal("2/40", Only<EquipmentScrollListScript>().countText.text);
         Assert.Equal(2, (int)AchievementModel.Instance.GetAchievmentInfo(AchievementType.EquipmentCollected).progress);
+        Assert.DoesNotContain(StageLogicController.Instance.StageChangedDelegate.GetInvocationList(), d => d.Target is EquipmentDropScript);
 
         Engine.Quit();
         Engine.Step();
@@ -65,6 +82,47 @@ public class EquipmentTests
         Assert.Equal(2, Backpack.Count);
         Assert.Equal("2/40", Only<EquipmentScrollListScript>().countText.text);
         Assert.Null(UnityEngine.Object.FindObjectOfType<EquipmentDropScript>());
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    // The drop shows its count once it lies still; a reward that fails leaves a drop to tap again.
+    [Fact]
+    public void TheDropShowsItsCountAndStaysWhenTheRewardFails()
+    {
+        Start();
+        StageLogicController.Instance.ChangeStage(FirstDrop + DropEvery);
+        Engine.RunSeconds(2f);
+        var drop = UnityEngine.Object.FindObjectOfType<EquipmentDropScript>();
+        Assert.True(drop.numberText.gameObject.activeInHierarchy);
+        Assert.Equal("x2", drop.numberText.text);
+
+        FailOnce("equipment_reward");
+        TapDrop();
+        Assert.Empty(Backpack);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<EquipmentDropScript>());
+
+        TapDrop();
+        Assert.Equal(2, Backpack.Count);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void AFailedFeedLeavesTheItemToFeedOrEquip()
+    {
+        Start();
+        CollectAt(FirstDrop);
+        EquipmentInfo item = Backpack.Single();
+        FailOnce("equipment_feed");
+        Click(Open(item).feedButton);
+        Click(Only<SalvageEquipmentPanelScript>().yesButton);
+        Engine.RunSeconds(1f);
+        Assert.Contains(item, Backpack);
+        Assert.True(item.IsEquippable());
+
+        Click(Open(item).feedButton);
+        Click(Only<SalvageEquipmentPanelScript>().yesButton);
+        Engine.RunSeconds(1f);
+        Assert.DoesNotContain(item, Backpack);
         Assert.Equal(0, Engine.ExceptionCount);
     }
 
@@ -166,6 +224,9 @@ public class EquipmentTests
         Assert.True(panel.gameObject.activeSelf);
         Assert.Equal(pair[1].equipmentID, pair[0].lookID);
         Assert.Equal(pair[1].equipmentID.ToString(), GameServer.Players.Values.Single().Equipment.Single(e => e.Slot == pair[0].uniqueID).Look);
+        Click(panel.lookButton);   // once more: again in place of the item's panel
+        Assert.False(panel.gameObject.activeSelf);
+        Click(looks.closingBlocker);
 
         Engine.Quit();
         Engine.Step();
