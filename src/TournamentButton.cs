@@ -20,6 +20,16 @@ public class TournamentButton : MonoBehaviour
         button.OnClick += OnClickHandler;
 	}
 
+    void OnDestroy()
+    {
+        Singleton<TournamentModel>.instance.onStatusUpdate -= TournamentStatusUpdateHandler;
+        Singleton<AchievementModel>.instance.UpdatedAchievementDelegate -= UpdatedAchievementHandler;
+        Singleton<GameController>.instance.GameLoadedDelegate -= GameLoadedHandler;
+        Singleton<StageLogicController>.instance.StageChangedDelegate -= StageChangedHandler;
+
+        button.OnClick -= OnClickHandler;
+    }
+
     void GameLoadedHandler()
     {
         StageChangedHandler(StageType.Main);

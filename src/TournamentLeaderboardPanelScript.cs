@@ -99,8 +99,10 @@ public class TournamentLeaderboardPanelScript : PanelScript {
 	
 	private void UpdateLastSyncTime() {
 		string lastUpdatedString = string.Empty;
-		DateTime lastUpdated = TournamentModel.instance.currentTournament.cachedTournamentDataTimestamp;
-		// DateTime.MinValue means the leaderboard was never synced, so nothing is shown.
+		TournamentInfo currentTournament = TournamentModel.instance.currentTournament;
+		DateTime lastUpdated = currentTournament != null ? currentTournament.cachedTournamentDataTimestamp : DateTime.MinValue;
+		// DateTime.MinValue means the leaderboard was never synced (or the tournament is gone), so
+		// nothing is shown.
 		if (lastUpdated > DateTime.MinValue && TournamentModel.instance.tournamentStatus == TournamentStatus.Active) {
 			lastUpdatedString = LocalizationModel.GetLocalizedString("LAST_UPDATED") + " ";
 			TimeSpan lastSync = GHTime.currentTimeUTC - lastUpdated;
@@ -396,6 +398,9 @@ public class TournamentLeaderboardPanelScript : PanelScript {
 				// an immediate resync when the stage has not changed.
 				lastSyncedProgress = (int)currentTournament.progress;
 			}
+			// A panel closed before the reply keeps the data cached for the next one and is not refreshed.
+			if (this == null)
+				return;
 			
 			// Refresh the panel. These will all be bypassed since we just set the cached data.
 			RefreshPanel();

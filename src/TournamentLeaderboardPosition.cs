@@ -16,6 +16,12 @@ public class TournamentLeaderboardPosition : MonoBehaviour {
 	public tk2dUIItem infoButton;
 
 	private ClanMember clanMemberData;
+	// The name's size as the prefab sets it, for names short enough to keep it.
+	private int nameFontSize;
+	
+	private void Awake() {
+		nameFontSize = nameText.fontSize;
+	}
 	
 	private void Start() {
 		if (infoButton != null) {
@@ -52,6 +58,9 @@ public class TournamentLeaderboardPosition : MonoBehaviour {
 		}
 		else if (nameText.text.Length > 10) {
 			nameText.fontSize = 38;
+		}
+		else {
+			nameText.fontSize = nameFontSize;
 		}
 	}
 	

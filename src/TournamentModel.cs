@@ -672,11 +672,11 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 		{
 			
 			// An empty cached list means the doc had no rows for this bracket; fall back one
-			// bracket at a time until bracket 1. If bracket 1 is also empty, the call for bracket
-			// 1 returns its empty list, so the recursion stops there.
+			// bracket at a time until bracket 1 (a bracket below 1 goes to bracket 1). If bracket 1
+			// is also empty, its empty list is returned, so the recursion stops there.
 			if(allPrizeInfos[cacheID].Count < 1) {
 				if(tournamentBracket <= 1) {
-					return ParsePrizeInfoDoc(tournamentType,1);
+					return tournamentBracket == 1 ? allPrizeInfos[cacheID] : ParsePrizeInfoDoc(tournamentType,1);
 				} else {
 					return ParsePrizeInfoDoc(tournamentType,tournamentBracket-1);
 				}

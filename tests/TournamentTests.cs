@@ -1,6 +1,7 @@
 // Tournaments: join from the HUD's tournament button, the score sent as the stages go by, the leaderboard among the
 // other entrants (players made through the server stand-in), the prizes of the final rank; through the game's own code.
 using System;
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -14,9 +15,9 @@ public class TournamentTests
     static T Panel<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
     // A game whose player has prestiged once, one minute into a tournament by the server's clock.
-    static void Start()
+    static void Start(string data = null)
     {
-        World.Start("PlayScene", seconds: 3f);
+        World.Start("PlayScene", data, seconds: 3f);
         AchievementModel.Instance.AddProgress(AchievementType.PrestigeCount, 1);
         AdvanceTo(GameServer.TournamentStart(GameServer.OpenTournament + 1).AddMinutes(1));
     }
@@ -176,6 +177,22 @@ public class TournamentTests
     }
 
     [Fact]
+    public void RetiringBeforeTheLeaderboardArrivesClosesThePanel()
+    {
+        Start();
+        Join();
+        HUD.Instance.tournamentButton.GetComponent<TournamentButton>().button.SimulateClick();
+        Engine.Step();
+        // Retired and confirmed while the leaderboard's request is still on its way.
+        Panel<TournamentLeaderboardPanelScript>().noButton.SimulateClick();
+        Panel<AlertPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(2f);
+        Assert.Null(Panel<TournamentLeaderboardPanelScript>());
+        Assert.Equal(TournamentStatus.Retired, Model.tournamentStatus);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
     public void TheBracketComesFromTheStageAndThePrizeFromTheRankInIt()
     {
         Start();
@@ -192,5 +209,23 @@ public class TournamentTests
         GameServer.AdvanceTime(GameServer.TournamentLength);
         Assert.Contains("\"diamonds\":250", GameServer.Call("far2", "tournament_claim_rewards"));
         Assert.Contains("\"error_code\":\"404\"", GameServer.Call("far2", "tournament_claim_rewards"));
+    }
+
+    [Fact]
+    public void AFetchedPrizeDocWithoutTheBracketShowsNoPrizeEachTimeTheJoinPanelOpens()
+    {
+        string data = World.NewFolder();
+        Directory.CreateDirectory(Path.Combine(data, "gamedata"));
+        string[] rows = File.ReadAllLines(Path.Combine(Engine.ResourcesPath, "gamedata", "PrizeInfoDoc.csv"));
+        File.WriteAllLines(Path.Combine(data, "gamedata", "PrizeInfoDoc.csv"), rows.Where(r => !r.StartsWith("Standard,1,")));
+        Start(data);
+        for (int i = 0; i < 2; i++)
+        {
+            ClickTournamentButton();
+            var panel = Panel<TournamentJoinPanelScript>();
+            Assert.Equal("", panel.rewardItem.prize1Text.text);
+            Click(panel.closeButton);
+        }
+        Assert.Equal(0, Engine.ExceptionCount);
     }
 }
