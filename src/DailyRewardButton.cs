@@ -58,8 +58,9 @@ public class DailyRewardButton : MonoBehaviour
 
 	void MoveDailyRewardButton( bool moveIn )
 	{
+		bool moves = dailyRewardButton.GetComponent<UILocationInfo>().isIn != moveIn;
 		GHTool.MoveUI( dailyRewardButton.gameObject, moveIn );
-		if (GameController.isGameLoaded)
+		if (moves && GameController.isGameLoaded)
 		{
 			Singleton<AudioController>.instance.PlaySound(SoundEnum.MagicSlice1, AudioGroupEnum.SoundEffects);
 		}

@@ -456,7 +456,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillShadowClone;
 			}
-			else if (!Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.CritBoost))
+			else if (!Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.BurstDamage))
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillBurstDamage;
 			}
@@ -487,12 +487,12 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 	{
 		yield return new WaitForSeconds(time);
 		// Skips the fairy if it was already destroyed, for example by FlyAwayAllFaires or when it
-		// was caught.
+		// was caught; a caught one still leaves the list.
 		if (fairyScript != null)
 		{
 			fairyScript.FlyOffScreenAndDestroy();
-			this.fairyScripts.Remove(fairyScript);
 		}
+		this.fairyScripts.Remove(fairyScript);
 		yield break;
 	}
 

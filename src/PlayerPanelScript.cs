@@ -219,6 +219,7 @@ public class PlayerPanelScript : PanelScript
         displayNameInputField.Text = Singleton<AccountModel>.instance.displayName;
         oldAvatar = Singleton<AvatarModel>.instance.currentAvatar;
         AvatarChangedHandler(Singleton<AvatarModel>.instance.currentAvatar);
+        ClearAvatarSelectPanel();
         InitAvatarSelectPanel();
     }
 

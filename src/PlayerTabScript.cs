@@ -105,6 +105,7 @@ public class PlayerTabScript : Singleton<PlayerTabScript> {
         skillTreeButton.OnClick -= SkillTreeButtonClick;
         achievementsButton.OnClick -= AchievementsButtonClick;
 
+        Singleton<AchievementModel>.instance.UpdatedAchievementDelegate -= AchievementUpdatedHandler;
         Singleton<AvatarModel>.instance.AvatarModelLoadedDelegate -= AvatarModelLoadedhandler;
         Singleton<AvatarModel>.instance.AvatarUnlockedDelegate -= AvatarUnlockedHandler;
         Singleton<AvatarModel>.instance.AvatarsSeenDelegate -= AvatarsSeenHandler;

@@ -107,7 +107,7 @@ public class StatsPanelScript : PanelScript
 		statsListObjects[10].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("DAYS_SINCE_INSTALL") + ":", (int)TimeSpan.FromSeconds(GHTime.totalGameTime).TotalDays);
 		statsListObjects[11].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("PLAY_TIME") + ":", GHTool.ShowTimeSpan(TimeSpan.FromSeconds(GHTime.totalActiveGameTime)));
 		statsListObjects[12].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("RELICS_EARNED") + ":", GHTool.ShowDoubleInShortString(model.GetAchievmentInfo(AchievementType.CollectRelics).progress, true));
-		statsListObjects[numCareerStat-1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("GOLD_MULTIPLIER") + ":", GHTool.ShowDoubleInShortString(model.GetAchievmentInfo(AchievementType.FairyCount).progress, true));
+		statsListObjects[numCareerStat-1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("FAIRIES_TAPPED") + ":", GHTool.ShowDoubleInShortString(model.GetAchievmentInfo(AchievementType.FairyCount).progress, true));
 
 	}
 }

@@ -57,6 +57,7 @@ public class PlayerTests
         Item.listItemButton.SimulateClick();
         Engine.Step(2);
         PlayerPanelScript panel = Panel<PlayerPanelScript>();
+        Assert.Equal(4, panel.GetComponentsInChildren<AvatarSelectRowScript>().Length);
         panel.displayNameInputField.Text = "Ayla";
         panel.GetComponentsInChildren<AvatarSelectRowScript>()[0].avatarButton2.SimulateClick();
         panel.saveButton.SimulateClick();
@@ -94,6 +95,7 @@ public class PlayerTests
         Assert.Equal("1", row("Highest Stage:"));
         Assert.Equal("0", row("Total Hero Levels:"));
         Assert.Equal("N/A", row("Time Since Last Prestige:"));
+        Assert.Equal("0", row("Fairies Tapped:"));
         Assert.Equal(0, Engine.ExceptionCount);
     }
 

@@ -62,6 +62,18 @@ public class RewardTests
     }
 
     [Fact]
+    public void AFairyCaughtBeforeItsTimeIsUpLeavesNoPlaceBehindForTheNext()
+    {
+        World.Start("PlayScene");
+        FairyController.Instance.SpawnFairy(FairyReward.DropCoins, 150f);
+        Engine.RunSeconds(1f);
+        Object.FindObjectOfType<FairyScript>().fairyButton.SimulateClick();
+        Engine.RunSeconds(150f);
+        FairyController.Instance.SpawnFairy(FairyReward.DropCoins, 150f);
+        Assert.Equal(-5f, Object.FindObjectOfType<FairyScript>().transform.localPosition.z, 4);
+    }
+
+    [Fact]
     public void AGlobinFliesInFromTheEdgeItComesAtTowardTheOther()
     {
         World.Start("PlayScene");
@@ -166,6 +178,9 @@ public class RewardTests
         button.StartDailyRewardTimer();
         Engine.RunSeconds(1f);
         Assert.True(place.isIn);
+        // The check 15 s on finds the button already in: it does not slide, so no slide sound.
+        Engine.RunSeconds(14.5f);
+        Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name.EndsWith("MagicSlice1"));
         button.dailyRewardButton.SimulateClick();
         Engine.RunSeconds(1f);
         DailyRewardPanelScript panel = Object.FindObjectOfType<DailyRewardPanelScript>();
