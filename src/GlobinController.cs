@@ -21,6 +21,7 @@ public class GlobinController : Singleton<GlobinController> {
 
     void OnDestroy() {
         QTEController.Instance.OnQTEReady -= OnQTEReady;
+        PrestigeModel.Instance.prestigeDelegate -= PrestigeHandler;
     }
 
     #endregion

@@ -29,6 +29,7 @@ public class GlobinScript : MonoBehaviour {
 	
 	private float screenWidth;																// width of screen in Unity units
 	private float flyDirection = 1;															// 1 = right, -1 = left
+	private float hoverHeight;																// spawn height the hover bobs about
 	private float unitMovePerSecond;														// number of Unity units to move per second
 
     #endregion
@@ -59,7 +60,7 @@ public class GlobinScript : MonoBehaviour {
             float xPosition = unitMovePerSecond * Time.deltaTime;
 
             // create vector
-            position = new Vector3(xPosition * flyDirection, Mathf.Sin(Time.time), 0);
+            position = new Vector3(xPosition * flyDirection, hoverHeight + Mathf.Sin(Time.time), 0);
 
             // apply
             transform.localPosition = new Vector3(transform.localPosition.x + position.x, position.y, transform.localPosition.z);
@@ -71,6 +72,7 @@ public class GlobinScript : MonoBehaviour {
     #region methods
 
     public void InitAndFlyInGlobin(float time) {
+		hoverHeight = transform.localPosition.y;
 		flyDirection = 1;
 		// One spawned on the right flies left, so it always crosses toward the other edge.
 		if(transform.position.x > 0) {

@@ -164,24 +164,23 @@ public class HelperPanelListItem : MonoBehaviour {
                 UpdateHelperSkillSlots();
                 FormatBuyButton();
                 Singleton<AudioController>.instance.PlaySound(SoundEnum.Upgrade, AudioGroupEnum.SoundEffects, 1f);
-                // StopCoroutine called with a fresh IEnumerator does not match the running
-                // instance, so an earlier blink can keep running alongside the new one.
-                StopCoroutine(BlinkBackground());
-                StartCoroutine(BlinkBackground(true));
+                StopCoroutine("BlinkBackground");
+                StartCoroutine("BlinkBackground", true);
             } else {
                 Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1f);
             }
         }
         else if (info.level == ServerVarsModel.helperEvolveLevel1 || info.level == ServerVarsModel.helperEvolveLevel2) {
-            Singleton<HelperModel>.instance.UpgradeHelper(info.ID);
-            SetHelperIcon();
-            FormatBuyButton();
-            UpdateHelperSkillSlots();
-            SetHelperStats();
-            Singleton<AudioController>.instance.PlaySound(SoundEnum.Upgrade, AudioGroupEnum.SoundEffects, 1f);
-            StopCoroutine(BlinkBackground());
-            StartCoroutine(BlinkBackground(true));
-            Singleton<AudioController>.instance.PlaySound(SoundEnum.Upgrade, AudioGroupEnum.SoundEffects, 1f);
+            if (Singleton<HelperModel>.instance.UpgradeHelper(info.ID)) {
+                SetHelperIcon();
+                FormatBuyButton();
+                UpdateHelperSkillSlots();
+                SetHelperStats();
+                Singleton<AudioController>.instance.PlaySound(SoundEnum.Upgrade, AudioGroupEnum.SoundEffects, 1f);
+                StopCoroutine("BlinkBackground");
+                StartCoroutine("BlinkBackground", true);
+                Singleton<AudioController>.instance.PlaySound(SoundEnum.Upgrade, AudioGroupEnum.SoundEffects, 1f);
+            }
         }
         else if (info.upgradeCost <= Singleton<PlayerModel>.instance.gold) {
             // This is captured before UpgradeHelper changes the level. Only a first hire needs the
@@ -197,8 +196,8 @@ public class HelperPanelListItem : MonoBehaviour {
                 SetHelperStats();
                 FormatBuyButton();
                 UpdateHelperSkillSlots();
-                StopCoroutine(BlinkBackground());
-                StartCoroutine(BlinkBackground());
+                StopCoroutine("BlinkBackground");
+                StartCoroutine("BlinkBackground", false);
 
                 // canHire is true only while the hero is unhired and affordable, because
                 // FormatBuyButton sets it. Clearing it here keeps the tab notification count
@@ -296,11 +295,12 @@ public class HelperPanelListItem : MonoBehaviour {
     }
     
     /// <summary>
-    /// The animation runs only for a real multiplier above 1. StopAllCoroutines also ends any
+    /// The animation runs only for a real multiplier above 1, on a row that is shown (a coroutine
+    /// cannot start on an inactive one). StopAllCoroutines also ends any
     /// blink, so the two animations never overlap.
     /// </summary>
     private void HelperImprovementChanged(HelperID id, double amount) {
-        if(id == info.ID && amount > 1) {
+        if(id == info.ID && amount > 1 && gameObject.activeInHierarchy) {
             StopAllCoroutines();
             StartCoroutine(ImprovementAnimation(amount));
         }

@@ -287,9 +287,8 @@ public class HelperTabScript : Singleton<HelperTabScript> {
 	}
 
 	private void UpdateNewIconStory() {
-		// Toggles rather than sets, so every delegate invocation flips the icon state whatever the
-		// current unread status.
-		storyNewIcon.SetActive(!storyNewIcon.activeSelf);
+		isUnreadStory = true;
+		storyNewIcon.SetActive(true);
 	}
 
 

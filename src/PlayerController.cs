@@ -128,10 +128,10 @@ public class PlayerController : Singleton<PlayerController> {
             // per-second (taps * 10), halving the result. Example: rate 4, 1 tap in the window
             // gives (4 + 10) / 2 = 7 taps per second.
             playerTapsPerSecond = ((playerTapsPerSecond + tapAccum * 10) / 2);
-            // tapTimer is zero or negative here, so the overshoot past zero is added to the next
-            // 0.1 s window instead of being lost. Example: tapTimer -0.02 gives a next window of
-            // 0.12.
-            tapTimer = 0.1f - tapTimer;
+            // tapTimer is zero or negative here, so the overshoot past zero is taken from the next
+            // 0.1 s window, keeping the windows 0.1 s apart. Example: tapTimer -0.02 gives a next
+            // window of 0.08.
+            tapTimer = 0.1f + tapTimer;
             tapAccum = 0;
             if (playerTapsPerSecond > comboTapsPerSecondRequired) {
                 // Combo time only builds while the blended rate stays above
@@ -770,6 +770,7 @@ public class PlayerController : Singleton<PlayerController> {
                 if (currentFrenzyAttack != null) {
                     currentFrenzyAttack = null;
                 }
+                frenzyPS.gameObject.SetActive(false);
                 break;
             }
             // The sound rolls for a crit separately from the attack below, so a critical sound

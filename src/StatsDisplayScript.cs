@@ -127,6 +127,7 @@ public class StatsDisplayScript : Singleton<StatsDisplayScript>
 		Singleton<GameController>.instance.GameLoadedDelegate -= GameLoadedHandler;
 		Singleton<StageLogicController>.instance.DamageDealtToMonsterDelegate -= DamageDealtToMonsterHandler;
 		Singleton<PlayerModel>.instance.ManaChangedDelegate -= ManaChangedHandler;
+		Singleton<EquipmentModel>.instance.EquipmentModifierChangedDelegate -= SetNeedToRefresh;
 		Singleton<LocalizationModel>.instance.LanguageChangedDelegate -= LanguageChanged;
 	}
 
