@@ -312,11 +312,13 @@ public class ClanChatPanel : PanelScript {
 	}
 
 	private void ClanChangeHandler(Clan clan) {
-		this.clanIcon.SetSprite(GHTool.GetEnumString(Singleton<ClanModel>.instance.myClan.clanIconID));
+		if (clan != null) {
+			this.clanIcon.SetSprite(GHTool.GetEnumString(Singleton<ClanModel>.instance.myClan.clanIconID));
+		}
 	}
 
 	private void CurrClanMemberNumberChangedHandler(int num) {
-		clanMemberCountText.text = Singleton<ClanModel>.instance.myClan.MemberCount + " " + LocalizationModel.GetLocalizedString("CLAN_MEMBERS_LABEL");
+		clanMemberCountText.text = num + " " + LocalizationModel.GetLocalizedString("CLAN_MEMBERS_LABEL");
 	}
 
 	private void ClanQuestAvailableStatusChangedHandler(bool isAvailable) {

@@ -49,7 +49,7 @@ public class ClanInfoPanel : PanelScript
         clanLeaderHeader.text = LocalizationModel.GetLocalizedString("CLAN_ROLE_Leader") + ClanModel.GetClanRoleSprite(ClanRole.Leader);
 
         // checking whether to show the join button or the "okay" button
-        bool result = (Singleton<ClanModel>.instance.myClan == null && clan.clanMembers.Count < 50 && !(Singleton<PlayerModel>.instance.GetMaxStageReached() < clan.stageRequirement));
+        bool result = (Singleton<ClanModel>.instance.myClan == null && clan.clanMembers.Count < ServerVarsModel.clanMaxMembers && !(Singleton<PlayerModel>.instance.GetMaxStageReached() < clan.stageRequirement));
         if (!result)
         {
             joinButton.GetComponent<tk2dSprite>().SetSprite("buttonBlueSmall");

@@ -107,6 +107,8 @@ public class ClanMemberListPanelScript : PanelScript {
         Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1);
         if(this.clanCode == null && clan != null) {
             //my clan changed
+            this.clan = clan;
+            members = clan.clanMembers.Values.ToList();
             ClearMemberList();
             PopulateMemberList();
         }
@@ -175,10 +177,10 @@ public class ClanMemberListPanelScript : PanelScript {
     }
 
     /// <summary>
-    /// Highest score first; ties return -1 both ways, so equal scores keep no fixed order.
+    /// Highest score first; equal scores compare equal.
     /// </summary>
     static int MemberSorter(ClanMember mem1, ClanMember mem2) {
-        return mem1.score >= mem2.score ? -1 : 1;
+        return mem2.score.CompareTo(mem1.score);
     }
 
     private void PopulateMemberList() {

@@ -62,14 +62,13 @@ public class ClanModel : Singleton<ClanModel>, ISavable<ISavableGlobal>, IServer
 		myClan = clan;
 		ApplyClanBonus();
 
-		// Both events are skipped when clan is null, so listeners are not told when the clan is
-		// cleared and the zero-member branch below never runs.
-		if (ClanChangedDelegate != null && clan != null) {
+		// Listeners are told also when the clan is cleared (null, zero members).
+		if (ClanChangedDelegate != null) {
 			ClanChangedDelegate(myClan);
 		}
 		// Update clan member count changed here since this function gets called in a handful of contexts
 		// (e.g. create, join, kicked, left, and other instances that call server).
-		if (CurrClanMemberNumberChanged != null && clan != null) {
+		if (CurrClanMemberNumberChanged != null) {
 			if (myClan == null) {
 				CurrClanMemberNumberChanged(0);
 			} else {

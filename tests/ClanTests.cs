@@ -175,6 +175,8 @@ public class ClanTests
         Assert.Equal(0, ClanModel.Instance.numberOfNewMessages);
         Assert.False(HUD.Instance.clanMessagesNumber.gameObject.activeSelf);
         Assert.Equal(new[] { "Sword Master joined the clan.", "Ada joined the clan.", "Ada: one", "Ada: two" }, ChatLines());
+        Assert.All(Find<ClanChatPanel>().messageContainer.GetComponentsInChildren<ClanMessageListItem>().Where(m => m.chatMsgGO.activeSelf),
+            m => Assert.Equal((0f, 0f), (m.chatMsgGO.transform.localPosition.y, m.chatMsgGO.transform.localPosition.z)));   // the board moves sideways only
         Assert.Equal(1, Find<ClanChatPanel>().messageContainer.transform.Cast<Transform>().ToList()
             .FindIndex(t => t.GetComponent<ClanMessageListItem>() == null));
         Keyboard("mine");
@@ -197,6 +199,28 @@ public class ClanTests
         Assert.False(JoinAsMe(high));
         Assert.Equal("stage_requirement", Error(Server("low-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Lo", 9) + "}")));
         Assert.Equal("", Error(Server("high-device", "clan_join", "{\"clan_code\":\"" + high + "\",\"member\":" + Member("Hi", 10) + "}")));
+    }
+
+    [Fact]
+    public void AClanOfManyEqualScoresListsEveryMemberAndItsJoinButtonFollowsTheServersMaximumSize()
+    {
+        Start();
+        string code = NewClan(Ada, "Owls");
+        for (int i = 0; i < 20; i++) Join("dev" + i, "M" + i, code);
+        int max = ServerVarsModel.clanMaxMembers;
+        try
+        {
+            ServerVarsModel.clanMaxMembers = 21;
+            Click(HUD.Instance.clanButton);
+            Click(Find<ClanMainPanelScript>().clanSearchButton);
+            Click(Find<ClanSearchListItem>().button);
+            Assert.Equal("21/21 Members", Find<ClanInfoPanel>().clanMemberCountText.text);
+            Assert.Equal("OK", Find<ClanInfoPanel>().joinButtonText.text);
+        }
+        finally { ServerVarsModel.clanMaxMembers = max; }
+        Assert.True(JoinAsMe(code));
+        Click(HUD.Instance.clanButton);
+        Assert.Equal(22, MemberRows().Length);
     }
 
     [Fact]
@@ -235,7 +259,7 @@ public class ClanTests
         Engine.Step(2);
         Assert.Equal("ClanShip_sheet_purple", ship.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture.name);
         ClanController.Instance.ClanLeave(ok => { });
-        Engine.RunSeconds(ServerVarsModel.clanShipAttackRate + ship.sailTime + 1f);
+        Engine.RunSeconds(ship.sailTime + 1f);   // it sails off when the clan is left, before its next attack
         Assert.False(ship.gameObject.activeSelf);
         BackgroundController.Instance.LoadAndCreateBackground(BackgroundType.FlamingCavern);
         Engine.Step(2);
