@@ -60,10 +60,12 @@ public class ClanDungeonPanel : PanelScript
     private string h3Code;
     private TimeSpan topTime;
     /// <summary>
-    /// Guards the countdowns so a refresh request goes out only once per expiry. Any tick that
-    /// still has time left resets it.
+    /// Guards the countdowns so a refresh request goes out only once per expiry. Any tick of the
+    /// same countdown that still has time left resets it; the free-play countdown runs beside the
+    /// fight's, so it has its own flag.
     /// </summary>
     private bool topTimeRefreshed;
+    private bool freeTimeRefreshed;
     private DateTime startTime;
     private DateTime endTime;
     private DateTime lastTime;
@@ -80,8 +82,9 @@ public class ClanDungeonPanel : PanelScript
         attackButton.OnClick += AttackButtonHandler;
     }
 
-    private void Destroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         diamondButton.OnClick -= DiamondButtonHandler;
         attackButton.OnClick -= AttackButtonHandler;
     }
@@ -399,15 +402,15 @@ public class ClanDungeonPanel : PanelScript
             text += time.Minutes < 10 ? "0" + time.Minutes.ToString() : time.Minutes.ToString();
             text += ":";
             text += time.Seconds < 10 ? "0" + time.Seconds.ToString() : time.Seconds.ToString();
-            topTimeRefreshed = false;
+            freeTimeRefreshed = false;
         }
         else
         {
             time = TimeSpan.Zero;
             text = "00:00:00";
-            if (!topTimeRefreshed)
+            if (!freeTimeRefreshed)
             {
-                topTimeRefreshed = true;
+                freeTimeRefreshed = true;
                 // update scores
                 ServerAPI.DungeonContributions(delegate(ServerResponse response)
                 {

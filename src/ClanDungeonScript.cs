@@ -160,9 +160,9 @@ public class ClanDungeonScript : MonoBehaviour
                 // Max damage is score times hero taps per second times play time; with score 100,
                 // 3 taps and 30 seconds that is 9000.
                 hero2MaxDamage = Mathf.Max(hero2Model.score, 50) * ServerVarsModel.clanDungoenHeroTaps * ServerVarsModel.clanDungoenPlayTime;
-                // Per-hit damage assumes 30 seconds at tapPerSecondHero hits, so 9000 / (30 * 3)
-                // gives 100 per hit, whatever the server play time is.
-                hero2Damage = hero2MaxDamage / (30 * tapPerSecondHero);
+                // Per-hit damage spreads it over the play time at tapPerSecondHero hits, so 9000 /
+                // (30 * 3) gives 100 per hit.
+                hero2Damage = hero2MaxDamage / (playTime * tapPerSecondHero);
                 hero2Cooldown = 1 / tapPerSecondHero;
                 hero2AnimCooldown = 1 / animPerSecHero;
 
@@ -186,7 +186,7 @@ public class ClanDungeonScript : MonoBehaviour
             {
                 hero3Name.text = hero3Model.playerName;
                 hero3MaxDamage = Mathf.Max(hero3Model.score, 50) * ServerVarsModel.clanDungoenHeroTaps * ServerVarsModel.clanDungoenPlayTime;
-                hero3Damage = hero3MaxDamage / (30 * tapPerSecondHero);
+                hero3Damage = hero3MaxDamage / (playTime * tapPerSecondHero);
                 // Hero 3 starts half a tap interval later than hero 2 so their hits do not land on
                 // the same frame; after the first hit both repeat every 1 / tapPerSecondHero.
                 hero3Cooldown = 1.5f * (1 / tapPerSecondHero);

@@ -105,6 +105,25 @@ public class ClanDungeonTests
         Assert.Equal(15, PlayerModel.Instance.Diamonds);
     }
 
+    // The free attack's countdown ends during the fight's; its refresh, refused once the player is kicked, goes out once.
+    [Fact]
+    public void TheFreeAttackCountdownAsksOnceWhenItEndsWhileTheFightGoesOn()
+    {
+        StartInClan(("bo", "Bo", 80));
+        OpenDungeonPanel();
+        StartFight(Find<ClanDungeonPanel>().attackButton);
+        Engine.RunSeconds(ServerVarsModel.clanDungoenPlayTime + 4);
+        Taps(1);
+        Assert.True(Find<ClanDungeonPanel>().waitTime.gameObject.activeSelf);
+        Server("bo", "clan_kick", "{\"player_code\":\"" + AccountModel.Instance.supportCode + "\"}");
+        GameServer.AdvanceTime(System.TimeSpan.FromMinutes(ServerVarsModel.clanDungoenBetweenFreePlayTime));
+        GHTime.Instance.SyncServerTime(true);
+        Engine.RunSeconds(0.5f);
+        int asked = GameServer.Requests.Count(r => r == "dungeon_contributions");
+        Engine.RunSeconds(2f);
+        Assert.Equal(asked, GameServer.Requests.Count(r => r == "dungeon_contributions"));
+    }
+
     [Fact]
     public void PartsBreakAtEvenHealthStepsAndTheKillRaisesTheClanScoreAndOpensTheNextLevelLater()
     {
