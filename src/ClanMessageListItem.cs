@@ -64,11 +64,17 @@ public class ClanMessageListItem : MonoBehaviour
 	public Text			clanQuestTimeStampText;
 	public Color		clanMsgColor;
 
+	// What the last chat Init added: the profile panel's offset and the click handlers, taken back
+	// when a pooled item is initialised again.
+	float viewProfilePanelOffset;
+	Action openViewProfilePanelHandler, viewProfileHandler, closeViewProfilePanelHandler;
+
 	// Init the list item
 	public void Init(ClanMessageType messageType, string message = "", string memberPlayerId = "", string memberName = "", ClanRole clanRole = ClanRole.Member, AvatarID avatarID = AvatarID.Avatar1, string timeStamp = "", bool isMe = true, PerkID perkID = PerkID.None, float duration = 0f)
 	{
 		// Disable all game objects first
 		// Then enable only the appropriate one
+		backgroundImage.enabled = true;
 		chatMsgGO.SetActive(false);
 		systemMsgGO.SetActive(false);
 		perkMsgGO.SetActive(false);
@@ -132,9 +138,9 @@ public class ClanMessageListItem : MonoBehaviour
 		layoutElement.minHeight = chatBoardVertSize;
 		backgroundImageTransform.sizeDelta = new Vector2(backgroundImageTransform.sizeDelta.x, chatBoardVertSize);
 		clanChatViewProfilePanelButtonBoxCollider.size = new Vector3(clanChatViewProfilePanelButtonBoxCollider.size.x, 1.6f + 2f * colliderCenterAdj, clanChatViewProfilePanelButtonBoxCollider.size.z);
-		// This adds to the current position rather than setting it, so a pooled item that is
-		// initialised again moves the panel further each time.
-		viewProfilePanel.transform.localPosition = new Vector3(viewProfilePanel.transform.localPosition.x, viewProfilePanel.transform.localPosition.y + colliderCenterAdj, viewProfilePanel.transform.localPosition.z);
+		// The offset of an earlier Init is taken back, so a pooled item keeps the panel in place.
+		viewProfilePanel.transform.localPosition = new Vector3(viewProfilePanel.transform.localPosition.x, viewProfilePanel.transform.localPosition.y + colliderCenterAdj - viewProfilePanelOffset, viewProfilePanel.transform.localPosition.z);
+		viewProfilePanelOffset = colliderCenterAdj;
 
 		// Fill in the data
 		chatMsgText.text = message;
@@ -151,24 +157,28 @@ public class ClanMessageListItem : MonoBehaviour
 		// Position the board - left offset vs right offset
 		float offSetDistance = 0.2f;
 		backgroundImage.transform.position = new Vector3(isMe ? offSetDistance : -offSetDistance, backgroundImage.transform.position.y, backgroundImage.transform.position.z);
-		chatMsgGO.transform.position = new Vector3(isMe ? offSetDistance : -offSetDistance, chatMsgGO.transform.right.y, chatMsgGO.transform.right.z);
+		chatMsgGO.transform.position = new Vector3(isMe ? offSetDistance : -offSetDistance, chatMsgGO.transform.position.y, chatMsgGO.transform.position.z);
 
 		timeStampText.text = GetTimePassedTimestamp(timeStamp);
 
 		myArrow.gameObject.SetActive(!isMe);
 		yourArrow.gameObject.SetActive(isMe);
 
-		// Handlers are added with += on every Init, and pooled items keep them, so a reused item
-		// runs one handler per earlier Init and the older ones still hold the earlier message's
-		// player id and name.
-		clanChatViewProfilePanelButton.OnClick += delegate
+		// The handlers of an earlier Init hold the earlier message's player id and name, so a
+		// pooled item removes them before adding this message's.
+		clanChatViewProfilePanelButton.OnClick -= openViewProfilePanelHandler;
+		viewProfileButton.OnClick -= viewProfileHandler;
+		closeViewProfilePanelButton.OnClick -= closeViewProfilePanelHandler;
+
+		openViewProfilePanelHandler = delegate
 		{
 			Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1);
 			viewProfilePanel.gameObject.SetActive(true);
 			viewProfilePanel.ScaleTo(new Vector3(1f, 1f, 1f));
 		};
+		clanChatViewProfilePanelButton.OnClick += openViewProfilePanelHandler;
 
-		viewProfileButton.OnClick += delegate
+		viewProfileHandler = delegate
 		{
 			Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1);
 			if (!string.IsNullOrEmpty(memberPlayerId))
@@ -198,21 +208,22 @@ public class ClanMessageListItem : MonoBehaviour
 				PanelModel.instance.CreateAlertPanel("ERROR_HEADER", "ERROR_PROCESSING_REQUEST");
 			}
 		};
+		viewProfileButton.OnClick += viewProfileHandler;
 
-		closeViewProfilePanelButton.OnClick += delegate
+		closeViewProfilePanelHandler = delegate
 		{
 			viewProfilePanel.gameObject.SetActive(false);
 			// Passing 0 for the duration snaps the panel back to half scale at once, so the next
 			// open starts its scale-up from 0.5.
 			viewProfilePanel.ScaleTo(new Vector3(0.5f, 0.5f, 1f), 0f);
 		};
+		closeViewProfilePanelButton.OnClick += closeViewProfilePanelHandler;
 	}
 
 	void InitSystemMessage(string message)
 	{
 		systemMsgGO.SetActive(true);
-		// The background is disabled here but nothing in this class turns it back on, so a pooled
-		// item that shows a system message and is later reused for another type keeps it hidden.
+		// The background is hidden here; Init shows it again for the next message.
 		backgroundImage.enabled = false;
 		layoutElement.minHeight = 0.5f;
 		sysMsgText.text = message;
