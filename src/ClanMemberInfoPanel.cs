@@ -146,7 +146,7 @@ public class ClanMemberInfoPanel : PanelScript {
                 if (Singleton<ClanModel>.instance.player.clanRole == ClanRole.Leader && clanMember.clanRole == ClanRole.CoLeader) {
                     Singleton<PanelModel>.instance.CreateConfirmationPanel("CLAN_PROMOTE", "CLAN_LEADER_PROMOTE_CONFRIM",
                                                                            a => { screenBlockerId = ScreenBlocker.Add(15f, true); Singleton<ClanController>.instance.ClanPromoteMember(clanMember.playerID, PromoteAction); },
-                                                                           a => { DestroyPanel(); }, null);
+                                                                           a => { a.DestroyPanel(); }, null);
                 } else {
                     screenBlockerId = ScreenBlocker.Add(15f, true);
                     Singleton<ClanController>.instance.ClanPromoteMember(clanMember.playerID, PromoteAction);    

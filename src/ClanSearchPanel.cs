@@ -46,6 +46,8 @@ public class ClanSearchPanel : PanelScript {
 		// if there are clans, hide the no clan text
 		if(clanList.Count > 0) {
 			noClanText.gameObject.SetActive(false);
+		} else {
+			noClanText.gameObject.SetActive(true);
 		}
 
 		// create the clan objects
