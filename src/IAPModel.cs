@@ -342,7 +342,7 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
         }
     }
 
-    private void VerifyIAPReceipt(PurchaseEventArgs args)
+    private bool VerifyIAPReceipt(PurchaseEventArgs args)
     {
         // Uses the store-specific id, which must begin with the bundle identifier and a dot for
         // GetIAPItemFromProductIdentifier to parse it.
@@ -352,8 +352,8 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
 
         GHDebug.Log("[0]:" + Json.Serialize(receiptWrapper));
 
-        // A receipt that fails to parse or has no Payload is dropped without being saved, yet the
-        // purchase is still completed below.
+        // A receipt that fails to parse or has no Payload is not verified, and false leaves the
+        // purchase pending with the store.
         if (receiptWrapper != null)
         {
             GHDebug.Log("[1]: Got Dict");
@@ -388,17 +388,17 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
                 GHDebug.Log("[3]:" + userId);
 
                 VerifyIAPReceipt(productID, receipt, userId);
+                return true;
             }
         }
+        return false;
     }
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
     {
-        VerifyIAPReceipt(args);
-
-        // The purchase is acknowledged at once, before the server replies, and the saved backup
-        // receipt is what covers a failed reply.
-        return PurchaseProcessingResult.Complete;
+        // A purchase sent for verification is acknowledged at once, before the server replies, and
+        // the saved backup receipt is what covers a failed reply.
+        return VerifyIAPReceipt(args) ? PurchaseProcessingResult.Complete : PurchaseProcessingResult.Pending;
     }
 
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)

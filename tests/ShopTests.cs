@@ -34,6 +34,13 @@ public class ShopTests
         Engine.RunSeconds(1f);
     }
 
+    static void OpenBank()
+    {
+        HUD.Instance.optionsButton.SimulateClick();
+        Engine.Step();
+        Click("bankButton");
+    }
+
     static T Panel<T>() where T : Object { return Object.FindObjectOfType<T>(); }
     static GameServer.Player Server { get { return GameServer.PlayerOf(Phone.AndroidId); } }
 
@@ -108,14 +115,27 @@ public class ShopTests
     public void ABankPackTheStoreDoesNotPayAddsNoDiamonds()
     {
         Start(0, registered: true);
-        HUD.Instance.optionsButton.SimulateClick();
-        Engine.Step();
-        Click("bankButton");
+        OpenBank();
         int asked = FakeStore.Requests.Count;
         Click("buyButton");
         Engine.RunSeconds(5f);
         Assert.Equal(asked + 1, FakeStore.Requests.Count);
         Assert.Equal(IAPModel.GetIAPIdentifier(IAPItem.diamonds1), FakeStore.Requests.Last());
+        Assert.Equal(0, PlayerModel.Instance.Diamonds);
+        Assert.DoesNotContain("verify_receipt_android", GameServer.Requests);
+    }
+
+    // A paid pack whose receipt the game cannot read is not confirmed to the store: it stays pending there, unverified.
+    [Fact]
+    public void APaidPackWhoseReceiptCannotBeReadIsLeftPendingWithTheStoreAndAddsNoDiamonds()
+    {
+        Start(0, registered: true);
+        OpenBank();
+        int pending = FakeStore.Pending.Count;
+        FakeStore.PayNextPurchase(IAPModel.GetIAPIdentifier(IAPItem.diamonds1), "not a receipt");
+        Click("buyButton");
+        Engine.RunSeconds(5f);
+        Assert.Equal(pending + 1, FakeStore.Pending.Count);
         Assert.Equal(0, PlayerModel.Instance.Diamonds);
         Assert.DoesNotContain("verify_receipt_android", GameServer.Requests);
     }
@@ -130,9 +150,7 @@ public class ShopTests
         WWW.RegisterHandler(GHConst.SERVER_URL + "/verify_receipt_android", (url, post, headers) => failures-- > 0 ? null
             : new WWWReply { bytes = System.Text.Encoding.UTF8.GetBytes(GameServer.Call(Phone.AndroidId, "verify_receipt_android", System.Text.Encoding.UTF8.GetString(post))) });
         Assert.False(AccountModel.Instance.IsSyncedToServer());
-        HUD.Instance.optionsButton.SimulateClick();
-        Engine.Step();
-        Click("bankButton");
+        OpenBank();
         FakeStore.PayNextPurchase(IAPModel.GetIAPIdentifier(IAPItem.diamonds1));
         Click("buyButton");
         Engine.RunSeconds(20f);

@@ -1,15 +1,16 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the phone's store. It initializes at once with
 // the products the game asks for, records each purchase asked of it, and answers it unpaid
 // (OnPurchaseFailed, PaymentDeclined) unless a test has called FakeStore.PayNextPurchase for that
-// product; a paid purchase gets a Google Play style receipt, and the receipt the game sends to
-// its server (the Payload's "json") is added to FakeStore.PaidReceipts.
+// product; a paid purchase gets a Google Play style receipt (or the one the test gave), and the receipt the game
+// sends to its server (the Payload's "json") is added to FakeStore.PaidReceipts. A purchase the game leaves
+// pending is listed in FakeStore.Pending, unconfirmed, as the store keeps it.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable }
-    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseProcessingResult { Complete, Pending }
     public enum PurchaseFailureReason { PaymentDeclined }
     public enum InitializationFailureReason { PurchasingUnavailable }
 
@@ -99,15 +100,18 @@ namespace UnityEngine.Purchasing
         public static readonly List<string> Requests = new List<string>();
         // Receipts (the Payload's "json") of the purchases that were paid.
         public static readonly List<string> PaidReceipts = new List<string>();
+        // Product ids of the purchases that ProcessPurchase left pending.
+        public static readonly List<string> Pending = new List<string>();
         static readonly List<string> toPay = new List<string>();
+        static readonly Dictionary<string, string> receiptsGiven = new Dictionary<string, string>();
         static int orders;
 
         readonly IStoreListener listener;
 
         internal FakeStore(IStoreListener listener, Product[] products) { this.listener = listener; this.products = new ProductCollection(products); }
 
-        // Test use only: the next purchase of productId is paid.
-        public static void PayNextPurchase(string productId) { toPay.Add(productId); }
+        // Test use only: the next purchase of productId is paid, with the receipt given if any.
+        public static void PayNextPurchase(string productId, string receipt = null) { toPay.Add(productId); if (receipt != null) receiptsGiven[productId] = receipt; }
 
         public ProductCollection products { get; private set; }
 
@@ -119,9 +123,9 @@ namespace UnityEngine.Purchasing
             string order = "GPA.FAKE-" + (++orders).ToString("D4");
             string json = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "orderId", order }, { "productId", id }, { "purchaseToken", "token-" + order } });
             string payload = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "json", json }, { "signature", "" } });
-            product.receipt = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "Store", "GooglePlay" }, { "TransactionID", order }, { "Payload", payload } });
+            product.receipt = receiptsGiven.Remove(id, out string given) ? given : MiniJSON.Json.Serialize(new Dictionary<string, object> { { "Store", "GooglePlay" }, { "TransactionID", order }, { "Payload", payload } });
             PaidReceipts.Add(json);
-            listener.ProcessPurchase(new PurchaseEventArgs(product));
+            if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) Pending.Add(id);
         }
 
         public T GetExtension<T>() { return this is T t ? t : default(T); }
