@@ -128,7 +128,7 @@ public class ShopModel : Singleton<ShopModel>
                 this.ParseList(shopListResponse, itemCount);
                 // Falls back to the current time when missing, which makes the list count as
                 // already expired on the next NeedToSync.
-                this.shopExpireTime = shopListResponse.GetValueOrDefault("shop_expire_time", GHTime.currentTime);
+                this.shopExpireTime = shopListResponse.GetValueOrDefault("shop_expire_time", GHTime.currentTimeUTC);
 
                 // Fired after the list, chest ids and expiry are all set, so listeners see a
                 // consistent shop.
@@ -563,13 +563,13 @@ public class ShopModel : Singleton<ShopModel>
     }
 
     /// <summary>
-    /// Index must be 0 to 2; returns null when the chest id has no display row or the rows have not
-    /// been loaded.
+    /// Index must be 0 to 2; returns null when the chest id has no display row, the rows have not
+    /// been loaded or no shop list has set the id yet.
     /// </summary>
     public ShopChestInfo GetChestInfo(int index)
     {
         ShopChestInfo chestInfo = null;
-        if (allShopChestInfo.ContainsKey(chestIDs[index]))
+        if (chestIDs[index] != null && allShopChestInfo.ContainsKey(chestIDs[index]))
         {
             chestInfo = allShopChestInfo[chestIDs[index]];
         }

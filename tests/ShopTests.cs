@@ -80,6 +80,15 @@ public class ShopTests
         Assert.Equal(LocalizationModel.GetLocalizedString("SOLD_OUT"), Object.FindObjectsOfType<ShopPanelItemScript>().First(s => s.name == "shopItem1").costText.text);
     }
 
+    // Before any shop list has come (an unregistered player gets none), a chest has no info yet.
+    [Fact]
+    public void ChestInfoBeforeTheFirstShopListIsNone()
+    {
+        Start(0);
+        Assert.NotEmpty(ShopModel.Instance.allShopChestInfo);
+        Assert.Null(ShopModel.Instance.GetChestInfo(0));
+    }
+
     [Fact]
     public void WithoutDiamondsEnoughTheFundingPanelOffersAPackAndNothingIsBought()
     {
