@@ -171,6 +171,10 @@ public class ShopPanelItemScript : MonoBehaviour
             if (thisItemInfo.itemsLeft > 0)
             {
                 costText.text = "<sprite=\"textSprites\" index=0>" + thisItemInfo.cost;
+                // Undoes a sold-out state, so a slot back in stock shows and sells again.
+                chest.Dim(Color.white);
+                itemIcon.color = Color.white;
+                itemBuyButton.enabled = true;
             }
             else
             {
@@ -184,8 +188,6 @@ public class ShopPanelItemScript : MonoBehaviour
                     itemIcon.color = dimColor;
                 }
                 costText.text = LocalizationModel.GetLocalizedString("SOLD_OUT");
-                // The button is never re-enabled here, so a slot that came back in stock stays
-                // unclickable until InitItem is run on a fresh object.
                 itemBuyButton.enabled = false;
             }
 

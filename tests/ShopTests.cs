@@ -65,7 +65,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void AChestCostsItsDisplayRowsPriceAndGivesItsContentsThenIsSoldOut()
+    public void AChestCostsItsDisplayRowsPriceAndGivesItsContentsThenIsSoldOutUntilRestocked()
     {
         Start(1000);
         OpenShop();
@@ -78,6 +78,15 @@ public class ShopTests
         Assert.Equal(700, PlayerModel.Instance.Diamonds);
         Assert.Equal(2, EquipmentModel.Instance.GetBackpackEquipment().Count(e => e.rarity == 2));
         Assert.Equal(LocalizationModel.GetLocalizedString("SOLD_OUT"), Object.FindObjectsOfType<ShopPanelItemScript>().First(s => s.name == "shopItem1").costText.text);
+
+        // The server's day turns; the list that comes with the next purchase has the chest again.
+        GameServer.AdvanceTime(GameServer.Now.Date.AddDays(1).AddMinutes(1) - GameServer.Now);
+        Click("shopItem4/itemBuyButton");
+        Panel<ShopItemInfoPanelScript>().yesButton.SimulateClick();
+        Engine.RunSeconds(2f);
+        Assert.Equal(Color.white, Object.FindObjectsOfType<ShopChestScript>().First(c => c.transform.parent.name == "shopItem1").chestSprite.color);
+        Click("shopItem1/itemBuyButton");
+        Assert.NotNull(Panel<ShopChestInfoPanelScript>());
     }
 
     // Before any shop list has come (an unregistered player gets none), a chest has no info yet.
