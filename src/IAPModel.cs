@@ -90,7 +90,7 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
 
     #endregion
 
-    private void Destroy()
+    private void OnDestroy()
     {
         RemoveDelegates();
     }
