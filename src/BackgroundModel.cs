@@ -71,10 +71,10 @@ public class BackgroundModel : Singleton<BackgroundModel>, ISavable<ISavableGlob
                 bgInfo.numberOfMonsters = 1;
                 bgInfo.monsterScale = 1f;
 
-                doc.TryGetCell<int>(i, "Level", out bgInfo.stageLevel);
-                doc.TryGetCell<int>(i, "ThemeEnd", out bgInfo.themeEnd);
-                doc.TryGetCell<int>(i, "MonsterDiversity", out bgInfo.numberOfMonsters);
-                doc.TryGetCell<float>(i, "Scale", out bgInfo.monsterScale);
+                bgInfo.stageLevel = doc.TryGetCellOrDefault(i, "Level", bgInfo.stageLevel);
+                bgInfo.themeEnd = doc.TryGetCellOrDefault(i, "ThemeEnd", bgInfo.themeEnd);
+                bgInfo.numberOfMonsters = doc.TryGetCellOrDefault(i, "MonsterDiversity", bgInfo.numberOfMonsters);
+                bgInfo.monsterScale = doc.TryGetCellOrDefault(i, "Scale", bgInfo.monsterScale);
 
                 backgroundCycleInfoList.Add(bgInfo);
             }

@@ -91,9 +91,12 @@ public class GameController : Singleton<GameController> {
 
     void OnApplicationQuit() {
 
-        // Collects pending stage rewards first so they are included in the save that follows.
-        StageLogicController.CollectAll();
-        SaveModel.Instance.Save();
+        // Skipped before the load finishes, as on pause. Collects pending stage rewards first so
+        // they are included in the save that follows.
+        if (isGameLoaded) {
+            StageLogicController.CollectAll();
+            SaveModel.Instance.Save();
+        }
     }
 
     void OnApplicationPause(bool iPause) {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,21 @@ public class TapTests
         Assert.True(Player.gold > 1);
         Assert.Equal(GHTool.ShowDoubleInShortString(Math.Floor(Player.gold)), HUD.Instance.coinText.text);
         Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void ACycleRowWithoutItsThemeEndKeepsItsDefaultSoTheNextStageComes()
+    {
+        GameServer.Reset();
+        string data = World.NewFolder();
+        Directory.CreateDirectory(Path.Combine(data, "gamedata"));
+        File.WriteAllText(Path.Combine(data, "gamedata", "BackgroundCycleInfo.csv"), "Level,ThemeEnd,MonsterDiversity,Scale\n1,,2,1\n");
+        World.Start("PlayScene", data);
+        KillToTheBoss();
+        Tap();
+        Engine.RunSeconds(3f);
+        Assert.Equal("Stage 2", Stages.stageText.text);
+        Assert.Equal(BackgroundModel.Instance.GetLevelInfo(1).backgroundType, BackgroundModel.Instance.GetBackgroundThemeByLevel(2));
     }
 
     [Fact]
