@@ -49,9 +49,9 @@ public class BonusModel : Singleton<BonusModel>
         }
         else
         {
-            // With no container, the default is 1 for percentage types and 0 otherwise, matching
-            // the neutral value GetBonus(BonusType) would return.
-            if(IsBonusTypePercentage(defaultType))
+            // With no container, the default is 1 for percentage and multiplicative types and 0
+            // for the other additive ones, matching the neutral value GetBonus(BonusType) would return.
+            if(IsBonusTypePercentage(defaultType) || !IsBonusTypeAdditive(defaultType))
             {
                 return 1;
             }

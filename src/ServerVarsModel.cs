@@ -712,13 +712,12 @@ public class ServerVarsModel : Singleton<ServerVarsModel>
                 }
                 else
                 {
-                    // Convert.ChangeType follows the current culture, so a decimal written with a
-                    // comma or dot in the table can parse differently on devices in other locales.
-                    // A blank cell for a numeric or bool key throws here and falls back to the
-                    // default; a blank cell for a string key gives an empty string, which does
+                    // The invariant culture reads the table's dot decimals the same on devices in
+                    // every locale. A blank cell for a numeric or bool key throws here and falls back
+                    // to the default; a blank cell for a string key gives an empty string, which does
                     // replace the default. Array fields like themeMultiplierSequence cannot be
                     // converted from a string this way, so they always keep their built-in value.
-                    variable = (T)Convert.ChangeType(allServerVars[key], typeof(T));
+                    variable = (T)Convert.ChangeType(allServerVars[key], typeof(T), System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception ex)

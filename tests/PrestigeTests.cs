@@ -1,5 +1,6 @@
 // Prestige (rebirth, relics) and the skill tree (talents, skill points), through the game's own code.
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -109,6 +110,23 @@ public class PrestigeTests
         Assert.Equal(0, RelicsAt(75));
         Assert.Equal(2, RelicsAt(100));
         Assert.Equal(41, RelicsAt(200));
+    }
+
+    [Fact]
+    public void RelicsAreTheSameOnAPhoneThatWritesDecimalsWithAComma()
+    {
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            World.Start("PlayScene");
+            StageLogicController.Instance.ChangeStage(200);
+            Assert.Equal(41, PrestigeModel.Instance.GetPrestigeRelics());
+        }
+        finally { CultureInfo.CurrentCulture = before; }
     }
 
     [Fact]
