@@ -113,11 +113,13 @@ public class GHPlugin
 
     public static void ShowNativeDialog(string title, string message, string buttonText, bool shouldCloseApp)
     {
+        if (Application.platform != RuntimePlatform.Android) return;
         _plugin.CallStatic("ShowNativeDialog", title, message, buttonText, shouldCloseApp);
     }
 
     public static string GetLogcat(int lines)
     {
+        if (Application.platform != RuntimePlatform.Android) return null;
         return _plugin.CallStatic<string>("GetLogcatLog", lines);
     }
 }

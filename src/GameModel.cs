@@ -108,7 +108,7 @@ public class GameModel : Singleton<GameModel>, ISavable<ISavableGlobal>, ISavabl
             AnalyticsModel.Instance.LogCurrentVersion();
         }
         // Run half a second later, presumably so server variables can arrive first.
-        StartCoroutine("CheckBetaWipeSoon", 0.5f);
+        Invoke("CheckBetaWipeSoon", 0.5f);
     }
     private void CheckBetaWipeSoon() {
         if (ServerVarsModel.needToWipeBeta) {
