@@ -86,7 +86,12 @@ public class AssetBundleController : Singleton<AssetBundleController> {
 			lab.Unref();
 
 			if(forceUnload)
+			{
+				// A delayed unload still pending would later remove a newer load of the same ID.
+				if(unloadingOperations.ContainsKey(bundleID))
+					StopCoroutine(unloadingOperations[bundleID]);
 				RemoveBundle(lab);
+			}
 			else
 			{
 				// The count can go below zero when UnloadBundle is called more often than

@@ -58,4 +58,23 @@ public class LoadingSceneTests
         Assert.NotNull(bundle);
         Assert.True(AssetBundleController.isCached(id));
     }
+
+    [Fact]
+    public void ABundleLoadedAgainAfterAForcedUnloadStaysLoadedPastTheOldDelay()
+    {
+        World.Start("LoadingScene");
+        World.Make(typeof(AssetBundleModel), typeof(AssetBundleController));
+        AssetBundleModel.Instance.InitializeModel();
+        string id = AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+        AssetBundle first = null, second = null, third = null;
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => first = b);
+        Engine.Step(5);
+        AssetBundleController.Instance.UnloadBundle(id);
+        AssetBundleController.Instance.UnloadBundle(id, true);
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => second = b);
+        Engine.RunSeconds(11f);
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => third = b);
+        Assert.True(first == null && second != null);
+        Assert.Same(second, third);
+    }
 }
