@@ -44,13 +44,19 @@ public class LoadingSceneTests
         Assert.False(File.Exists(Path.Combine(data, "gamedata", "ServerVarsInfo.csv")));
     }
 
-    [Fact]
-    public void AssetBundlesAreCachedFromTheBundleHost()
+    // The loading scene with the bundle model and controller; the first bundle's ID.
+    static string StartWithTheBundles()
     {
         World.Start("LoadingScene");
         World.Make(typeof(AssetBundleModel), typeof(AssetBundleController));
         AssetBundleModel.Instance.InitializeModel();
-        string id = AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+        return AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+    }
+
+    [Fact]
+    public void AssetBundlesAreCachedFromTheBundleHost()
+    {
+        string id = StartWithTheBundles();
         Assert.False(AssetBundleController.isCached(id));
         AssetBundle bundle = null;
         AssetBundleController.Instance.DownloadAssetBundle(id, b => bundle = b);
@@ -62,10 +68,7 @@ public class LoadingSceneTests
     [Fact]
     public void ABundleLoadedAgainAfterAForcedUnloadStaysLoadedPastTheOldDelay()
     {
-        World.Start("LoadingScene");
-        World.Make(typeof(AssetBundleModel), typeof(AssetBundleController));
-        AssetBundleModel.Instance.InitializeModel();
-        string id = AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+        string id = StartWithTheBundles();
         AssetBundle first = null, second = null, third = null;
         AssetBundleController.Instance.DownloadAssetBundle(id, b => first = b);
         Engine.Step(5);
