@@ -307,12 +307,14 @@ public class LWFSprite : LWFObject
 				Debug.LogError("Failed to load Texture File: " + animationTextureAsset.assetPath);
 		});
 
-		// Waits for every callback, failed ones included; a failed bytes or texture load still
-		// reaches Load with a null value.
+		// Waits for every callback, failed ones included; a failed bytes load stops here and
+		// leaves lwf null, a failed texture load still reaches Load with a null value.
 		while (loadingAssets.Count > 0)
 		{
 			yield return null;
 		}
+		if (bytesFile == null)
+			yield break;
 
 		Func<string, byte[]> m_lwfDataLoader = (filename) => { return bytesFile.bytes; };
 		Func<string, Texture2D> m_textureLoader = (filename) => { return texture; };
@@ -322,6 +324,10 @@ public class LWFSprite : LWFObject
 		// Scaled so the movie is one unit high; the transform scale from defaultScale then sets
 		// its size.
 		lwf.FitForHeight(1);
+		// A whole-movie clip that Initialize queued before the load had no frames; it gets the
+		// movie's frames now.
+		if (animationQueue.Count > 0 && animationQueue.Peek().animInfo.frameCount <= 0)
+			animationQueue.Peek().animInfo.frameCount = lwf.rootMovie.totalFrames;
 	}
 
 	/// <summary>
@@ -500,8 +506,8 @@ public class LWFSprite : LWFObject
 	/// <param name="onAnimEnd">On anim end.</param>
 	public virtual void PlayClipOnce(int offset = 0, Action onAnimStart = null, Action onAnimEnd = null)
 	{
-		// Frame 1 is the first LWF frame; before loading, totalFrames is 0 and the clip covers no
-		// frames.
+		// Frame 1 is the first LWF frame; before loading, totalFrames is 0 and the clip gets the
+		// movie's frames when LoadLWF ends.
 		int totalFrames = lwf != null ? lwf.rootMovie.totalFrames : 0;
 		PlayClipOnce(1, totalFrames, offset, onAnimStart, onAnimEnd);
 	}
