@@ -58,7 +58,7 @@ public class AudioController : Singleton<AudioController>{
 		preloadedSound = new Dictionary<SoundEnum, AudioClip>(GHComparers.SoundEnumComparer);
 	}
 
-	void Destroy() {
+	void OnDestroy() {
 		Singleton<HelperModel>.instance.HelperUpgradeDelegate -= SetHelperMixerVolume;
 		Singleton<GameController>.instance.GameLoadedDelegate -= SetHelperMixerVolume;
 		ActiveSkillModel.instance.skillStatusChangedDelegate -= ManageTapBoostFireLoop;
@@ -397,7 +397,8 @@ public class AudioController : Singleton<AudioController>{
 
 	public void StopMusic(MusicEnum musicEnum, bool fadeOut = true){
 		AudioSource source = null;
-		if(allMusic.ContainsKey(musicEnum))
+		// A track already fading out is left to finish.
+		if(allMusic.ContainsKey(musicEnum) && !fadeOuts.ContainsKey(musicEnum))
 			source = allMusic[musicEnum];
 		else
 			return;
@@ -453,10 +454,9 @@ public class AudioController : Singleton<AudioController>{
 	}
 	IEnumerator FadeOutMusic(MusicEnum musicEnum, float time){
 		
+		// Kept in allMusic while it fades, so PlayMusic in the meantime fades this source back in
+		// instead of loading a second copy.
 		var source = allMusic[musicEnum];
-		// Removed at the start of the fade, so PlayMusic in the meantime loads a fresh source
-		// instead of reusing this one.
-		allMusic.Remove(musicEnum);
 		if(source != null){
 			float divisions = source.volume/time;
 
@@ -478,6 +478,7 @@ public class AudioController : Singleton<AudioController>{
 		}
 		yield return null;
 		Destroy(source);
+		allMusic.Remove(musicEnum);
 
         // Removal comes after Destroy, so while the fade runs fadeOuts still marks this track as
         // stopping.
