@@ -249,6 +249,8 @@ public class LocalizationModel : Singleton<LocalizationModel>, ISavable<ISavable
         {
             // All Chinese devices default to Traditional.
             case SystemLanguage.Chinese:
+            case SystemLanguage.ChineseSimplified:
+            case SystemLanguage.ChineseTraditional:
                 lang = Language.ChineseTrad;
                 break;
             case SystemLanguage.Japanese:

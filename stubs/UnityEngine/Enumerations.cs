@@ -8,7 +8,7 @@ namespace UnityEngine
     public enum SystemLanguage
     {
         Chinese, Danish, Dutch, English, French, German, Italian, Japanese, Korean, Norwegian,
-        Portuguese, Russian, Spanish, Swedish, Turkish, Unknown,
+        Portuguese, Russian, Spanish, Swedish, Turkish, Unknown, ChineseSimplified, ChineseTraditional,
     }
 
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
