@@ -141,7 +141,7 @@ public class GHTime : Singleton<GHTime>, ISavable<ISavableGlobal>, ISavableGloba
                         {
                             maxDateTime = serverTime.AddDays(ServerVarsModel.inactiveGoldMinSyncDays);
                         }
-                        serverOffset = (serverTime - DateTime.UtcNow).Subtract(TimeSpan.FromMilliseconds(timeDiff.TotalMilliseconds / 2f));
+                        serverOffset = (serverTime - DateTime.UtcNow).Add(TimeSpan.FromMilliseconds(timeDiff.TotalMilliseconds / 2f));
                         lastSyncedTime = DateTime.UtcNow;
 
                         if (ServerTimeSyncedDelegate != null) ServerTimeSyncedDelegate(serverTime);
@@ -180,7 +180,7 @@ public class GHTime : Singleton<GHTime>, ISavable<ISavableGlobal>, ISavableGloba
         totalActiveGameTime = saveDict.GetValueOrDefault("totalActiveGameTime", 0d);
         maxDateTime = saveDict.GetValueOrDefault("maxDateTime", DateTime.UtcNow);
         lastInactiveTime = saveDict.GetValueOrDefault("lastInactiveTime", maxDateTime);
-        lastSyncedTime = saveDict.GetValueOrDefault("lastSyncedTime", DateTime.UtcNow);
+        lastSyncedTime = saveDict.GetValueOrDefault("lastSyncedTime", DateTime.MinValue);
         gameInstallDate = saveDict.GetValueOrDefault("gameInstallDate", DateTime.UtcNow);
 
         startDateTime = DateTime.UtcNow;

@@ -80,8 +80,8 @@ public class LoadingController : Singleton<LoadingController>
 				if (loadItem != null)
 				{
 					// The bar climbs by each item's share of the weight; with weights 3 and 1 it
-					// goes 0.75 then 1. If every weight is 0 this divides by zero.
-					loadItem.UpdateProgress(loadedWeight / totalWeight);
+					// goes 0.75 then 1. With every weight 0 it is full at once.
+					loadItem.UpdateProgress(totalWeight > 0 ? loadedWeight / totalWeight : 1f);
 				}
 
 				// One object is turned on per frame, so their Awake and Start costs fall on

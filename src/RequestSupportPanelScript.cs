@@ -91,7 +91,7 @@ public class RequestSupportPanelScript : PanelScript
 				bool sendSave = true;
 				
 				//Send save game instead of attachment
-				supportInfoDoc.TryGetCell<bool>(supportDropdown.Index, "SendSave", out sendSave);
+				sendSave = supportInfoDoc.TryGetCellOrDefault(supportDropdown.Index, "SendSave", sendSave);
 				
 				// sendSave keeps true only when the row has no readable SendSave cell, and the
 				// server flag must also allow uploads.

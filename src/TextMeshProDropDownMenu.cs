@@ -272,6 +272,9 @@ public class TextMeshProDropDownMenu : MonoBehaviour
 			dropDownItems[i].gameObject.SetActive(true);
 		}
 		
+		// An empty list opens with no row to highlight.
+		if (index >= numItem)
+			return;
 		tk2dUIDropDownItem currentItem = dropDownItems[index];
 		if (currentItem.upDownHoverBtn != null)
 		{

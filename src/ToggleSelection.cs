@@ -31,7 +31,8 @@ public class ToggleSelection : MonoBehaviour
 		
 		if (animate && highlightAnimTime > 0f) {
 			// The tween starts from the current anchor, so a selection made mid-animation
-			// continues from where the highlight is.
+			// continues from where the highlight is, once the old tween is cancelled.
+			LeanTween.cancel(gameObject);
 			LeanTween.value(gameObject, MoveHighlight, highlight.anchorMin.x, i * xWidth, highlightAnimTime);
 		} else {
 			MoveHighlight(i * xWidth);
