@@ -44,18 +44,40 @@ public class LoadingSceneTests
         Assert.False(File.Exists(Path.Combine(data, "gamedata", "ServerVarsInfo.csv")));
     }
 
-    [Fact]
-    public void AssetBundlesAreCachedFromTheBundleHost()
+    // The loading scene with the bundle model and controller; the first bundle's ID.
+    static string StartWithTheBundles()
     {
         World.Start("LoadingScene");
         World.Make(typeof(AssetBundleModel), typeof(AssetBundleController));
         AssetBundleModel.Instance.InitializeModel();
-        string id = AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+        return AssetBundleModel.Instance.GetAllAssetBundleIDs().First();
+    }
+
+    [Fact]
+    public void AssetBundlesAreCachedFromTheBundleHost()
+    {
+        string id = StartWithTheBundles();
         Assert.False(AssetBundleController.isCached(id));
         AssetBundle bundle = null;
         AssetBundleController.Instance.DownloadAssetBundle(id, b => bundle = b);
         Engine.Step(5);
         Assert.NotNull(bundle);
         Assert.True(AssetBundleController.isCached(id));
+    }
+
+    [Fact]
+    public void ABundleLoadedAgainAfterAForcedUnloadStaysLoadedPastTheOldDelay()
+    {
+        string id = StartWithTheBundles();
+        AssetBundle first = null, second = null, third = null;
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => first = b);
+        Engine.Step(5);
+        AssetBundleController.Instance.UnloadBundle(id);
+        AssetBundleController.Instance.UnloadBundle(id, true);
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => second = b);
+        Engine.RunSeconds(11f);
+        AssetBundleController.Instance.DownloadAssetBundle(id, b => third = b);
+        Assert.True(first == null && second != null);
+        Assert.Same(second, third);
     }
 }
