@@ -118,7 +118,7 @@ public class HUD : Singleton<HUD> {
 		reconnectButton.OnClick += delegate {
 			Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects);
 			// Reconnecting resends tournament progress for the current stage.
-			Singleton<TournamentModel>.instance.UpdateProgress((int) Singleton<StageLogicController>.instance.currentStage);
+			Singleton<TournamentModel>.instance.UpdateProgress(Singleton<StageLogicController>.instance.currentStage);
 		};
 		Singleton<GameController>.instance.GameLoadedDelegate += GameLoadedHandler;
 		Singleton<PlayerModel>.instance.GoldChangedDelegate += GoldChangedHandler;
@@ -241,13 +241,13 @@ public class HUD : Singleton<HUD> {
 	private void StageChangedHandler(StageType stageType) {
 		// The coin font follows the background theme for the current stage, which is looked up as
 		// SwordMaster.
-		BackgroundType bgType = Singleton<BackgroundModel>.instance.GetBackgroundThemeByLevel((int)Singleton<StageLogicController>.instance.currentStage, CharacterType.SwordMaster);
+		BackgroundType bgType = Singleton<BackgroundModel>.instance.GetBackgroundThemeByLevel(Singleton<StageLogicController>.instance.currentStage, CharacterType.SwordMaster);
 		tk2dFontData bgFont = BackgroundModel.GetFontForBackground(bgType);
 		coinText.font = bgFont;
 
 		dailyRewardButtonScript.StartDailyRewardTimer();
 		ShowRateGamePanel();
-		if (ServerVarsModel.merchStages.Contains((int) Singleton<StageLogicController>.instance.currentStage)) {
+		if (ServerVarsModel.merchStages.Contains(Singleton<StageLogicController>.instance.currentStage)) {
 			Singleton<PanelModel>.instance.CreateMerchPanel();
 		}
 	}
@@ -259,7 +259,7 @@ public class HUD : Singleton<HUD> {
 	/// </summary>
 	private void ShowRateGamePanel () {
 		if(!Singleton<PlayerModel>.instance.hasRatedGame){
-			int currentStageCounter = (int) Singleton<StageLogicController>.instance.currentStage;
+			int currentStageCounter = Singleton<StageLogicController>.instance.currentStage;
 			if (currentStageCounter == 50){
 				Singleton<PanelModel>.instance.CreateRateGamePanel();
 			}else if(currentStageCounter == 200){

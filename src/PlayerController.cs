@@ -448,7 +448,7 @@ public class PlayerController : Singleton<PlayerController> {
             }
             case ActiveSkillID.HandOfMidas: {
                 if (status == SkillStatus.Active && GetCachedSkillEnhanced(activeSkill)) {
-                    var megaCoin = Instantiate(megaCoinPrefab, new Vector3(0, 4, 0f), Quaternion.identity) as GameObject;
+                    var megaCoin = Instantiate(megaCoinPrefab, new Vector3(0, 4, 0f), Quaternion.identity);
                     if (megaCoin != null) {
                         double monsterGold = 0;
                         if (ServerVarsModel.midasUseBaseGold) {

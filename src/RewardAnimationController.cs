@@ -97,7 +97,7 @@ public class RewardAnimationController : Singleton<RewardAnimationController>
 		while (rewardScreen != null)
 			yield return waitTime1;
 
-		rewardScreen = Instantiate(rewardScreenPrefab) as GameObject;
+		rewardScreen = Instantiate(rewardScreenPrefab);
 		rewardScreen.transform.SetParent(HUD_GO.transform, false);
 		
 		Vector3 pos = rewardScreen.transform.localPosition;
@@ -246,7 +246,7 @@ public class RewardAnimationController : Singleton<RewardAnimationController>
 	
 	protected GameObject AddRewardPSToScene()
 	{
-		GameObject rewardPSGO = Instantiate(rewardPSPrefab) as GameObject;
+		GameObject rewardPSGO = Instantiate(rewardPSPrefab);
 		// Parented to the reward screen so destroying the screen also removes any effects left.
 		rewardPSGO.transform.SetParent(rewardScreen.transform, false);
 		rewardPSList.Add(rewardPSGO.GetComponent<RewardPS>());

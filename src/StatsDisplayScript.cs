@@ -218,7 +218,7 @@ public class StatsDisplayScript : Singleton<StatsDisplayScript>
 		// With a zero or negative cap the bar stays empty instead of dividing by zero.
 		if (Singleton<PlayerModel>.instance.currentManaCap > 0)
 		{
-			pct = (float)Singleton<PlayerModel>.instance.currentMana / (float)Singleton<PlayerModel>.instance.currentManaCap;
+			pct = Singleton<PlayerModel>.instance.currentMana / Singleton<PlayerModel>.instance.currentManaCap;
 			currentLength = MANA_BAR_TOTAL_LENGTH * pct;
 		}
 		manaBarSprite.transform.localScale = new Vector2(pct, 1);
@@ -264,9 +264,9 @@ public class StatsDisplayScript : Singleton<StatsDisplayScript>
 		ManaChangedHandler(Singleton<PlayerModel>.instance.currentMana);
 		
 		// Mana values are cast to float and floored for display.
-		string colorString = "<#34f5ff>" + Mathf.FloorToInt((float)Singleton<PlayerModel>.instance.currentMana).ToString() + 
+		string colorString = "<#34f5ff>" + Mathf.FloorToInt(Singleton<PlayerModel>.instance.currentMana).ToString() + 
                             "/" + 
-				  			Mathf.FloorToInt((float)Singleton<PlayerModel>.instance.currentManaCap).ToString();
+				  			Mathf.FloorToInt(Singleton<PlayerModel>.instance.currentManaCap).ToString();
 		
 		// Regen is per second; multiplied by 60 to show a per-minute figure.
 		string manaGainString = "<#959595>" + GHTool.Format(LocalizationModel.GetLocalizedString("(REGEN_[XXX]/min)"), GHTool.ShowDoubleInShortString(Singleton<PlayerModel>.instance.currentManaRegen*60, true));

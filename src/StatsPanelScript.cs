@@ -25,20 +25,20 @@ public class StatsPanelScript : PanelScript
 		description.text = LocalizationModel.GetLocalizedString("STATS_DESCRIPTION");
 
 		// Spacer object
-		GameObject nullObject = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+		GameObject nullObject = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
 		// A near-zero-height empty row used as a top spacer.
 		nullObject.GetComponent<StatsListItemScript>().Init(string.Empty, string.Empty);
 		nullObject.GetComponent<UnityEngine.UI.LayoutElement>().preferredHeight = 0.1f;
 		nullObject.GetComponent<UnityEngine.UI.LayoutElement>().minHeight = 0.1f;
 		
 		// Title
-		GameObject titleListObject = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+		GameObject titleListObject = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
 		titleListObject.GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CURRENT_STATS"));
 
 		// Content
 		for (int i = 0; i < numStatsFromPlayerModels; ++i)
 		{
-			statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+			statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
 		}
 
 		statsListObjects[0].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("TOTAL_HELPER_LEVEL") + ":", Singleton<HelperModel>.instance.GetTotalHelperLevels());
@@ -82,14 +82,14 @@ public class StatsPanelScript : PanelScript
 		statsListObjects[numCareerStat-1].GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CLAN_DAMAGE_BONUS") + ":", GHTool.ShowDoubleInShortString((Singleton<BonusModel>.instance.GetBonus(Singleton<ClanModel>.instance.DAMAGE_STRING, BonusType.None) - 1) * 100, true) + "%");
 
 		// Title
-		titleListObject = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+		titleListObject = Instantiate(TitleListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
 		titleListObject.GetComponent<StatsListItemScript>().Init(LocalizationModel.GetLocalizedString("CAREER_STATS"));
 		
 		// Content
 		statsListObjects = new GameObject[numCareerStat];
 		for (int i = 0; i < numCareerStat; ++i)
 		{
-			statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+			statsListObjects[i] = Instantiate(ContentListItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
 		}
 
 		AchievementModel model = Singleton<AchievementModel>.instance;
