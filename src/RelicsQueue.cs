@@ -73,7 +73,7 @@ public class RelicsQueue : DroppedItemQueue
 		
 		SpawnAndFlyHelper(instance, totalAmount, itemsToSpawn, 
 		                  beginPos, posRelicCounter, 
-		                  DroppedItemType.relic, 8); // layer 8 = HUD
+		                  DroppedItemType.relic, GHConst.LAYER_HUD);
 	}
 
 	public static void DropInGame(double totalAmount, int itemsToSpawn = 1)
@@ -115,7 +115,7 @@ public class RelicsQueue : DroppedItemQueue
 			// Items dropped in the game world are shifted by the HUD position and moved to layer 8
 			// so they render and fly like HUD items.
 			droppedItem.transform.position += Singleton<HUD>.instance.transform.position;
-			droppedItem.gameObject.layer = 8; // layer 8 = HUD
+			droppedItem.gameObject.layer = GHConst.LAYER_HUD;
 		}
 		base.ItemBeginFlying(droppedItem, isHUD);
 		Singleton<HUD>.instance.ShowRelicCounter(true, 5);

@@ -102,7 +102,7 @@ public class RewardAnimationController : Singleton<RewardAnimationController>
 		
 		Vector3 pos = rewardScreen.transform.localPosition;
 		// Placed 5 units in front of the current panel's z so it covers open panels.
-		pos.z = PanelModel.GetCurrentPanelZ() - 5; 
+		pos.z = PanelModel.GetCurrentPanelZ() - GHConst.PANEL_DELTA_Z; 
 		rewardScreen.transform.localPosition = pos;
 		rewardScreenScript = rewardScreen.GetComponent<RewardScreenScript>();
 		

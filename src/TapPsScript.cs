@@ -33,7 +33,7 @@ public class TapPsScript : Recyclable
         removeTimer = REMOVE_TIME;
 
         // This z is overwritten by the -33 added below, which places the effect at z -55.
-        position.z = -22f;
+        position.z = GHConst.TAP_PS_Z;
 
         float randomOffset = 0.8f;
         // Jitters the spawn point by up to 0.8 units on x and y.
