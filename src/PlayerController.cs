@@ -177,8 +177,7 @@ public class PlayerController : Singleton<PlayerController> {
                 holdingButton = true;
             }
 
-            var swipingControllerPos = position;
-            DoSwipeAttack(false, swipingControllerPos);
+            DoSwipeAttack(false, position);
 
             TapPsQueue.PlayPs(position);
         }
@@ -503,7 +502,6 @@ public class PlayerController : Singleton<PlayerController> {
         if (playerNames.Count > 0) {
             string id = playerNames[Random.Range(0, playerNames.Count)];
             ClanMember m = Singleton<ClanModel>.instance.myClan.GetMember(id);
-            Dictionary<EquipmentCategory, EquipmentID> _equipment = m.equipment;
             if (m.playerName != string.Empty) {
                 clanPlayerText.gameObject.SetActive(true);
                 clanPlayerText.text = m.playerName;
@@ -513,7 +511,7 @@ public class PlayerController : Singleton<PlayerController> {
             }
             // Aura and slash are skipped because only the main hero has an aura object and a slash
             // state.
-            foreach (KeyValuePair<EquipmentCategory, EquipmentID> entry in _equipment) {
+            foreach (KeyValuePair<EquipmentCategory, EquipmentID> entry in m.equipment) {
                 if (entry.Key == EquipmentCategory.Aura) {
                     continue;
                 }
@@ -792,9 +790,7 @@ public class PlayerController : Singleton<PlayerController> {
         }
     }
 
-    IEnumerator ShadowCloneAttackLoop(double _attacksPerSecond, double _attackDmg) {
-        double attacksPerSecond = _attacksPerSecond;
-        double attackDmg = _attackDmg;
+    IEnumerator ShadowCloneAttackLoop(double attacksPerSecond, double attackDmg) {
         // cap shadow clone animations per second, since shadow clone amount scales too fast at the end of the game.
         if (attacksPerSecond > ServerVarsModel.maxShadowCloneAniPerSec) {
             // Total damage per second stays the same when the rate is capped. Example: 100 per
@@ -840,8 +836,7 @@ public class PlayerController : Singleton<PlayerController> {
                 equipmentInited = true;
                 EquipmentInfo info;
 
-                EquipmentModel _eModel = Singleton<EquipmentModel>.instance;
-                var aura = _eModel.GetEquippedInfo(EquipmentCategory.Aura);
+                var aura = Singleton<EquipmentModel>.instance.GetEquippedInfo(EquipmentCategory.Aura);
                 // Hidden or unequipped items fall back to the default look, so every slot ends up
                 // set.
                 if (aura != null && !aura.hidden) {

@@ -48,8 +48,7 @@ public class RelicsQueue : DroppedItemQueue
 
         OnObjectRecycled += OnObjectRecycledHandler;
         UILocationInfo relicCounterUILocationInfo = Singleton<HUD>.instance.relicCounterButton.gameObject.GetComponent<UILocationInfo>();
-		Vector3 bakedPosition = relicCounterUILocationInfo.GetBakedPosition(true);
-		relicCounterPosHUD = bakedPosition;
+		relicCounterPosHUD = relicCounterUILocationInfo.GetBakedPosition(true);
 
 		amountFlying = 0;
 	}
