@@ -263,7 +263,7 @@ public class StatsDisplayScript : Singleton<StatsDisplayScript>
 		
 		ManaChangedHandler(Singleton<PlayerModel>.instance.currentMana);
 		
-		// Mana values are cast to float and floored for display.
+		// Mana values are floored for display.
 		string colorString = "<#34f5ff>" + Mathf.FloorToInt(Singleton<PlayerModel>.instance.currentMana).ToString() + 
                             "/" + 
 				  			Mathf.FloorToInt(Singleton<PlayerModel>.instance.currentManaCap).ToString();
