@@ -238,25 +238,25 @@ public class BackgroundModel : Singleton<BackgroundModel>, ISavable<ISavableGlob
         float orthoSize = MainCamera.instance.camera.orthographicSize;
         // The background is placed so that 46.19% of the visible height, measured from the top,
         // lies above its origin. With orthoSize 10 that is y = 10 - 9.238 = 0.762.
-        float visibleYBoundary = orthoSize - 0.4619f * (2 * orthoSize);
+        float visibleYBoundary = orthoSize - GHConst.STAGE_GROUND_Y_PERCENTAGE * (2 * orthoSize);
 
-        return new Vector3(0, visibleYBoundary, 10);
+        return new Vector3(0, visibleYBoundary, GHConst.BACKGROUND_Z);
     }
 
     public Vector3 GetGroundPos()
     {
         float orthoSize = MainCamera.instance.camera.orthographicSize;
-        float visibleYBoundary = orthoSize - 0.4619f * (2 * orthoSize);
+        float visibleYBoundary = orthoSize - GHConst.STAGE_GROUND_Y_PERCENTAGE * (2 * orthoSize);
 
         // This uses the same y as the background, but z is -20 so the ground sits in front of it;
         // BackgroundScript also forces the ground to z -20.
-        return new Vector3(0, visibleYBoundary, -20);
+        return new Vector3(0, visibleYBoundary, GHConst.GROUND_Z);
     }
 
     public string GetStageIconName(int stage)
     {
         // The icon suffix repeats every 5 stages, e.g. stage 7 gives "_1".
-        return "StageIcon" + ((int)GetBackgroundThemeByLevel(stage)) + "_" + ((stage - 1) % 5);
+        return "StageIcon" + ((int)GetBackgroundThemeByLevel(stage)) + "_" + ((stage - 1) % GHConst.STAGES_PER_WORLD);
     }
 
     public void AdjustToGround(GameObject GO)
@@ -264,7 +264,7 @@ public class BackgroundModel : Singleton<BackgroundModel>, ISavable<ISavableGlob
         // The offset is measured against a fixed ortho size and then re-applied at the current
         // camera's ground height.
         float orthoSize = 9.598595f;
-        float visibleYBoundary = orthoSize - 0.4619f * (2 * orthoSize);
+        float visibleYBoundary = orthoSize - GHConst.STAGE_GROUND_Y_PERCENTAGE * (2 * orthoSize);
 
         var diff = visibleYBoundary - GO.transform.position.y;
         GO.transform.position = new Vector3(GO.transform.position.x, BackgroundModel.instance.GetGroundPos().y - diff, GO.transform.position.z);

@@ -8,7 +8,7 @@ public class BackgroundScript : MonoBehaviour
 
     public void Start()
     {
-        ground.transform.position = new Vector3(ground.transform.position.x, ground.transform.position.y, -20f);
+        ground.transform.position = new Vector3(ground.transform.position.x, ground.transform.position.y, GHConst.GROUND_Z);
         for (int x = 0; x < platforms.Length; x++)
         {
             // Platforms are indexed by array position cast to PlatformPosition, so the prefab's
