@@ -84,7 +84,7 @@ public class PanelModel : Singleton<PanelModel>
 				var pos = allPanels[i].transform.position;
 				// The depth comes from how many live panels come before this one, not from its
 				// index in allPanels, so a destroyed entry does not leave a hole in the stack.
-				pos.z = -30 - 5 * validPanels.Count;
+				pos.z = GHConst.PANEL_BASE_Z - GHConst.PANEL_DELTA_Z * validPanels.Count;
 				allPanels[i].transform.position = pos;
 				validPanels.Add(allPanels[i]);
 			}
@@ -99,7 +99,7 @@ public class PanelModel : Singleton<PanelModel>
 	/// </summary>
 	public static float GetCurrentPanelZ()
 	{
-		return -30 - 5 * allPanels.Count;
+		return GHConst.PANEL_BASE_Z - GHConst.PANEL_DELTA_Z * allPanels.Count;
 	}
 	
 	/// <summary>

@@ -20,7 +20,7 @@ public static class ScreenBlocker
 		Transform hud = Singleton<HUD>.instance.transform;
 		blocker.transform.SetParent(hud);
 		// 5 units in front of the newest panel, as the reward screen is placed.
-		blocker.transform.position = new Vector3(hud.position.x, hud.position.y, PanelModel.GetCurrentPanelZ() - 5f);
+		blocker.transform.position = new Vector3(hud.position.x, hud.position.y, PanelModel.GetCurrentPanelZ() - GHConst.PANEL_DELTA_Z);
 		blocker.AddComponent<BoxCollider>().size = new Vector3(1000f, 1000f, 1f);
 		// A tk2dUIItem with no handlers takes the touch, so the items behind it get none.
 		blocker.AddComponent<tk2dUIItem>();
