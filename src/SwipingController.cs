@@ -55,7 +55,7 @@ public class SwipingController : DraggableObject
 		
 		
 		// The particles are placed at a fixed depth so they draw in front of the scene.
-		position.z = -85;
+		position.z = GHConst.SWIPE_Z;
 		swipingPS.transform.position = position;        
 		swipingPS.Play();
 	}
