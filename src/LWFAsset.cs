@@ -16,8 +16,8 @@ public class LWFAsset
 
 			// The path must contain "Resources/" and an extension; it becomes a Resources.Load
 			// path, such as "Resources/anim/a.bytes" giving "anim/a".
-			string resoucePath = assetPath.Substring(assetPath.LastIndexOf("Resources/"));
-			resoucePath = resoucePath.Replace("Resources/", string.Empty);
+			string resoucePath = assetPath.Substring(assetPath.LastIndexOf(GHConst.RESOURCES));
+			resoucePath = resoucePath.Replace(GHConst.RESOURCES, string.Empty);
 			resoucePath = resoucePath.Remove(resoucePath.LastIndexOf('.'));
 
 			object assetObject = Resources.Load(resoucePath);
