@@ -41,7 +41,7 @@ public class PanelModel : Singleton<PanelModel>
 	public GameObject CreatePanel(GameObject iPanelPrefab, Vector2 iPosition, string iTitle = "", string iDescription = "", System.Action<PanelScript> iYesButtonDelegate = null, System.Action<PanelScript> iNoButtonDelegate = null, System.Action<PanelScript> iCloseButtonDelegate = null)
 	{
 		Vector3 position = Singleton<HUD>.instance.transform.position + (Vector3)iPosition;		
-		GameObject panel = Instantiate(iPanelPrefab, position, Quaternion.identity) as GameObject;
+		GameObject panel = Instantiate(iPanelPrefab, position, Quaternion.identity);
 		// The panel is made at its world position first and then parented. SetParent keeps that
 		// world position by default, so the panel does not jump when it joins the HUD.
 		panel.transform.SetParent(Singleton<HUD>.instance.transform);

@@ -26,7 +26,7 @@ public class RecycleQueue<T> : MonoBehaviour
 		recycleArr = new T[objectCount];
 		for (int i = 0; i < recycleArr.Length; i++)
 		{
-			GameObject newSpawnPrefab = Instantiate( spawnPrefab, GHConst.POS_OFF_SCREEN, Quaternion.identity ) as GameObject;
+			GameObject newSpawnPrefab = Instantiate( spawnPrefab, GHConst.POS_OFF_SCREEN, Quaternion.identity );
 
 			// Set parents
 			if (gameObjectContainer != null)

@@ -220,7 +220,7 @@ public class TextMeshProDropDownMenu : MonoBehaviour
 
 	private TextMeshProDropDownItem CreateAnotherDropDownItem()
 	{
-		GameObject dropDownItem = (GameObject)GameObject.Instantiate(dropDownItemTemplate.gameObject);
+		GameObject dropDownItem = GameObject.Instantiate(dropDownItemTemplate.gameObject);
 		dropDownItem.name = "DropDownItem";
 		dropDownItem.transform.parent = transform;
 		dropDownItem.transform.localPosition = dropDownItemTemplate.transform.localPosition;
