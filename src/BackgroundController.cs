@@ -52,9 +52,9 @@ public class BackgroundController : Singleton<BackgroundController>
         // The prefab path is built from the enum name, e.g. ArcaneFields loads
         // "Prefabs/BackgroundPrefabs/ArcaneFieldsBGPrefab"; a renamed enum member needs a matching
         // prefab.
-        var legoGO = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/BackgroundPrefabs/" + bgTheme + "BGPrefab"));
-        legoGO.transform.localPosition = Singleton<BackgroundModel>.instance.GetBackgroundPos();
-        currentBackgroundScript = legoGO.GetComponent<BackgroundScript>();
+        var backgroundGO = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/BackgroundPrefabs/" + bgTheme + "BGPrefab"));
+        backgroundGO.transform.localPosition = Singleton<BackgroundModel>.instance.GetBackgroundPos();
+        currentBackgroundScript = backgroundGO.GetComponent<BackgroundScript>();
 
         if (currentBackgroundScript != null)
         {
