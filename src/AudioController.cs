@@ -389,9 +389,9 @@ public class AudioController : Singleton<AudioController>{
 
 	public void StopAllMusic(bool fadeOut = true) {
 		// Iterates over a copy because StopMusic removes entries from allMusic.
-		List<MusicEnum> liss = new List<MusicEnum>(allMusic.Keys);
-		foreach(var mu in liss){
-			StopMusic(mu, fadeOut);
+		List<MusicEnum> musicEnums = new List<MusicEnum>(allMusic.Keys);
+		foreach(var musicEnum in musicEnums){
+			StopMusic(musicEnum, fadeOut);
 		}
 	}
 
