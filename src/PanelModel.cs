@@ -230,8 +230,8 @@ public class PanelModel : Singleton<PanelModel>
 	
 	public MerchPanelScript CreateMerchPanel()
     {
-		GameObject adsPanelPrefab = Resources.Load("Prefabs/MerchPanelPrefab") as GameObject;
-		GameObject panel = CreatePanel(adsPanelPrefab);
+		GameObject merchPanelPrefab = Resources.Load("Prefabs/MerchPanelPrefab") as GameObject;
+		GameObject panel = CreatePanel(merchPanelPrefab);
 		MerchPanelScript panelScript = panel.GetComponent<MerchPanelScript>();
 
 		return panelScript;
@@ -697,8 +697,8 @@ public class PanelModel : Singleton<PanelModel>
 	/// </summary>
 	public ShopChestInfoPanelScript CreateShopChestInfoPanel(int chestIndex, int cost, ShopChestInfo shopChestInfo)
 	{
-		GameObject shopItemInfoPanelPrefab = Resources.Load("Prefabs/ShopChestInfoPanelPrefab") as GameObject;
-		GameObject panel = CreatePanel(shopItemInfoPanelPrefab, Vector2.zero, string.Empty, string.Empty, null, null, null);
+		GameObject shopChestInfoPanelPrefab = Resources.Load("Prefabs/ShopChestInfoPanelPrefab") as GameObject;
+		GameObject panel = CreatePanel(shopChestInfoPanelPrefab, Vector2.zero, string.Empty, string.Empty, null, null, null);
 		ShopChestInfoPanelScript panelScript = panel.GetComponent<ShopChestInfoPanelScript>();
 		panelScript.Init(chestIndex, cost, shopChestInfo);
 
