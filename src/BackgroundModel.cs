@@ -218,9 +218,7 @@ public class BackgroundModel : Singleton<BackgroundModel>, ISavable<ISavableGlob
 
         // Past the last cycle's start level the modulus drops the +1. Results of 0 and 1 both map
         // to row 0.
-        var med = (stageLevel - stage_relative_to_cyle) % (currentCycle.themeEnd + (stageLevel > backgroundCycleInfoList[backgroundCycleInfoList.Count - 1].stageLevel ? 0 : 1));
-
-        var actualLevel = 0 + med;
+        var actualLevel = (stageLevel - stage_relative_to_cyle) % (currentCycle.themeEnd + (stageLevel > backgroundCycleInfoList[backgroundCycleInfoList.Count - 1].stageLevel ? 0 : 1));
 
         if (actualLevel < 0)
             actualLevel = 0;
