@@ -41,7 +41,7 @@ public class PanelModel : Singleton<PanelModel>
 	public GameObject CreatePanel(GameObject iPanelPrefab, Vector2 iPosition, string iTitle = "", string iDescription = "", System.Action<PanelScript> iYesButtonDelegate = null, System.Action<PanelScript> iNoButtonDelegate = null, System.Action<PanelScript> iCloseButtonDelegate = null)
 	{
 		Vector3 position = Singleton<HUD>.instance.transform.position + (Vector3)iPosition;		
-		GameObject panel = Instantiate(iPanelPrefab, position, Quaternion.identity) as GameObject;
+		GameObject panel = Instantiate(iPanelPrefab, position, Quaternion.identity);
 		// The panel is made at its world position first and then parented. SetParent keeps that
 		// world position by default, so the panel does not jump when it joins the HUD.
 		panel.transform.SetParent(Singleton<HUD>.instance.transform);
@@ -84,7 +84,7 @@ public class PanelModel : Singleton<PanelModel>
 				var pos = allPanels[i].transform.position;
 				// The depth comes from how many live panels come before this one, not from its
 				// index in allPanels, so a destroyed entry does not leave a hole in the stack.
-				pos.z = -30 - 5 * validPanels.Count;
+				pos.z = GHConst.PANEL_BASE_Z - GHConst.PANEL_DELTA_Z * validPanels.Count;
 				allPanels[i].transform.position = pos;
 				validPanels.Add(allPanels[i]);
 			}
@@ -99,7 +99,7 @@ public class PanelModel : Singleton<PanelModel>
 	/// </summary>
 	public static float GetCurrentPanelZ()
 	{
-		return -30 - 5 * allPanels.Count;
+		return GHConst.PANEL_BASE_Z - GHConst.PANEL_DELTA_Z * allPanels.Count;
 	}
 	
 	/// <summary>
@@ -230,8 +230,8 @@ public class PanelModel : Singleton<PanelModel>
 	
 	public MerchPanelScript CreateMerchPanel()
     {
-		GameObject adsPanelPrefab = Resources.Load("Prefabs/MerchPanelPrefab") as GameObject;
-		GameObject panel = CreatePanel(adsPanelPrefab);
+		GameObject merchPanelPrefab = Resources.Load("Prefabs/MerchPanelPrefab") as GameObject;
+		GameObject panel = CreatePanel(merchPanelPrefab);
 		MerchPanelScript panelScript = panel.GetComponent<MerchPanelScript>();
 
 		return panelScript;
@@ -697,8 +697,8 @@ public class PanelModel : Singleton<PanelModel>
 	/// </summary>
 	public ShopChestInfoPanelScript CreateShopChestInfoPanel(int chestIndex, int cost, ShopChestInfo shopChestInfo)
 	{
-		GameObject shopItemInfoPanelPrefab = Resources.Load("Prefabs/ShopChestInfoPanelPrefab") as GameObject;
-		GameObject panel = CreatePanel(shopItemInfoPanelPrefab, Vector2.zero, string.Empty, string.Empty, null, null, null);
+		GameObject shopChestInfoPanelPrefab = Resources.Load("Prefabs/ShopChestInfoPanelPrefab") as GameObject;
+		GameObject panel = CreatePanel(shopChestInfoPanelPrefab, Vector2.zero, string.Empty, string.Empty, null, null, null);
 		ShopChestInfoPanelScript panelScript = panel.GetComponent<ShopChestInfoPanelScript>();
 		panelScript.Init(chestIndex, cost, shopChestInfo);
 
