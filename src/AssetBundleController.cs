@@ -24,7 +24,7 @@ public class AssetBundleController : Singleton<AssetBundleController> {
 		{
 			// Must build the same URL as DownloadOrLoadBundleFromCache, or the cache lookup misses
 			// the stored copy.
-			var url = "https://assets.example/assetbundles/" + assetBundleInfo.bundleURL + "." + platform;
+			var url = GHConst.ASSET_BUNDLE_ROOT_URL + assetBundleInfo.bundleURL + "." + platform;
 			return Caching.IsVersionCached(url, assetBundleInfo.bundleVersion);
 		}
 		return false;
@@ -145,7 +145,7 @@ public class AssetBundleController : Singleton<AssetBundleController> {
 			yield break;
 		}
 		
-		var url = "https://assets.example/assetbundles/" + bundleInfo.bundleURL + "." + platform ;
+		var url = GHConst.ASSET_BUNDLE_ROOT_URL + bundleInfo.bundleURL + "." + platform ;
 
 		WWW www = WWW.LoadFromCacheOrDownload(url, bundleInfo.bundleVersion);
 
