@@ -97,7 +97,7 @@ public class AssetBundleController : Singleton<AssetBundleController> {
 				// The count can go below zero when UnloadBundle is called more often than
 				// DownloadAssetBundle, so the test is <= rather than ==.
 				if (lab.refCount <= 0) {
-					var delayUnloadTime = 10f;
+					var delayUnloadTime = GHConst.ASSET_BUNDLE_ALIVE_TIME;
 					if(delayUnloadTime > 0) {
 						// A newer release restarts the timer, so the bundle is removed only after
 						// the last release plus the delay.
