@@ -9,7 +9,7 @@ using System.IO;
 public class CryptoController : Singleton<CryptoController>
 {
 	private byte[] bytesKey;
-	private byte[] bytes1;
+	private byte[] desKey;
 	private byte[] bytes2;
 	public string stringKey = "YOUR_HEX_ENCRYPTION_KEY";
 
@@ -53,9 +53,9 @@ public class CryptoController : Singleton<CryptoController>
 		ObscuredString.SetNewCryptoKey( myBytes.ToString() );
 
 		numBytes = new DESCryptoServiceProvider().BlockSize/8;
-		bytes1 = new byte[numBytes];
+		desKey = new byte[numBytes];
 		bytes2 = new byte[numBytes];
-		Array.Copy( bytesKey, startPos, bytes1, 0, numBytes );
+		Array.Copy( bytesKey, startPos, desKey, 0, numBytes );
 		startPos += numBytes;
 		Array.Copy( bytesKey, startPos, bytes2, 0, numBytes );
 		startPos += numBytes;
@@ -92,7 +92,7 @@ public class CryptoController : Singleton<CryptoController>
 
 		using ( DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider() )
 		{
-			cryptoProvider.Key = bytes1;
+			cryptoProvider.Key = desKey;
 			cryptoProvider.Mode = CipherMode.CBC;
 			cryptoProvider.Padding = PaddingMode.PKCS7;
 			using ( MemoryStream msDecrypt = new MemoryStream() )
@@ -126,7 +126,7 @@ public class CryptoController : Singleton<CryptoController>
 
 		using ( DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider() )
 		{
-			cryptoProvider.Key = bytes1;
+			cryptoProvider.Key = desKey;
 			cryptoProvider.Mode = CipherMode.CBC;
 			cryptoProvider.Padding = PaddingMode.PKCS7;
 			byte[] ivBytes = new byte[cryptoProvider.IV.Length];
