@@ -95,15 +95,15 @@ public class CryptoController : Singleton<CryptoController>
 			cryptoProvider.Key = desKey;
 			cryptoProvider.Mode = CipherMode.CBC;
 			cryptoProvider.Padding = PaddingMode.PKCS7;
-			using ( MemoryStream msDecrypt = new MemoryStream() )
+			using ( MemoryStream msEncrypt = new MemoryStream() )
 			{
-				msDecrypt.Write( cryptoProvider.IV, 0, cryptoProvider.IV.Length );
+				msEncrypt.Write( cryptoProvider.IV, 0, cryptoProvider.IV.Length );
 				using ( ICryptoTransform cryptoTransform = cryptoProvider.CreateEncryptor() )
 				{
 					byte[] encryptedBytes = cryptoTransform.TransformFinalBlock( stringBytes, 0, stringBytes.Length );
-					msDecrypt.Write( encryptedBytes, 0, encryptedBytes.Length );
+					msEncrypt.Write( encryptedBytes, 0, encryptedBytes.Length );
 				}
-				return msDecrypt.ToArray();
+				return msEncrypt.ToArray();
 			}
 		}
 	}
