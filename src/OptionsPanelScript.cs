@@ -92,17 +92,17 @@ public class OptionsPanelScript : PanelScript
 	{
 		// ChangeSFXVolume returns the new level. 0 shows the mute icon, and the same number picks
 		// the label in GetVolumeString.
-		int num = Singleton<OptionsController>.instance.ChangeSFXVolume();
+		int volume = Singleton<OptionsController>.instance.ChangeSFXVolume();
 		this.UpdateLanguage(LocalizationModel.currentLanguage);
-		this.soundMuteIcon.SetActive(num == 0);
+		this.soundMuteIcon.SetActive(volume == 0);
 		Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1f);
 	}
 
 	private void MusicButtonPressed()
 	{
-		int num = Singleton<OptionsController>.instance.ChangeGameMusicVolume();
+		int volume = Singleton<OptionsController>.instance.ChangeGameMusicVolume();
 		this.UpdateLanguage(LocalizationModel.currentLanguage);
-		this.musicMuteIcon.SetActive(num == 0);
+		this.musicMuteIcon.SetActive(volume == 0);
 		Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1f);
 	}
 
