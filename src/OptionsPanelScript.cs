@@ -22,11 +22,11 @@ public class OptionsPanelScript : PanelScript
 		this.accountButton.OnClick += this.AccountButtonPressed;
 		this.tutorialButton.OnClick += this.TutorialButtonPressed;
 		this.languageButton.OnClick += this.LanguageButtonPressed;
-		this.roundingLevelsButton.OnClick += new Action(this.RoundingLevelsButtonPressed);
+		this.roundingLevelsButton.OnClick += this.RoundingLevelsButtonPressed;
 		this.evtaZoButton.OnDown += this.EvtaZoButtonDown;
 		this.evtaZoButton.OnUp += this.EvtaZoButtonUp;
 		this.merchButton.OnClick += this.MerchButtonPressed;
-		this.scientificNotationButton.OnClick += new Action(this.ShowScientificButtonPressed);
+		this.scientificNotationButton.OnClick += this.ShowScientificButtonPressed;
 	}
 
 	protected void Start()
