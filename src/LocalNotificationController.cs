@@ -38,7 +38,7 @@ public class LocalNotificationController : Singleton<LocalNotificationController
 
 		// The body is filled with the localized name of the background theme for the current
 		// stage, SwordMaster layout.
-		string background = "BACKGROUND_NAME_" + Singleton<BackgroundModel>.instance.GetBackgroundThemeByLevel((int)Singleton<StageLogicController>.instance.currentStage, CharacterType.SwordMaster);
+		string background = "BACKGROUND_NAME_" + Singleton<BackgroundModel>.instance.GetBackgroundThemeByLevel(Singleton<StageLogicController>.instance.currentStage, CharacterType.SwordMaster);
 		string bgLocalized = LocalizationModel.GetLocalizedString(background).Trim();
 		SetLocalNotification(waitTime, title, GHTool.Format(text, bgLocalized), type);
     }
