@@ -79,7 +79,6 @@ public class LocalizationModel : Singleton<LocalizationModel>, ISavable<ISavable
 
     public void SetFont(TextMeshPro tmpText)
     {
-        Language currentLanguage = LocalizationModel.currentLanguage;
         SetFont(tmpText, currentLanguage);
     }
 
