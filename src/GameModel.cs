@@ -98,9 +98,8 @@ public class GameModel : Singleton<GameModel>, ISavable<ISavableGlobal>, ISavabl
         savedAppVersion = GHTool.GetStringFromDict("savedAppVersion", saveDict);
         if (saveDict.ContainsKey("production")) {
             saveFileIsProduction = saveDict.GetValueOrDefault("production", false);
-            bool correctProduction = ((saveFileIsProduction == true));
             // A save marked non-production shows an error panel that cannot be recovered from.
-            if (!correctProduction) {
+            if (!saveFileIsProduction) {
                 PanelModel.Instance.CreateUnrecoverableErrorPanel("Error", "Your save file may be corrupted. Please contact support@studio.example with the following information:\n\nGAME: " + GameModel.gameName + "\nERROR CODE: 12\nNAME: " + (saveFileIsProduction == true ? " production" : " staging") + "\nSUPPORT: " + AccountModel.Instance.supportCode);
             }
         }
