@@ -102,8 +102,8 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 			// Setting i to 10 ends the loop at the first failed roll.
 			for (int i = 0; i < 5; i++)
 			{
-				float num = UnityEngine.Random.value;
-				if (num < bonus)
+				float roll = UnityEngine.Random.value;
+				if (roll < bonus)
 				{
 					base.Invoke("SpawnFairy", 0.5f * (float)(i + 1));
 					bonus /= 2.0;
@@ -119,20 +119,20 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 	public void TestOnATEReady()
 	{
 		Singleton<FairyController>.instance.SpawnFairy();
-		double num = Singleton<BonusModel>.instance.GetBonus(BonusType.DoubleFairyChance);
+		double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.DoubleFairyChance);
 		// Test mode forces the first extra to always spawn. After that the chance still halves:
 		// 1.0, 0.5, 0.25 and so on.
 		if (GameModel.isTestMode)
 		{
-			num = 1.0;
+			bonus = 1.0;
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			float num2 = UnityEngine.Random.value;
-			if (num2 < num)
+			float roll = UnityEngine.Random.value;
+			if (roll < bonus)
 			{
 				base.Invoke("SpawnFairy", 0.5f * (float)(i + 1));
-				num /= 2.0;
+				bonus /= 2.0;
 			}
 			else
 			{
@@ -151,34 +151,34 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 
 	public void SpawnFairy(FairyReward reward, float time)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.fairyPrefab);
-		float num = 1f;
+		GameObject fairyObject = UnityEngine.Object.Instantiate<GameObject>(this.fairyPrefab);
+		float side = 1f;
 		if (UnityEngine.Random.value < 0.5f)
 		{
-			num = -1f;
+			side = -1f;
 		}
 		// Each live fairy pushes the next one 0.1 further along z, so overlapping fairies sort in
 		// a stable order.
-		float num2 = (float)this.fairyScripts.Count * -0.1f;
-		gameObject.transform.SetParent(Singleton<HUD>.instance.transform);
-		// Enters from x = +6 or -6, picked at random by num.
-		gameObject.transform.localPosition = new Vector3(6f * num, 7.5f, -5f + num2);
-		FairyScript component = gameObject.GetComponent<FairyScript>();
-		component.InitAndFlyInFairy(reward);
-		this.fairyScripts.Add(component);
-		base.StartCoroutine(this.FlyAway(component, time));
+		float zOffset = (float)this.fairyScripts.Count * -0.1f;
+		fairyObject.transform.SetParent(Singleton<HUD>.instance.transform);
+		// Enters from x = +6 or -6, picked at random by side.
+		fairyObject.transform.localPosition = new Vector3(6f * side, 7.5f, -5f + zOffset);
+		FairyScript fairyScript = fairyObject.GetComponent<FairyScript>();
+		fairyScript.InitAndFlyInFairy(reward);
+		this.fairyScripts.Add(fairyScript);
+		base.StartCoroutine(this.FlyAway(fairyScript, time));
 	}
 
 	public void SpawnMakeItRainFaries()
 	{
-		float num = 0f;
+		float delay = 0f;
 		// Spreads the spawns evenly over 3 s. With a count of 6, a fairy spawns every 0.5 s. A
 		// count of zero spawns none, and the banner is still shown.
-		float num2 = 3f / (float)ServerVarsModel.makeItRainFairyCount;
+		float interval = 3f / (float)ServerVarsModel.makeItRainFairyCount;
 		for (int i = 0; i < ServerVarsModel.makeItRainFairyCount; i++)
 		{
-			base.Invoke("SpawnMakeItRainFairy", num);
-			num += num2;
+			base.Invoke("SpawnMakeItRainFairy", delay);
+			delay += interval;
 		}
 		Singleton<FairyController>.instance.ShowRewardBar(FairyReward.MakeItRainFairy, Singleton<PerkModel>.instance.GetTotalMakeItRainAmount());
 	}
@@ -200,67 +200,66 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 
 	public void ShowRewardBar(FairyReward fairyReward, double amount)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(Singleton<FairyController>.instance.fairyRewardBarPrefab);
-		FairyRewardBarScript component = gameObject.GetComponent<FairyRewardBarScript>();
-		gameObject.transform.SetParent(this.fairyRewardBarLayoutGroup.transform);
-		gameObject.transform.localPosition = new Vector3(0f, -1.24f, 0f);
-		// Fixed banner life in seconds for every branch that removes the bar on a timer. num2 is
-		// the icon scale.
-		float num = 5f;
+		GameObject rewardBarObject = UnityEngine.Object.Instantiate<GameObject>(Singleton<FairyController>.instance.fairyRewardBarPrefab);
+		FairyRewardBarScript rewardBar = rewardBarObject.GetComponent<FairyRewardBarScript>();
+		rewardBarObject.transform.SetParent(this.fairyRewardBarLayoutGroup.transform);
+		rewardBarObject.transform.localPosition = new Vector3(0f, -1.24f, 0f);
+		// Fixed banner life in seconds for every branch that removes the bar on a timer.
+		float barLifetime = 5f;
 		string spriteName = fairyReward.ToString();
-		component.iconSprite.SetSprite(spriteName);
-		float num2 = 1f;
-		Singleton<LocalizationModel>.instance.SetFont(component.rewardText);
+		rewardBar.iconSprite.SetSprite(spriteName);
+		float iconScale = 1f;
+		Singleton<LocalizationModel>.instance.SetFont(rewardBar.rewardText);
 		if (fairyReward == FairyReward.DropCoins)
 		{
 			string text = LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + fairyReward);
 			text = GHTool.ReplaceStringInString(text, "{0}", GHTool.ShowDoubleInShortString(amount, true));
-			component.rewardText.text = text;
-			base.StartCoroutine(this.RemoveFairyBar(gameObject, num));
+			rewardBar.rewardText.text = text;
+			base.StartCoroutine(this.RemoveFairyBar(rewardBarObject, barLifetime));
 		}
 		else if (fairyReward == FairyReward.VideoAdsCoins || fairyReward == FairyReward.MakeItRainFairy || fairyReward == FairyReward.VideoAdsDiamonds)
 		{
-			num2 = 0.3f;
-			string text2 = LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + fairyReward);
-			text2 = GHTool.ReplaceStringInString(text2, "{0}", GHTool.ShowDoubleInShortString(amount, true));
-			component.rewardText.text = text2;
-			base.StartCoroutine(this.RemoveFairyBar(gameObject, num));
+			iconScale = 0.3f;
+			string text = LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + fairyReward);
+			text = GHTool.ReplaceStringInString(text, "{0}", GHTool.ShowDoubleInShortString(amount, true));
+			rewardBar.rewardText.text = text;
+			base.StartCoroutine(this.RemoveFairyBar(rewardBarObject, barLifetime));
 		}
 		else if (fairyReward == FairyReward.FatFairyPerkClanMakeItRain || fairyReward == FairyReward.FatFairyPerkDoom || fairyReward == FairyReward.FatFairyPerkPowerOfSwipe || fairyReward == FairyReward.FatFairyPerkDoubleDamage || fairyReward == FairyReward.FatFairyPerkMakeItRain)
 		{
-			num2 = 0.5f;
+			iconScale = 0.5f;
 			// Builds the text with empty colour tags first. The switch below replaces it for each
 			// known fat perk.
-			string text3 = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), string.Empty, string.Empty);
+			string text = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), string.Empty, string.Empty);
 			switch (fairyReward)
 			{
 			case FairyReward.FatFairyPerkClanMakeItRain:
 			case FairyReward.FatFairyPerkMakeItRain:
-				text3 = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), "<color #ffd930>", "</color>");
+				text = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), "<color #ffd930>", "</color>");
 				break;
 			case FairyReward.FatFairyPerkDoom:
-				text3 = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), "<color #acff30>", "</color>");
+				text = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), "<color #acff30>", "</color>");
 				break;
 			case FairyReward.FatFairyPerkPowerOfSwipe:
 			case FairyReward.FatFairyPerkDoubleDamage:
-				text3 = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), "<color #ff9130>", "</color>");
+				text = GHTool.Format(LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + GHTool.GetEnumString(fairyReward)), "<color #ff9130>", "</color>");
 				break;
 			}
-			component.rewardText.text = text3;
-			base.StartCoroutine(this.RemoveFairyBar(gameObject, num));
+			rewardBar.rewardText.text = text;
+			base.StartCoroutine(this.RemoveFairyBar(rewardBarObject, barLifetime));
 		}
 		else if (fairyReward == FairyReward.ActiveSkillBurstDamage)
 		{
-			num2 = 0.3f;
-			component.rewardText.text = LocalizationModel.GetLocalizedString("ACTIVE_SKILL_NAME_BurstDamage");
-			base.StartCoroutine(this.RemoveFairyBar(gameObject, num));
+			iconScale = 0.3f;
+			rewardBar.rewardText.text = LocalizationModel.GetLocalizedString("ACTIVE_SKILL_NAME_BurstDamage");
+			base.StartCoroutine(this.RemoveFairyBar(rewardBarObject, barLifetime));
 		}
 		else if (fairyReward == FairyReward.VideoAdsManaRefill)
 		{
-			num2 = 0.3f;
-			string text4 = LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + fairyReward);
-			component.rewardText.text = text4;
-			base.StartCoroutine(this.RemoveFairyBar(gameObject, num));
+			iconScale = 0.3f;
+			string text = LocalizationModel.GetLocalizedString("FAIRY_REWARD_" + fairyReward);
+			rewardBar.rewardText.text = text;
+			base.StartCoroutine(this.RemoveFairyBar(rewardBarObject, barLifetime));
 		}
 		else
 		{
@@ -289,11 +288,11 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 			}
 			if (activeSkillID != ActiveSkillID.None)
 			{
-				base.StartCoroutine(this.UpdateRewardTextTimer(component, activeSkillID, fairyReward));
+				base.StartCoroutine(this.UpdateRewardTextTimer(rewardBar, activeSkillID, fairyReward));
 			}
-			num2 = 0.3f;
+			iconScale = 0.3f;
 		}
-		component.iconSprite.scale = new Vector3(num2, num2, 1f);
+		rewardBar.iconSprite.scale = new Vector3(iconScale, iconScale, 1f);
 	}
 
 	private IEnumerator RemoveFairyBar(GameObject fairyRewardBarGO, float time)
@@ -332,8 +331,8 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 	/// </summary>
 	public bool GenerateReward(FairyScript fairyScript)
 	{
-		float num = UnityEngine.Random.value;
-		if (num < ServerVarsModel.fairyFatChance && (GHTime.currentTimeUTC - this.fatFairyLastCollectedTime).TotalMinutes >= ServerVarsModel.fatFairyRewardTime)
+		float roll = UnityEngine.Random.value;
+		if (roll < ServerVarsModel.fairyFatChance && (GHTime.currentTimeUTC - this.fatFairyLastCollectedTime).TotalMinutes >= ServerVarsModel.fatFairyRewardTime)
 		{
 			Singleton<AnalyticsModel>.instance.LogFatFairyShown();
 			fairyScript.isFat = true;
@@ -346,24 +345,24 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 				if (response.IsSuccess)
 				{
 					fairyScript.fatFairyResponse = response;
-					string @string = response.GetString("reward", string.Empty);
-					if (@string == "doom")
+					string rewardName = response.GetString("reward", string.Empty);
+					if (rewardName == "doom")
 					{
 						fairyScript.fairyReward = FairyReward.FatFairyPerkDoom;
 					}
-					else if (@string == "make_it_rain_clan")
+					else if (rewardName == "make_it_rain_clan")
 					{
 						fairyScript.fairyReward = FairyReward.FatFairyPerkClanMakeItRain;
 					}
-					else if (@string == "make_it_rain")
+					else if (rewardName == "make_it_rain")
 					{
 						fairyScript.fairyReward = FairyReward.FatFairyPerkMakeItRain;
 					}
-					else if (@string == "power_of_swipe")
+					else if (rewardName == "power_of_swipe")
 					{
 						fairyScript.fairyReward = FairyReward.FatFairyPerkPowerOfSwipe;
 					}
-					else if (@string == "double_damage")
+					else if (rewardName == "double_damage")
 					{
 						fairyScript.fairyReward = FairyReward.FatFairyPerkDoubleDamage;
 					}
@@ -383,26 +382,26 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 				}
 			}, null);
 		}
-		else if (this.optionFairyVideoOn && num < ServerVarsModel.fairyAdChance && !Singleton<FairyController>.instance.isVideo && (double)Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.ReachStage).progress >= ServerVarsModel.videoFairyStartStage)
+		else if (this.optionFairyVideoOn && roll < ServerVarsModel.fairyAdChance && !Singleton<FairyController>.instance.isVideo && (double)Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.ReachStage).progress >= ServerVarsModel.videoFairyStartStage)
 		{
 			this.isVideo = true;
-			float num2 = UnityEngine.Random.value;
+			float videoRoll = UnityEngine.Random.value;
 			// Coins take whatever share is left after mana, diamonds and Hand of Midas. If those
 			// three add up to 1 or more, coins can never win.
-			float num3 = 1f - ServerVarsModel.adsManaRefillChance - ServerVarsModel.adsDiamondsChance - ServerVarsModel.adsHandMidasChance;
+			float coinsChance = 1f - ServerVarsModel.adsManaRefillChance - ServerVarsModel.adsDiamondsChance - ServerVarsModel.adsHandMidasChance;
 			// Diamonds are only offered while the player is under the fairy diamond cap. Past the
 			// cap, rewards are split in thirds among coins, Hand of Midas and mana.
 			if (Singleton<PlayerModel>.instance.diamondReceivedFairy < Singleton<PlayerModel>.instance.diamondMaxFairy)
 			{
-				if (num2 < num3)
+				if (videoRoll < coinsChance)
 				{
 					fairyScript.fairyReward = FairyReward.VideoAdsCoins;
 				}
-				else if (num2 < num3 + ServerVarsModel.adsDiamondsChance)
+				else if (videoRoll < coinsChance + ServerVarsModel.adsDiamondsChance)
 				{
 					fairyScript.fairyReward = FairyReward.VideoAdsDiamonds;
 				}
-				else if (num2 < num3 + ServerVarsModel.adsDiamondsChance + ServerVarsModel.adsHandMidasChance && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.HandOfMidas))
+				else if (videoRoll < coinsChance + ServerVarsModel.adsDiamondsChance + ServerVarsModel.adsHandMidasChance && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.HandOfMidas))
 				{
 					fairyScript.fairyReward = FairyReward.ActiveSkillHandMidas;
 				}
@@ -415,11 +414,11 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 					fairyScript.fairyReward = FairyReward.VideoAdsDiamonds;
 				}
 			}
-			else if (num2 < 0.33f)
+			else if (videoRoll < 0.33f)
 			{
 				fairyScript.fairyReward = FairyReward.VideoAdsCoins;
 			}
-			else if (num2 < 0.66f)
+			else if (videoRoll < 0.66f)
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillHandMidas;
 			}
@@ -431,28 +430,28 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 		else
 		{
 			Singleton<AnalyticsModel>.instance.LogFairyShown();
-			float num4 = UnityEngine.Random.value;
+			float rewardRoll = UnityEngine.Random.value;
 			// The chance left over after coins is split into five equal slices. For example, a
 			// coin chance of 0.5 gives 0.1 per slice. Any slice whose skill is already active
 			// falls through to later checks.
-			float num5 = (1f - ServerVarsModel.fairyDropCoinsChance) / 5f;
-			if (num4 < ServerVarsModel.fairyDropCoinsChance)
+			float sliceChance = (1f - ServerVarsModel.fairyDropCoinsChance) / 5f;
+			if (rewardRoll < ServerVarsModel.fairyDropCoinsChance)
 			{
 				fairyScript.fairyReward = FairyReward.DropCoins;
 			}
-			else if (num4 < ServerVarsModel.fairyDropCoinsChance + num5 && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.CritBoost))
+			else if (rewardRoll < ServerVarsModel.fairyDropCoinsChance + sliceChance && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.CritBoost))
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillCritBoost;
 			}
-			else if (num4 < ServerVarsModel.fairyDropCoinsChance + num5 * 2f && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.HelperBoost))
+			else if (rewardRoll < ServerVarsModel.fairyDropCoinsChance + sliceChance * 2f && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.HelperBoost))
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillHelperBoost;
 			}
-			else if (num4 < ServerVarsModel.fairyDropCoinsChance + num5 * 3f && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.TapBoost))
+			else if (rewardRoll < ServerVarsModel.fairyDropCoinsChance + sliceChance * 3f && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.TapBoost))
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillTapBoost;
 			}
-			else if (num4 < ServerVarsModel.fairyDropCoinsChance + num5 * 4f && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.ShadowClone))
+			else if (rewardRoll < ServerVarsModel.fairyDropCoinsChance + sliceChance * 4f && !Singleton<ActiveSkillModel>.instance.IsSkillActive(ActiveSkillID.ShadowClone))
 			{
 				fairyScript.fairyReward = FairyReward.ActiveSkillShadowClone;
 			}

@@ -42,45 +42,45 @@ public class FairyPanelScript : PanelScript
 		// Adds LogVideoAccepted to the Yes button. That handler then removes itself, so it runs
 		// once per Init.
 		this.yesButtonDelegate = (Action<PanelScript>)Delegate.Combine(this.yesButtonDelegate, new Action<PanelScript>(this.LogVideoAccepted));
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
-		float num = 1f;
+		string rewardTitle = string.Empty;
+		string rewardDescription = string.Empty;
+		string iconName = string.Empty;
+		float iconScale = 1f;
 		if (videoReward == FairyReward.ActiveSkillHandMidas)
 		{
 			float duration = Singleton<ActiveSkillModel>.instance.GetSkillParsedInfo(ActiveSkillID.HandOfMidas).GetDuration(true);
-			text = LocalizationModel.GetLocalizedString("ACTIVE_SKILL_NAME_HandOfMidas");
-			text2 = LocalizationModel.GetLocalizedString("DURATION") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("NUMBER_OF_SECONDS"), "{0}", duration + string.Empty);
-			text3 = "ActiveSkillHandMidas";
-			num = 1f;
+			rewardTitle = LocalizationModel.GetLocalizedString("ACTIVE_SKILL_NAME_HandOfMidas");
+			rewardDescription = LocalizationModel.GetLocalizedString("DURATION") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("NUMBER_OF_SECONDS"), "{0}", duration + string.Empty);
+			iconName = "ActiveSkillHandMidas";
+			iconScale = 1f;
 		}
 		else if (videoReward == FairyReward.VideoAdsCoins)
 		{
 			double fairyAdsGoldAmount = Singleton<FairyController>.instance.GetFairyAdsGoldAmount();
-			text = LocalizationModel.GetLocalizedString("GOLD_POT");
-			text2 = LocalizationModel.GetLocalizedString("AMOUNT") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("PERK_DESC_MakeItRain"), "{0}", GHTool.ShowDoubleInShortString(fairyAdsGoldAmount, true));
-			text3 = "coinIcon";
+			rewardTitle = LocalizationModel.GetLocalizedString("GOLD_POT");
+			rewardDescription = LocalizationModel.GetLocalizedString("AMOUNT") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("PERK_DESC_MakeItRain"), "{0}", GHTool.ShowDoubleInShortString(fairyAdsGoldAmount, true));
+			iconName = "coinIcon";
 			// The coin icon is drawn larger than the other reward icons.
-			num = 1.2f;
+			iconScale = 1.2f;
 		}
 		else if (videoReward == FairyReward.VideoAdsDiamonds)
 		{
-			text = LocalizationModel.GetLocalizedString("DIAMONDS");
-			text2 = LocalizationModel.GetLocalizedString("AMOUNT") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("FAIRY_REWARD_VideoAdsDiamonds"), "{0}", GHTool.ShowDoubleInShortString(ServerVarsModel.fairyVideoDiamondCount, true));
-			text3 = "diamond";
-			num = 1f;
+			rewardTitle = LocalizationModel.GetLocalizedString("DIAMONDS");
+			rewardDescription = LocalizationModel.GetLocalizedString("AMOUNT") + ": " + GHTool.ReplaceStringInString(LocalizationModel.GetLocalizedString("FAIRY_REWARD_VideoAdsDiamonds"), "{0}", GHTool.ShowDoubleInShortString(ServerVarsModel.fairyVideoDiamondCount, true));
+			iconName = "diamond";
+			iconScale = 1f;
 		}
 		else if (videoReward == FairyReward.VideoAdsManaRefill)
 		{
-			text = LocalizationModel.GetLocalizedString("MANA_REFILL_TITLE");
-			text2 = LocalizationModel.GetLocalizedString("FAIRY_MANA_REFILL");
-			text3 = "manaPotionIcon";
-			num = 1f;
+			rewardTitle = LocalizationModel.GetLocalizedString("MANA_REFILL_TITLE");
+			rewardDescription = LocalizationModel.GetLocalizedString("FAIRY_MANA_REFILL");
+			iconName = "manaPotionIcon";
+			iconScale = 1f;
 		}
-		this.videoRewardTitleText.text = text;
-		this.videoRewardText.text = text2;
-		this.videoRewardIcon.SetSprite(text3);
-		this.videoRewardIcon.scale = new Vector3(num, num, 1f);
+		this.videoRewardTitleText.text = rewardTitle;
+		this.videoRewardText.text = rewardDescription;
+		this.videoRewardIcon.SetSprite(iconName);
+		this.videoRewardIcon.scale = new Vector3(iconScale, iconScale, 1f);
 		Sprite sprite;
 		// The Hand of Midas background is named differently from its enum string, so it cannot use
 		// the generic path.

@@ -151,21 +151,21 @@ public class GlobinScript : MonoBehaviour {
 	/// Blinks every 4 s with quick 0.05 s frame swaps and stops once the state leaves Hovering.
 	/// </summary>
 	private IEnumerator PlayHoverAnimationHelper() {
-		WaitForSeconds wait = new WaitForSeconds(0.05f);
-		WaitForSeconds wait2 = new WaitForSeconds(4f);
+		WaitForSeconds blinkFrame = new WaitForSeconds(0.05f);
+		WaitForSeconds blinkInterval = new WaitForSeconds(4f);
 		while (this.globinState == GlobinState.Hovering) {
 			globinSprite.SetSprite("GlobinSprite1");
-			yield return wait2;
+			yield return blinkInterval;
 			globinSprite.SetSprite("GlobinSprite0");
-			yield return wait;
+			yield return blinkFrame;
 			globinSprite.SetSprite("GlobinSprite1");
-			yield return wait;
+			yield return blinkFrame;
 			globinSprite.SetSprite("GlobinSprite0");
-			yield return wait;
+			yield return blinkFrame;
 			globinSprite.SetSprite("GlobinSprite1");
-			yield return wait;
+			yield return blinkFrame;
 			globinSprite.SetSprite("GlobinSprite0");
-			yield return wait;
+			yield return blinkFrame;
 			globinSprite.SetSprite("GlobinSprite1");
 		}
 	}
