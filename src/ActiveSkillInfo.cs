@@ -43,9 +43,9 @@ public class ActiveSkillInfo
     /// <summary>
     /// With false, the base duration of the doc; with true, plus the skill's SkillDuration bonus.
     /// </summary>
-    public float GetDuration(bool flag)
+    public float GetDuration(bool withBonus)
     {
-        if (!flag)
+        if (!withBonus)
             return duration;
         return duration + (float)GetBonus("SkillDuration");
     }
