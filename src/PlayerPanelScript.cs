@@ -191,8 +191,8 @@ public class PlayerPanelScript : PanelScript
                 int rangeStart = i * AvatarSelectRowScript.NUMBER_OF_ITEMS;
                 // The length is clamped to what is left, e.g. 17 avatars and 4 per row give row 4
                 // start 16 and length 1.
-                int rangeEnd = Math.Max(0, Math.Min(AvatarSelectRowScript.NUMBER_OF_ITEMS, unlockedAvatarIDs.Count - rangeStart));
-                avatarSelectRow.Init(unlockedAvatarIDs.GetRange(rangeStart, rangeEnd));
+                int rangeCount = Math.Max(0, Math.Min(AvatarSelectRowScript.NUMBER_OF_ITEMS, unlockedAvatarIDs.Count - rangeStart));
+                avatarSelectRow.Init(unlockedAvatarIDs.GetRange(rangeStart, rangeCount));
             }
         }
     }
