@@ -116,7 +116,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 		}
 	}
 
-	public void TestOnATEReady()
+	public void TestOnQTEReady()
 	{
 		Singleton<FairyController>.instance.SpawnFairy();
 		double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.DoubleFairyChance);
