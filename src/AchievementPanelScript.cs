@@ -13,7 +13,7 @@ public class AchievementPanelScript : PanelScript
 	{
 		foreach (AchievementType type in types)
 		{
-			GameObject row = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent) as GameObject;
+			GameObject row = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent);
 			row.name = type.ToString();
 			row.GetComponent<AchievementListItemScript>().Init(type);
 		}

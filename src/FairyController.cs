@@ -93,7 +93,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 	private void OnQTEReady(QTEType type)
 	{
 		// Fairies only appear once the reached-stage progress meets the server's start stage.
-		if (type == QTEType.Fairy && (double)Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.ReachStage).progress >= ServerVarsModel.fairyStartStage)
+		if (type == QTEType.Fairy && Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.ReachStage).progress >= ServerVarsModel.fairyStartStage)
 		{
 			Singleton<FairyController>.instance.SpawnFairy();
 			double bonus = Singleton<BonusModel>.instance.GetBonus(BonusType.DoubleFairyChance);
@@ -105,7 +105,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 				float roll = UnityEngine.Random.value;
 				if (roll < bonus)
 				{
-					base.Invoke("SpawnFairy", 0.5f * (float)(i + 1));
+					base.Invoke("SpawnFairy", 0.5f * (i + 1));
 					bonus /= 2.0;
 				}
 				else
@@ -131,7 +131,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 			float roll = UnityEngine.Random.value;
 			if (roll < bonus)
 			{
-				base.Invoke("SpawnFairy", 0.5f * (float)(i + 1));
+				base.Invoke("SpawnFairy", 0.5f * (i + 1));
 				bonus /= 2.0;
 			}
 			else
@@ -159,7 +159,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 		}
 		// Each live fairy pushes the next one 0.1 further along z, so overlapping fairies sort in
 		// a stable order.
-		float zOffset = (float)this.fairyScripts.Count * -0.1f;
+		float zOffset = this.fairyScripts.Count * -0.1f;
 		fairyObject.transform.SetParent(Singleton<HUD>.instance.transform);
 		// Enters from x = +6 or -6, picked at random by side.
 		fairyObject.transform.localPosition = new Vector3(6f * side, 7.5f, -5f + zOffset);
@@ -174,7 +174,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 		float delay = 0f;
 		// Spreads the spawns evenly over 3 s. With a count of 6, a fairy spawns every 0.5 s. A
 		// count of zero spawns none, and the banner is still shown.
-		float interval = 3f / (float)ServerVarsModel.makeItRainFairyCount;
+		float interval = 3f / ServerVarsModel.makeItRainFairyCount;
 		for (int i = 0; i < ServerVarsModel.makeItRainFairyCount; i++)
 		{
 			base.Invoke("SpawnMakeItRainFairy", delay);
@@ -382,7 +382,7 @@ public class FairyController : Singleton<FairyController>, ISavable<ISavableGlob
 				}
 			}, null);
 		}
-		else if (this.optionFairyVideoOn && roll < ServerVarsModel.fairyAdChance && !Singleton<FairyController>.instance.isVideo && (double)Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.ReachStage).progress >= ServerVarsModel.videoFairyStartStage)
+		else if (this.optionFairyVideoOn && roll < ServerVarsModel.fairyAdChance && !Singleton<FairyController>.instance.isVideo && Singleton<AchievementModel>.instance.GetAchievmentInfo(AchievementType.ReachStage).progress >= ServerVarsModel.videoFairyStartStage)
 		{
 			this.isVideo = true;
 			float videoRoll = UnityEngine.Random.value;

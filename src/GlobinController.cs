@@ -40,7 +40,7 @@ public class GlobinController : Singleton<GlobinController> {
     /// the ground.
     /// </summary>
     public void SpawnGlobin(float time = 120) {
-        GameObject globin = GameObject.Instantiate(globinPrefab) as GameObject;
+        GameObject globin = GameObject.Instantiate(globinPrefab);
         float directionMultiplier = 1;
         if (Random.value < 0.5f) {
             directionMultiplier = -1;

@@ -139,7 +139,7 @@ public class GlobinScript : MonoBehaviour {
 	private IEnumerator PlayAttackedAnimationHelper() {
 		globinSprite.SetSprite("GlobinSprite2");
 		
-		GameObject ps = Instantiate(attackPSPrefab) as GameObject;
+		GameObject ps = Instantiate(attackPSPrefab);
 		ps.transform.position = new Vector3(transform.position.x, transform.position.y, -12.1f);
 		
 		yield return new WaitForSeconds(0.1f);

@@ -162,7 +162,7 @@ public class HelperTabScript : Singleton<HelperTabScript> {
 	private void GameLoadedHandler() {
 		// Gold is floored so fractional gold never shows as a rounded-up amount the player cannot
 		// spend.
-		coinText.text = "<sprite=\"textSprites\" index=9> " + GHTool.ShowDoubleInShortString(System.Math.Floor((double)Singleton<PlayerModel>.instance.gold));
+		coinText.text = "<sprite=\"textSprites\" index=9> " + GHTool.ShowDoubleInShortString(System.Math.Floor(Singleton<PlayerModel>.instance.gold));
 		SetTabHeaderText();
 	}
 
