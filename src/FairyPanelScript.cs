@@ -41,7 +41,7 @@ public class FairyPanelScript : PanelScript
 		}
 		// Adds LogVideoAccepted to the Yes button. That handler then removes itself, so it runs
 		// once per Init.
-		this.yesButtonDelegate = (Action<PanelScript>)Delegate.Combine(this.yesButtonDelegate, new Action<PanelScript>(this.LogVideoAccepted));
+		this.yesButtonDelegate += this.LogVideoAccepted;
 		string rewardTitle = string.Empty;
 		string rewardDescription = string.Empty;
 		string iconName = string.Empty;
@@ -97,6 +97,6 @@ public class FairyPanelScript : PanelScript
 
 	private void LogVideoAccepted(PanelScript panelScript)
 	{
-		this.yesButtonDelegate = (Action<PanelScript>)Delegate.Remove(this.yesButtonDelegate, new Action<PanelScript>(this.LogVideoAccepted));
+		this.yesButtonDelegate -= this.LogVideoAccepted;
 	}
 }
