@@ -48,10 +48,10 @@ public class GlobinController : Singleton<GlobinController> {
 
         float groundHeight = BackgroundModel.Instance.GetGroundPos().y;
         // This is half the screen width, so the spawn x lands exactly on an edge.
-        float screenWidth = MainCamera.Instance.camera.orthographicSize * MainCamera.Instance.camera.aspect;
+        float halfScreenWidth = MainCamera.Instance.camera.orthographicSize * MainCamera.Instance.camera.aspect;
 
         // A z of -12 places the globin in front of the scene layers.
-        globin.transform.localPosition = new Vector3(screenWidth * directionMultiplier, Random.Range(groundHeight, (groundHeight + 5)), -12);
+        globin.transform.localPosition = new Vector3(halfScreenWidth * directionMultiplier, Random.Range(groundHeight, (groundHeight + 5)), -12);
 
         GlobinScript globinScript = globin.GetComponent<GlobinScript>();
         globinScript.InitAndFlyInGlobin(time);
