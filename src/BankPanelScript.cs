@@ -63,7 +63,7 @@ public class BankPanelScript : PanelScript
 
     private void AddIAPListItem(IAPItem iapItem, int count)
     {        
-        GameObject rewardGO = (GameObject)Instantiate(bankIAPListItemPrefab);
+        GameObject rewardGO = Instantiate(bankIAPListItemPrefab);
         rewardGO.transform.SetParent(bankListItemsContainer.transform, false);
 
         // Rows stack downward 1.7 units apart; z -0.2 keeps them in front of the container.

@@ -15,7 +15,7 @@ public class PerkPanelScript : PanelScript
 		{
 			if (perkID == PerkID.None)
 				continue;
-			GameObject row = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent) as GameObject;
+			GameObject row = Instantiate(listItemPrefab, scrollListParent.position, Quaternion.identity, scrollListParent);
 			row.name = perkID.ToString();
 			row.GetComponent<PerkListItemScript>().Init(perkID);
 		}

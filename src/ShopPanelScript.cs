@@ -71,7 +71,7 @@ public class ShopPanelScript : PanelScript
 		List<ShopItemInfo> itemInfos = Singleton<ShopModel>.instance.shopItemInfoList;
 		for (int i = 0; i < itemInfos.Count; i++)
 		{
-			GameObject itemGO = (GameObject)Instantiate(shopItemPrefab);
+			GameObject itemGO = Instantiate(shopItemPrefab);
 			itemGO.name = "shopItem" + i;
 			itemGO.transform.SetParent(shopItemsContainer.transform, false);
 			itemGO.transform.localPosition = new Vector3((i % 3 - 1) * 1.8f, (i / 3) * -2.4f, -0.2f);
