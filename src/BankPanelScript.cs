@@ -63,14 +63,14 @@ public class BankPanelScript : PanelScript
 
     private void AddIAPListItem(IAPItem iapItem, int count)
     {        
-        GameObject rewardGO = Instantiate(bankIAPListItemPrefab);
-        rewardGO.transform.SetParent(bankListItemsContainer.transform, false);
+        GameObject slotGO = Instantiate(bankIAPListItemPrefab);
+        slotGO.transform.SetParent(bankListItemsContainer.transform, false);
 
         // Rows stack downward 1.7 units apart; z -0.2 keeps them in front of the container.
-        rewardGO.transform.localPosition = new Vector3 (0, count * -1.7f, -0.2f);
+        slotGO.transform.localPosition = new Vector3 (0, count * -1.7f, -0.2f);
 
-        IAPPanelSlotScript rewardScript = rewardGO.GetComponent<IAPPanelSlotScript>();
-        rewardScript.Init(iapItem);
+        IAPPanelSlotScript slotScript = slotGO.GetComponent<IAPPanelSlotScript>();
+        slotScript.Init(iapItem);
     }
 
     protected void DiamondChangedHandler(int amount)
