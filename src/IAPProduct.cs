@@ -26,7 +26,7 @@ public class IAPProduct
         // float.TryParse.
         price = _product.metadata.localizedPrice.ToString();
         currencyCode = _product.metadata.isoCurrencyCode;
-        currencySymbol = ConvertCountryCodeToCurrencyCode(_product.metadata.isoCurrencyCode);
+        currencySymbol = ConvertCurrencyCodeToCurrencySymbol(_product.metadata.isoCurrencyCode);
         formattedPrice = _product.metadata.localizedPriceString;
         title = _product.metadata.localizedTitle;
         description = _product.metadata.localizedDescription;
@@ -40,65 +40,65 @@ public class IAPProduct
     }
 
     /// <summary>
-    /// Despite the name, this maps ISO currency codes to display symbols. Any code not listed, USD
+    /// Maps ISO currency codes to display symbols. Any code not listed, USD
     /// included, falls back to "$".
     /// </summary>
-    public static string ConvertCountryCodeToCurrencyCode(string inputString)
+    public static string ConvertCurrencyCodeToCurrencySymbol(string inputString)
     {
-        string currencyCode = "$";
+        string currencySymbol = "$";
         switch (inputString)
         {
             case "BOB":
-                currencyCode = "$b";
+                currencySymbol = "$b";
                 break;
             case "BRL":
-                currencyCode = "R$";
+                currencySymbol = "R$";
                 break;
             case "BYR":
-                currencyCode = "р.";
+                currencySymbol = "р.";
                 break;
             case "BZD":
-                currencyCode = "BZ$";
+                currencySymbol = "BZ$";
                 break;
             case "CNY":
                 // CNY and JPY share the same symbol, as do NOK and SEK, so the symbol alone does
                 // not identify the currency.
-                currencyCode = "¥";
+                currencySymbol = "¥";
                 break;
             case "CHF":
-                currencyCode = "fr.";
+                currencySymbol = "fr.";
                 break;
             case "CRC":
-                currencyCode = "₡";
+                currencySymbol = "₡";
                 break;
             case "EUR":
-                currencyCode = "€";
+                currencySymbol = "€";
                 break;
             case "GBP":
-                currencyCode = "£";
+                currencySymbol = "£";
                 break;
             case "GTQ":
-                currencyCode = "Q";
+                currencySymbol = "Q";
                 break;
             case "HKD":
-                currencyCode = "HK$";
+                currencySymbol = "HK$";
                 break;
             case "JPY":
-                currencyCode = "¥";
+                currencySymbol = "¥";
                 break;
             case "NOK":
-                currencyCode = "kr";
+                currencySymbol = "kr";
                 break;
             case "PEN":
-                currencyCode = "S/.";
+                currencySymbol = "S/.";
                 break;
             case "SEK":
-                currencyCode = "kr";
+                currencySymbol = "kr";
                 break;
             case "UYU":
-                currencyCode = "$U";
+                currencySymbol = "$U";
                 break;
         }
-        return currencyCode;
+        return currencySymbol;
     }
 }
