@@ -337,10 +337,10 @@ public class ShopModel : Singleton<ShopModel>
                 case ShopItemID.HelperWeapon:
                     // This reward reads its id straight from "data" rather than from a field
                     // inside it.
-                    HelperID favoriteWeapon = rewardsResponse[i].GetValueOrEmpty<HelperID>("data");
-                    Singleton<HelperModel>.instance.AddHelperWeapon(favoriteWeapon);
-                    name = LocalizationModel.GetLocalizedString("HELPERNAME_" + favoriteWeapon);
-                    info = new RewardAnimationInfo(RewardAnimationType.HelperWeapon, name, favoriteWeapon.ToString());
+                    HelperID helperID = rewardsResponse[i].GetValueOrEmpty<HelperID>("data");
+                    Singleton<HelperModel>.instance.AddHelperWeapon(helperID);
+                    name = LocalizationModel.GetLocalizedString("HELPERNAME_" + helperID);
+                    info = new RewardAnimationInfo(RewardAnimationType.HelperWeapon, name, helperID.ToString());
                     break;
                 case ShopItemID.Pet:
                     PetID petID = reward.GetValueOrEmpty<PetID>("id");
