@@ -453,8 +453,7 @@ public class ShopModel : Singleton<ShopModel>
                 rarityString = GHTool.Format("<#F9D224>" + GHTool.Format(LocalizationModel.GetLocalizedString("LEGENDARY"), string.Empty) + "</color>");
             }
             string name = rarityString + "\n" + LocalizationModel.GetLocalizedString(GHTool.GetEnumString(equipmentInfo.equipmentID));
-            int visualRarity = rarity;
-            info = new RewardAnimationInfo(RewardAnimationType.Equipment, name, GHTool.GetEnumString(equipmentInfo.equipmentID), null, visualRarity);
+            info = new RewardAnimationInfo(RewardAnimationType.Equipment, name, GHTool.GetEnumString(equipmentInfo.equipmentID), null, rarity);
         }
         else
         {
