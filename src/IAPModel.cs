@@ -550,18 +550,12 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
     // 100 Diamonds
     public static string GetDefaultIAPTitle(IAPItem iIAPItem)
     {
-        string title = string.Empty;
-
-        title = GetIAPAmount(iIAPItem) + " " + LocalizationModel.GetLocalizedString("DIAMONDS");
-
-        return title;
+        return GetIAPAmount(iIAPItem) + " " + LocalizationModel.GetLocalizedString("DIAMONDS");
     }
 
     public static string GetDefaultIAPDescription(IAPItem iIAPItem)
     {
-        string description = GetAdsOffString(iIAPItem);
-
-        return description;
+        return GetAdsOffString(iIAPItem);
     }
 
     public float GetIAPPrice(IAPItem iIAPItem)
@@ -677,8 +671,6 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
 
     public static string GetAdsOffString(IAPItem iIAPItem)
     {
-        string description = string.Empty;
-
         string param = string.Empty;
 
         if (iIAPItem == IAPItem.diamonds1)
@@ -716,9 +708,7 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
             param = string.Empty;
         }
 
-        description = param;
-
-        return description;
+        return param;
     }
 
     private void SaveBackupIAP(string iProductIdentifier, string iBase64EncodedTransactionReceipt)
