@@ -555,7 +555,7 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
 
     public static string GetDefaultIAPDescription(IAPItem iIAPItem)
     {
-        return GetAdsOffString(iIAPItem);
+        return GetBonusPercentString(iIAPItem);
     }
 
     public float GetIAPPrice(IAPItem iIAPItem)
@@ -669,7 +669,7 @@ public class IAPModel : Singleton<IAPModel>, IStoreListener, ISavableSystem, ISe
         return amount;
     }
 
-    public static string GetAdsOffString(IAPItem iIAPItem)
+    public static string GetBonusPercentString(IAPItem iIAPItem)
     {
         string param = string.Empty;
 
