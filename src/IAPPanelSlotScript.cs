@@ -71,25 +71,25 @@ public class IAPPanelSlotScript : MonoBehaviour
         
         string description = IAPModel.GetDefaultIAPDescription(iapItem);
 
-        string freeText = LocalizationModel.GetLocalizedString("NO_ADS_FAIRY_ADS_OPTIONAL");
+        string adsText = LocalizationModel.GetLocalizedString("NO_ADS_FAIRY_ADS_OPTIONAL");
 
         // Only the two largest packs show the skippable-ads wording with its highlight color tags.
         if (iapItem == IAPItem.diamonds5 || iapItem == IAPItem.diamonds6)
         {
-            freeText = GHTool.Format(LocalizationModel.GetLocalizedString("NO_ADS_FAIRY_ADS_SKIPPABLE"), "<#9EEA00>", "</color>");
+            adsText = GHTool.Format(LocalizationModel.GetLocalizedString("NO_ADS_FAIRY_ADS_SKIPPABLE"), "<#9EEA00>", "</color>");
         }
 
         // An empty bonus percent moves the ads text up into the first line and leaves the second
         // line blank.
         if (string.IsNullOrEmpty(description))
         {
-            descText1.text = freeText;
+            descText1.text = adsText;
             descText2.text = string.Empty;
         }
         else
         {
             descText1.text = GHTool.Format(LocalizationModel.GetLocalizedString("PERCENT_MORE_DIAMONDS"), description);
-            descText2.text = freeText;
+            descText2.text = adsText;
         }
     }
 }
