@@ -337,10 +337,10 @@ public class ShopModel : Singleton<ShopModel>
                 case ShopItemID.HelperWeapon:
                     // This reward reads its id straight from "data" rather than from a field
                     // inside it.
-                    HelperID favoriteWeapon = rewardsResponse[i].GetValueOrEmpty<HelperID>("data");
-                    Singleton<HelperModel>.instance.AddHelperWeapon(favoriteWeapon);
-                    name = LocalizationModel.GetLocalizedString("HELPERNAME_" + favoriteWeapon);
-                    info = new RewardAnimationInfo(RewardAnimationType.HelperWeapon, name, favoriteWeapon.ToString());
+                    HelperID helperID = rewardsResponse[i].GetValueOrEmpty<HelperID>("data");
+                    Singleton<HelperModel>.instance.AddHelperWeapon(helperID);
+                    name = LocalizationModel.GetLocalizedString("HELPERNAME_" + helperID);
+                    info = new RewardAnimationInfo(RewardAnimationType.HelperWeapon, name, helperID.ToString());
                     break;
                 case ShopItemID.Pet:
                     PetID petID = reward.GetValueOrEmpty<PetID>("id");
@@ -453,8 +453,7 @@ public class ShopModel : Singleton<ShopModel>
                 rarityString = GHTool.Format("<#F9D224>" + GHTool.Format(LocalizationModel.GetLocalizedString("LEGENDARY"), string.Empty) + "</color>");
             }
             string name = rarityString + "\n" + LocalizationModel.GetLocalizedString(GHTool.GetEnumString(equipmentInfo.equipmentID));
-            int visualRarity = rarity;
-            info = new RewardAnimationInfo(RewardAnimationType.Equipment, name, GHTool.GetEnumString(equipmentInfo.equipmentID), null, visualRarity);
+            info = new RewardAnimationInfo(RewardAnimationType.Equipment, name, GHTool.GetEnumString(equipmentInfo.equipmentID), null, rarity);
         }
         else
         {
