@@ -49,7 +49,7 @@ public static partial class GameServer
 
     static Player Me(Player player) { return player ?? throw new Fail("invalid_player", "No device_id"); }
     static ClanRecord MyClan(Player player) { return Me(player).Clan ?? throw new Fail("not_in_clan", "Not in a clan"); }
-    static int ClanInt(JsonElement body, string key) { return body.TryGetProperty(key, out var v) && v.TryGetInt32(out int i) ? i : 0; }
+    static int IntOrZero(JsonElement body, string key) { return body.TryGetProperty(key, out var v) && v.TryGetInt32(out int i) ? i : 0; }
     static bool Bool(JsonElement body, string key) { return body.TryGetProperty(key, out var v) && v.ValueKind == JsonValueKind.True; }
     static ClanRecord FindClan(string code) { return Clans.FirstOrDefault(c => c.Code == code) ?? throw new Fail("clan_not_found", "No clan " + code); }
 
@@ -57,7 +57,7 @@ public static partial class GameServer
     {
         if (!body.TryGetProperty("member", out var m) || m.ValueKind != JsonValueKind.Object) throw new Fail("invalid_request", "member missing");
         p.DisplayName = Str(m, "name"); p.CurrentAvatar = Str(m, "current_avatar"); p.PetId = Str(m, "highest_pet_id") == "" ? "Invalid" : Str(m, "highest_pet_id");
-        p.Stage = ClanInt(m, "stage"); p.MaxStage = ClanInt(m, "max_stage");
+        p.Stage = IntOrZero(m, "stage"); p.MaxStage = IntOrZero(m, "max_stage");
         p.WornLooks = m.TryGetProperty("equipment", out var e) ? e.Clone() : (JsonElement?)null;
     }
 
@@ -99,7 +99,7 @@ public static partial class GameServer
         clan.Name = name; clan.Description = Str(body, "description"); clan.Icon = Str(body, "clan_icon");
         string password = Str(body, "password");
         if (password != "" || !clan.Private) clan.Password = password; // empty: a private clan keeps its password
-        clan.Private = Bool(body, "private"); clan.StageRequirement = ClanInt(body, "stage_requirement");
+        clan.Private = Bool(body, "private"); clan.StageRequirement = IntOrZero(body, "stage_requirement");
     }
 
     static object ClanCreate(JsonElement body, Player player)
@@ -128,7 +128,7 @@ public static partial class GameServer
     // Clans the player could join: not full, stage requirement met, not their own; by members, then name.
     static object ClanSearch(JsonElement body, Player player)
     {
-        int stage = ClanInt(body, "max_stage");
+        int stage = IntOrZero(body, "max_stage");
         var found = Clans.Where(c => c != Me(player).Clan && c.Members.Count < MaxMembers && c.StageRequirement <= stage)
             .OrderByDescending(c => c.Members.Count).ThenBy(c => c.Name, StringComparer.Ordinal);
         return new Dictionary<string, object> { { "clans", found.Select(c => (object)ClanData(c)).ToList() } };

@@ -108,7 +108,7 @@ public static partial class GameServer
         else player.LastFreeDungeon = Now;
 
         double heroes = Helpers(clan, player).Sum(p => Power(p) * DungeonVar("clanDungoenHeroTaps") * DungeonVar("clanDungoenPlayTime"));
-        double damage = Math.Min(d.HP, Math.Max(0, ClanInt(body, "taps")) * Power(player) + heroes);
+        double damage = Math.Min(d.HP, Math.Max(0, IntOrZero(body, "taps")) * Power(player) + heroes);
         d.HP -= damage;
         d.Contributions[player.DeviceId] = (d.Contributions.TryGetValue(player.DeviceId, out double had) ? had : 0) + damage;
         player.DungeonFights.Add(Now);
