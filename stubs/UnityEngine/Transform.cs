@@ -73,8 +73,8 @@ namespace UnityEngine
         }
         internal void CopyLocal(Transform o) { lp = o.lp; lr = o.lr; ls = o.ls; }
 
-        static float D(float a, float b) { return b == 0f ? 0f : a / b; }
-        static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(D(a.x, b.x), D(a.y, b.y), D(a.z, b.z)); }
+        static float DivOrZero(float a, float b) { return b == 0f ? 0f : a / b; }
+        static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(DivOrZero(a.x, b.x), DivOrZero(a.y, b.y), DivOrZero(a.z, b.z)); }
     }
 
     public class RectTransform : Transform
