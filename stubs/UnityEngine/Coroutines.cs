@@ -81,7 +81,7 @@ namespace UnityEngine
                 if (c.done) break;
                 if (!more) { c.stack.Pop(); continue; }
                 var y = top.Current;
-                if (y is IEnumerator e2) { c.stack.Push(e2); continue; }
+                if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 c.waitOn = y is Coroutine || y is AsyncOperation ? y : null;
                 c.endOfFrame = y is WaitForEndOfFrame;
                 c.waitFrame = c.endOfFrame && inFrame && !inEndOfFrame ? Time.frameCount : Time.frameCount + 1;
