@@ -49,8 +49,8 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
-            if (type == typeof(Object) && !IsFieldKey(path) && Table().TryGetValue(path, out var an) && AssetType(an) is Type at)
-                return Load(path, at) ?? Placeholder(at, Path.GetFileName(path));
+            if (type == typeof(Object) && !IsFieldKey(path) && Table().TryGetValue(path, out var typeName) && AssetType(typeName) is Type assetType)
+                return Load(path, assetType) ?? Placeholder(assetType, Path.GetFileName(path));
             if ((type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
                 && !IsFieldKey(path) && Table().TryGetValue(path, out var comps))
             {
