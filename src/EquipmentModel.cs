@@ -299,7 +299,7 @@ public class EquipmentModel : Singleton<EquipmentModel>, ISavable<ISavableGlobal
     public int GetUncollectedEquipments() {
         int maxStage = Singleton<PlayerModel>.instance.GetMaxStageReached();
         // A beaten boss on the max stage counts as already reaching the next stage.
-        if ((int)Singleton<StageLogicController>.instance.currentStage == maxStage && Singleton<StageLogicController>.instance.bossDefeated) {
+        if (Singleton<StageLogicController>.instance.currentStage == maxStage && Singleton<StageLogicController>.instance.bossDefeated) {
             maxStage = Singleton<StageLogicController>.instance.mainStageLogic.GetNextStage();
         }
 
