@@ -34,7 +34,7 @@ public class EquipmentController : Singleton<EquipmentController>
         int numUncollected = eMod.GetUncollectedEquipments();
         // The result is not used here; SalvageExcessEquipment asks the model again and sends its
         // own list.
-        List<int> autoRemoveList = eMod.GetRemoveAbleList(numUncollected);
+        eMod.GetRemoveAbleList(numUncollected);
 
         // Progress is added locally before the server answers; AddCallBack later overwrites it
         // with the server total.
@@ -136,14 +136,13 @@ public class EquipmentController : Singleton<EquipmentController>
                         if (thisInfo.rarity == 2) rarityFormatted = GHTool.Format("<#5F8EED>" + GHTool.Format(LocalizationModel.GetLocalizedString("RARE"), string.Empty) + "</color>");
                         else if (thisInfo.rarity == 3) rarityFormatted = GHTool.Format("<#F9D224>" + GHTool.Format(LocalizationModel.GetLocalizedString("LEGENDARY"), string.Empty) + "</color>");
 
-                        int rarity = thisInfo.rarity; ;
                         {
                             RewardAnimationInfo rewardAnimationInfo = new RewardAnimationInfo(
                                 RewardAnimationType.Equipment,
                                 rarityFormatted + "\n" + LocalizationModel.GetLocalizedString(GHTool.GetEnumString(equipmentID)),
                                 GHTool.GetEnumString(equipmentID),
                                 null,
-                                rarity
+                                thisInfo.rarity
                                 );
 
                             rewardAnimationList.Add(rewardAnimationInfo);
