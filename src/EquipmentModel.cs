@@ -491,7 +491,7 @@ public class EquipmentModel : Singleton<EquipmentModel>, ISavable<ISavableGlobal
         }
     }
 
-    public bool InNewIn(EquipmentCategory iCatagory) {
+    public bool IsNewIn(EquipmentCategory iCatagory) {
         bool foundNew = false;
         // Stops at the first new item in the category.
         for (int i = 0; !foundNew && i < backpackEquipment.Count; ++i) {
