@@ -141,7 +141,7 @@ public class TournamentButton : MonoBehaviour
     {
         // The timer font follows the background theme of the current stage. The stage argument
         // itself is not used.
-        BackgroundType bgType = Singleton<BackgroundModel>.instance.GetBackgroundThemeByLevel((int)Singleton<StageLogicController>.instance.currentStage, CharacterType.SwordMaster);
+        BackgroundType bgType = Singleton<BackgroundModel>.instance.GetBackgroundThemeByLevel(Singleton<StageLogicController>.instance.currentStage, CharacterType.SwordMaster);
         tk2dFontData fontData = BackgroundModel.GetFontForBackground(bgType);
         timerText.font = fontData;
     }

@@ -390,7 +390,7 @@ public class TournamentLeaderboardPanelScript : PanelScript {
 		// The callback can run after the tournament was cleared; the null check skips caching, and
 		// RefreshPanel then closes the panel.
 		TournamentModel.instance.GetTournamentLeaderboard(delegate(Dictionary<string, object> result) {
-			TournamentInfo currentTournament = TournamentModel.instance.currentTournament as TournamentInfo;
+			TournamentInfo currentTournament = TournamentModel.instance.currentTournament;
 			if (currentTournament != null) {
 				currentTournament.cachedTournamentData = result;
 				currentTournament.cachedTournamentDataTimestamp = GHTime.currentTimeUTC;
@@ -432,7 +432,7 @@ public class TournamentLeaderboardPanelScript : PanelScript {
 			// The list is in rank order from best to worst, so the entry just before the matching
 			// tier is the next better prize.
 			for (int i = 0; i < prizes.Count; ++i) {
-				PrizeInfo prize = prizes[i] as PrizeInfo;
+				PrizeInfo prize = prizes[i];
 				if (rank >= prize.startRank && rank <= prize.endRank) {
 					currentPrize = prize;
 					

@@ -143,7 +143,7 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 				tournamentStatus = TournamentStatus.Active;
 
 				// Every time the tournament becomes active, try to send player's progress
-				TournamentModel.instance.UpdateProgress((int)StageLogicController.instance.currentStage);
+				TournamentModel.instance.UpdateProgress(StageLogicController.instance.currentStage);
 
 				// This is needed to trigger the TournamentEnded state
 				Invoke("RefreshTournamentStatus", (float)(currentTournament.endTime - currentTime).TotalSeconds);
@@ -279,7 +279,7 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 		// claim request.
 		var blockerID = ScreenBlocker.Add(30);
 
-		ServerAPI.TournamentJoin((int)(StageLogicController.instance.currentStage), (result) => {
+		ServerAPI.TournamentJoin(StageLogicController.instance.currentStage, (result) => {
 			ScreenBlocker.Remove(blockerID);
 
 			if (result.IsSuccess) {
