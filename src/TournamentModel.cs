@@ -115,18 +115,18 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 				Invoke("RefreshTournamentStatus", (float)(retiredUntil - currentTime).TotalSeconds);
 			}
 			else if (nextTournament != null) {
-				double tjt = (nextTournament.startTime - currentTime).TotalSeconds;
-				double tet = (nextTournament.endTime - currentTime).TotalSeconds;
+				double secondsToStart = (nextTournament.startTime - currentTime).TotalSeconds;
+				double secondsToEnd = (nextTournament.endTime - currentTime).TotalSeconds;
 				// Available only between the next tournament's start and end. If it has not
 				// started yet, a refresh is scheduled for its start; if it has already ended,
 				// nothing is scheduled and the status stays None until some other trigger.
-				if (tjt <= 0 && tet > 0) {
+				if (secondsToStart <= 0 && secondsToEnd > 0) {
 					tournamentStatus = TournamentStatus.Available;
 				}
 				else {
 					tournamentStatus = TournamentStatus.None;
-					if (tjt > 0)
-						Invoke("RefreshTournamentStatus", (float)tjt);
+					if (secondsToStart > 0)
+						Invoke("RefreshTournamentStatus", (float)secondsToStart);
 				}
 			}
 			else {
