@@ -492,8 +492,8 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 		                        {
 		                            EquipmentID id = r.GetValueOrDefault("id", EquipmentID.WeaponDefault);
 		                            int         lv = r.GetValueOrDefault("level",             0);
-						int			 se = r.GetValueOrDefault("slot",		 0);
-		                            Singleton<EquipmentModel>.instance.AddTournamentEquipment(id, lv,se);
+						int			 slot = r.GetValueOrDefault("slot",		 0);
+		                            Singleton<EquipmentModel>.instance.AddTournamentEquipment(id, lv,slot);
 		                            EquipmentInfo info   = Singleton<EquipmentModel>.instance.GetEquipmentInfo(id);
 		                            // Unknown equipment is treated as rare (2) for the label and
 		                            // the animation.
