@@ -115,18 +115,18 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 				Invoke("RefreshTournamentStatus", (float)(retiredUntil - currentTime).TotalSeconds);
 			}
 			else if (nextTournament != null) {
-				double tjt = (nextTournament.startTime - currentTime).TotalSeconds;
-				double tet = (nextTournament.endTime - currentTime).TotalSeconds;
+				double secondsToStart = (nextTournament.startTime - currentTime).TotalSeconds;
+				double secondsToEnd = (nextTournament.endTime - currentTime).TotalSeconds;
 				// Available only between the next tournament's start and end. If it has not
 				// started yet, a refresh is scheduled for its start; if it has already ended,
 				// nothing is scheduled and the status stays None until some other trigger.
-				if (tjt <= 0 && tet > 0) {
+				if (secondsToStart <= 0 && secondsToEnd > 0) {
 					tournamentStatus = TournamentStatus.Available;
 				}
 				else {
 					tournamentStatus = TournamentStatus.None;
-					if (tjt > 0)
-						Invoke("RefreshTournamentStatus", (float)tjt);
+					if (secondsToStart > 0)
+						Invoke("RefreshTournamentStatus", (float)secondsToStart);
 				}
 			}
 			else {
@@ -143,7 +143,7 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 				tournamentStatus = TournamentStatus.Active;
 
 				// Every time the tournament becomes active, try to send player's progress
-				TournamentModel.instance.UpdateProgress((int)StageLogicController.instance.currentStage);
+				TournamentModel.instance.UpdateProgress(StageLogicController.instance.currentStage);
 
 				// This is needed to trigger the TournamentEnded state
 				Invoke("RefreshTournamentStatus", (float)(currentTournament.endTime - currentTime).TotalSeconds);
@@ -279,7 +279,7 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 		// claim request.
 		var blockerID = ScreenBlocker.Add(30);
 
-		ServerAPI.TournamentJoin((int)(StageLogicController.instance.currentStage), (result) => {
+		ServerAPI.TournamentJoin(StageLogicController.instance.currentStage, (result) => {
 			ScreenBlocker.Remove(blockerID);
 
 			if (result.IsSuccess) {
@@ -492,8 +492,8 @@ public class TournamentModel : Singleton<TournamentModel>, ISavable<ISavableGlob
 		                        {
 		                            EquipmentID id = r.GetValueOrDefault("id", EquipmentID.WeaponDefault);
 		                            int         lv = r.GetValueOrDefault("level",             0);
-						int			 se = r.GetValueOrDefault("slot",		 0);
-		                            Singleton<EquipmentModel>.instance.AddTournamentEquipment(id, lv,se);
+						int			 slot = r.GetValueOrDefault("slot",		 0);
+		                            Singleton<EquipmentModel>.instance.AddTournamentEquipment(id, lv,slot);
 		                            EquipmentInfo info   = Singleton<EquipmentModel>.instance.GetEquipmentInfo(id);
 		                            // Unknown equipment is treated as rare (2) for the label and
 		                            // the animation.
