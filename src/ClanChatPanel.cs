@@ -218,7 +218,7 @@ public class ClanChatPanel : PanelScript {
 	private void CreateMessage(ClanMessage clanMessage) {
 		// Messages are added in order as children of the container, so sibling order is display
 		// order.
-		GameObject messageListItem = (GameObject) Instantiate(this.messageListItemPrefab, Vector3.forward * -1.2f, Quaternion.identity);
+		GameObject messageListItem = Instantiate(this.messageListItemPrefab, Vector3.forward * -1.2f, Quaternion.identity);
 		messageListItem.transform.SetParent(this.messageContainer.transform);
 		
 		messageListItem.GetComponent<ClanMessageListItem>().Init(clanMessage.clanMessageType, clanMessage.message, clanMessage.memberPlayerId, clanMessage.memberName, clanMessage.role, clanMessage.avatarID,
@@ -229,7 +229,7 @@ public class ClanChatPanel : PanelScript {
 	}
 	
 	private void CreateNewMessagesDivider() {
-		GameObject newMessagesDivider = (GameObject) Instantiate(this.newMessagesDividerPrefab, Vector3.forward * -1.2f, Quaternion.identity);
+		GameObject newMessagesDivider = Instantiate(this.newMessagesDividerPrefab, Vector3.forward * -1.2f, Quaternion.identity);
 		newMessagesDivider.transform.SetParent(this.messageContainer.transform);
 		newMessagesDivider.transform.localScale = Vector3.one;
 		newMessagesDivider.transform.localPosition = Vector3.forward * -1.2f;

@@ -29,7 +29,7 @@ public class ClanChooseIconPanelScript : PanelScript {
 
 		//We skip over the None type
 		for (int i = 1; i < icons.Length; ++i) {
-			var newListItem = (GameObject) Instantiate(listItemPrefab);
+			var newListItem = Instantiate(listItemPrefab);
 			// false keeps the prefab's local layout instead of its world position under the scroll
 			// content.
 			newListItem.transform.SetParent(scrollListContent, false);

@@ -169,7 +169,7 @@ public class ClanDungeonPanel : PanelScript
                             temp.Remove(playerCode);
                         }
 
-                        GameObject contributionItem = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+                        GameObject contributionItem = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
                         contributionItem.GetComponent<ContributionListItemScript>().Init(counter, playerName, playerContribution, playerCode);
                         ++counter;
                         contributorGO.Add(contributionItem);
@@ -179,7 +179,7 @@ public class ClanDungeonPanel : PanelScript
                 // populate all 0s
                 foreach(var pair in temp)
                 {
-                    GameObject contributionItem = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+                    GameObject contributionItem = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
                     contributionItem.GetComponent<ContributionListItemScript>().Init(counter, pair.Value.playerName, 0, pair.Value.playerID);
                     ++counter;
                     contributorGO.Add(contributionItem);
@@ -188,7 +188,7 @@ public class ClanDungeonPanel : PanelScript
                 // populate empty rest
                 for (int i = counter; i < 6; ++i)
                 {
-                    GameObject contributionItem = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform) as GameObject;
+                    GameObject contributionItem = Instantiate(contributionPrefab, scrollListParent.position, Quaternion.identity, scrollListParent.transform);
                     contributionItem.GetComponent<ContributionListItemScript>().Init(i, "", 0, "");
                     contributorGO.Add(contributionItem);
                 }

@@ -613,7 +613,7 @@ public class ClanDungeonScript : MonoBehaviour
         // Parts without a listed position get no break-off effect.
         if (localPos != Vector3.zero)
         {
-            GameObject brakeOffInstance = Instantiate(brakeOffPS, monster.gameObject.transform) as GameObject;
+            GameObject brakeOffInstance = Instantiate(brakeOffPS, monster.gameObject.transform);
             brakeOffInstance.transform.localPosition = localPos;
         }
     }

@@ -236,7 +236,7 @@ public class ClanMemberListPanelScript : PanelScript {
 
             for (int i = 0; i < members.Count; i++) {
                 var member = members[i];
-                GameObject memberItemGO = Instantiate(listItemPrefab) as GameObject;
+                GameObject memberItemGO = Instantiate(listItemPrefab);
                 ClanMemberListItemScript memberItem = memberItemGO.GetComponent<ClanMemberListItemScript>();
                 // Odd rows use the alternate colours; the rank text shows member.rank, not the row
                 // index.

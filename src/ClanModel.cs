@@ -171,9 +171,7 @@ public class ClanModel : Singleton<ClanModel>, ISavable<ISavableGlobal>, IServer
 		lastViewMessageBoard = saveDict.GetValueOrDefault("lastViewMessageBoard", DateTime.MinValue);
 		numberOfNewMessages = saveDict.GetValueOrDefault("numberOfNewMessages", 0);
 
-		// The as cast yields null if the stored value is some other type, and the foreach below
-		// would then throw.
-		cachedClanMessages = saveDict.GetValueOrDefault("clanMessages", new List<ClanMessage>()) as List<ClanMessage>;
+		cachedClanMessages = saveDict.GetValueOrDefault("clanMessages", new List<ClanMessage>());
 
 		shouldShowKickedPanel = saveDict.GetValueOrDefault("shouldShowKickedPanel", false);
 
@@ -385,6 +383,6 @@ public class ClanModel : Singleton<ClanModel>, ISavable<ISavableGlobal>, IServer
 
 	public double GetClanShipAttackDamage() {
 		return Singleton<ClanModel>.instance.myClan == null ? 0 : Singleton<ClanModel>.instance.myClan.MemberCount * ServerVarsModel.clanShipDmgMult
-			* ((int)Singleton<PlayerModel>.instance.level + Singleton<HelperModel>.instance.GetAllHelperDPS());
+			* (Singleton<PlayerModel>.instance.level + Singleton<HelperModel>.instance.GetAllHelperDPS());
 	}
 }

@@ -65,7 +65,7 @@ public class ClanShipController : Singleton<ClanShipController>, ISavable<ISavab
 
     private void EnterShip() {
         if (clanShipInstance == null) {
-            GameObject tempGameObject = (GameObject)Instantiate (Resources.Load("Prefabs/ClanShip") as GameObject, Vector3.zero, Quaternion.identity);
+            GameObject tempGameObject = Instantiate (Resources.Load("Prefabs/ClanShip") as GameObject, Vector3.zero, Quaternion.identity);
             clanShipInstance = tempGameObject.GetComponent<ClanShipScript>();
             clanShipInstance.transform.position = clanShipInstance.offScreenPoint;
             clanShipInstance.shipCenter = clanShipInstance.offScreenPoint;

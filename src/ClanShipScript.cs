@@ -69,7 +69,7 @@ public class ClanShipScript : MonoBehaviour
     public void AddMakeItRainClanCrate(bool fromClan, string userName)
     {
         Vector3 position = transform.position + Vector3.right * Random.Range(-crateSpread, crateSpread);
-        GameObject crateObject = (GameObject)Instantiate(cratePrefab, position, Quaternion.identity);
+        GameObject crateObject = Instantiate(cratePrefab, position, Quaternion.identity);
         CrateButtonScript crate = crateObject.GetComponent<CrateButtonScript>();
         crate.Init(new Crate(fromClan, userName));
         LeanTween.value(crateObject, (float y) => crateObject.transform.position = new Vector3(position.x, y, crateObject.transform.position.z),
