@@ -121,8 +121,7 @@ public class ClanShipController : Singleton<ClanShipController>, ISavable<ISavab
     public void Attack() {
         if (shipEntered) {
             if (Singleton<ClanModel>.instance.myClan != null) {
-                double tempsCalculatedShipAttackDamage = Singleton<ClanModel>.instance.GetClanShipAttackDamage();
-                clanShipInstance.Attack(tempsCalculatedShipAttackDamage);
+                clanShipInstance.Attack(Singleton<ClanModel>.instance.GetClanShipAttackDamage());
             } else {
                 // Leaving the clan while the timer is running makes the next tick exit the ship.
                 ExitShip();
