@@ -74,9 +74,9 @@ public class ClanChatPanel : PanelScript {
 			// divider and the scroll rules behave the same.
 			this.ClanGetMessages_Callback(Singleton<ClanModel>.instance.cachedClanMessages);
 			
-			Language x = LocalizationModel.currentLanguage;
-			Singleton<LocalizationModel>.instance.SetFont(clanQuestText, x);
-			Singleton<LocalizationModel>.instance.SetFont(clanMemberCountText, x);
+			Language curLang = LocalizationModel.currentLanguage;
+			Singleton<LocalizationModel>.instance.SetFont(clanQuestText, curLang);
+			Singleton<LocalizationModel>.instance.SetFont(clanMemberCountText, curLang);
 			
 			clanNameText.text = Singleton<ClanModel>.instance.myClan.name;
 
