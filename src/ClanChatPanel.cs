@@ -328,7 +328,7 @@ public class ClanChatPanel : PanelScript {
 
 			if(Singleton<HUD>.instance.clanButtonScript.hasPulsatedClanQuestButton == false){
 				Singleton<HUD>.instance.clanButtonScript.hasPulsatedClanQuestButton = true;
-				StartCoroutine(this.PulsateClanQuestIcon());;
+				StartCoroutine(this.PulsateClanQuestIcon());
 			}
 		} else {
 			this.clanShipAttackNotificationImage.gameObject.SetActive(false);

@@ -298,7 +298,7 @@ public class ClanDungeonPanel : PanelScript
         }
         else
         {
-            SmallCloseButtonHandler();;
+            SmallCloseButtonHandler();
         }
     }
 
