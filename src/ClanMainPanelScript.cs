@@ -34,7 +34,7 @@ public class ClanMainPanelScript : PanelScript
     void CreateClanCreatePanel()
     {
         Singleton<AudioController>.instance.PlaySound(SoundEnum.TapButton1, AudioGroupEnum.SoundEffects, 1f);
-        // False is the flag passed to the create panel. This panel does not use it.
+        // Not the settings form: a new clan.
         Singleton<PanelModel>.instance.CreateClanCreatePanel(false);
     }
 }
