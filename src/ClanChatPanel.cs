@@ -74,9 +74,9 @@ public class ClanChatPanel : PanelScript {
 			// divider and the scroll rules behave the same.
 			this.ClanGetMessages_Callback(Singleton<ClanModel>.instance.cachedClanMessages);
 			
-			Language x = LocalizationModel.currentLanguage;
-			Singleton<LocalizationModel>.instance.SetFont(clanQuestText, x);
-			Singleton<LocalizationModel>.instance.SetFont(clanMemberCountText, x);
+			Language curLang = LocalizationModel.currentLanguage;
+			Singleton<LocalizationModel>.instance.SetFont(clanQuestText, curLang);
+			Singleton<LocalizationModel>.instance.SetFont(clanMemberCountText, curLang);
 			
 			clanNameText.text = Singleton<ClanModel>.instance.myClan.name;
 
@@ -218,7 +218,7 @@ public class ClanChatPanel : PanelScript {
 	private void CreateMessage(ClanMessage clanMessage) {
 		// Messages are added in order as children of the container, so sibling order is display
 		// order.
-		GameObject messageListItem = (GameObject) Instantiate(this.messageListItemPrefab, Vector3.forward * -1.2f, Quaternion.identity);
+		GameObject messageListItem = Instantiate(this.messageListItemPrefab, Vector3.forward * -1.2f, Quaternion.identity);
 		messageListItem.transform.SetParent(this.messageContainer.transform);
 		
 		messageListItem.GetComponent<ClanMessageListItem>().Init(clanMessage.clanMessageType, clanMessage.message, clanMessage.memberPlayerId, clanMessage.memberName, clanMessage.role, clanMessage.avatarID,
@@ -229,7 +229,7 @@ public class ClanChatPanel : PanelScript {
 	}
 	
 	private void CreateNewMessagesDivider() {
-		GameObject newMessagesDivider = (GameObject) Instantiate(this.newMessagesDividerPrefab, Vector3.forward * -1.2f, Quaternion.identity);
+		GameObject newMessagesDivider = Instantiate(this.newMessagesDividerPrefab, Vector3.forward * -1.2f, Quaternion.identity);
 		newMessagesDivider.transform.SetParent(this.messageContainer.transform);
 		newMessagesDivider.transform.localScale = Vector3.one;
 		newMessagesDivider.transform.localPosition = Vector3.forward * -1.2f;
@@ -328,7 +328,7 @@ public class ClanChatPanel : PanelScript {
 
 			if(Singleton<HUD>.instance.clanButtonScript.hasPulsatedClanQuestButton == false){
 				Singleton<HUD>.instance.clanButtonScript.hasPulsatedClanQuestButton = true;
-				StartCoroutine(this.PulsateClanQuestIcon());;
+				StartCoroutine(this.PulsateClanQuestIcon());
 			}
 		} else {
 			this.clanShipAttackNotificationImage.gameObject.SetActive(false);

@@ -65,7 +65,7 @@ public class ClanShipController : Singleton<ClanShipController>, ISavable<ISavab
 
     private void EnterShip() {
         if (clanShipInstance == null) {
-            GameObject tempGameObject = (GameObject)Instantiate (Resources.Load("Prefabs/ClanShip") as GameObject, Vector3.zero, Quaternion.identity);
+            GameObject tempGameObject = Instantiate (Resources.Load("Prefabs/ClanShip") as GameObject, Vector3.zero, Quaternion.identity);
             clanShipInstance = tempGameObject.GetComponent<ClanShipScript>();
             clanShipInstance.transform.position = clanShipInstance.offScreenPoint;
             clanShipInstance.shipCenter = clanShipInstance.offScreenPoint;
@@ -121,8 +121,7 @@ public class ClanShipController : Singleton<ClanShipController>, ISavable<ISavab
     public void Attack() {
         if (shipEntered) {
             if (Singleton<ClanModel>.instance.myClan != null) {
-                double tempsCalculatedShipAttackDamage = Singleton<ClanModel>.instance.GetClanShipAttackDamage();
-                clanShipInstance.Attack(tempsCalculatedShipAttackDamage);
+                clanShipInstance.Attack(Singleton<ClanModel>.instance.GetClanShipAttackDamage());
             } else {
                 // Leaving the clan while the timer is running makes the next tick exit the ship.
                 ExitShip();
